@@ -1,0 +1,10 @@
+namespace MiteTec.Model.Enumerations
+{
+    /// <summary>
+    /// Core is 0, the default value.
+    /// </summary>
+    public enum EligibilityMethod
+    {
+        Core
+    }
+}

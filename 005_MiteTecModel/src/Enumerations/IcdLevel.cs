@@ -1,0 +1,11 @@
+namespace MiteTec.Model.Enumerations
+{
+    /// <summary>
+    /// Node is 0, the default value.
+    /// </summary>
+    public enum IcdLevel
+    {
+        Node,
+        Leaf
+    }
+}
