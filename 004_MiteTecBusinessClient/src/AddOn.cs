@@ -9,7 +9,7 @@ namespace MiteTec.Business.Client
     /// Search is delegated to the web service through the current user's proxy, so filtering by
     /// account, status and dates happens on the server side.
     /// </summary>
-    public class AddOn
+    public class AddOns
     {
         /// <summary>
         /// Return add on details based on the passed in parameters

@@ -7,7 +7,7 @@ namespace MiteTec.Business.Client
     /// Panel edits are recorded under the user's PathSys initials, falling back to the login name
     /// when no initials are set.
     /// </summary>
-    public class CustomPanel
+    public class CustomPanels
     {
         public CustomPanelList GetCustomPanelsByAccount(String account)
         {

@@ -15,13 +15,13 @@ namespace MiteTec.Business.Client
         /// </summary>
         static ErrorMessages()
         {
-            ErrorMessages.Messages.Add(ErrorType.Connectivity, "The connection to the web services has been disrupted, please try again later.");
-            ErrorMessages.Messages.Add(ErrorType.Doctor, "The application has encountered an error while trying to look up the doctors.");
-            ErrorMessages.Messages.Add(ErrorType.Report, "The application has encountered an error while trying to look up the report(s).");
-            ErrorMessages.Messages.Add(ErrorType.Patient, "The application has encountered an error while trying to look up the patient.");
-            ErrorMessages.Messages.Add(ErrorType.ClientServices, "Invalid Event Code returned from Client Service Event insert.");
+            ErrorMessages.Messages.Add(ErrorType.NetworkConnection, "The connection to the web services has been disrupted, please try again later.");
+            ErrorMessages.Messages.Add(ErrorType.DoctorLookupError, "The application has encountered an error while trying to look up the doctors.");
+            ErrorMessages.Messages.Add(ErrorType.ReportLookupError, "The application has encountered an error while trying to look up the report(s).");
+            ErrorMessages.Messages.Add(ErrorType.PatientLookupError, "The application has encountered an error while trying to look up the patient.");
+            ErrorMessages.Messages.Add(ErrorType.ClientServiceInsertError, "Invalid Event Code returned from Client Service Event insert.");
             ErrorMessages.Messages.Add(ErrorType.Unspecified, "The application has encountered an unspecified error, please try again.");
-            ErrorMessages.Messages.Add(ErrorType.Database, "The application has encountered an error while trying to access data.");
+            ErrorMessages.Messages.Add(ErrorType.DataAccess, "The application has encountered an error while trying to access data.");
 
             ErrorMessages.ITSupportFooter = "If you have received this message multiple times, please contact MiteTec IS Support at 555-555-0100.";
             ErrorMessages.ClientServicesFooter = "If you have received this message multiple times, please contact Client Services at 555-555-0199.";

@@ -4,7 +4,7 @@ namespace MiteTec.Business.Client
     /// <summary>
     /// Looks up a single facility by code through the current user's web service proxy.
     /// </summary>
-    public class Facility
+    public class Facilities
     {
         public MiteTec.Model.Facility GetFacilityByCode(string FacilityCode)
         {

@@ -6,7 +6,7 @@ namespace MiteTec.Business.Client
     /// <summary>
     /// HL7 interface message queue access and code mappings for a listener.
     /// </summary>
-    public class HL7Message
+    public class HL7Messages
     {
         #region public Methods
         public List<MiteTec.Model.HL7Message> GetHL7Messages(string listenerId, InterfaceDirection direction, string messageType)

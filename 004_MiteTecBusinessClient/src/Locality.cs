@@ -6,7 +6,7 @@ namespace MiteTec.Business.Client
     //       It is bad practice to use a singleton but I do not see a way to avoid it otherwise.
     //       Cut and paste coding is also not a good practice but I can't find a way to create .NET 4.0.3 proxy code that
     //       will work with the existing .NET 4.5.2 client.
-    public class Locality
+    public class Localities
     {
         #region Public Methods
         /// <summary>

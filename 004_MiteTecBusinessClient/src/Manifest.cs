@@ -6,7 +6,7 @@ using MiteTec.Model.Enumerations;
 
 namespace MiteTec.Business.Client
 {
-    public class Manifest
+    public class Manifests
     {
 		/// <summary>
 		/// Gets the Manifest Test Components for the specified manifestId and Test

@@ -14,7 +14,7 @@ namespace MiteTec.Business.Client
     /// Client-side patient operations; most calls go to the current user's service proxy, and the
     /// insurance helpers edit the patient object in memory only.
     /// </summary>
-    public class Patient
+    public class Patients
     {
         private static Logger _logger = LogManager.GetCurrentClassLogger();
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Windows.Forms;
+using Enumerations = MiteTec.Model.Enumerations;
 
 namespace MiteTec.Business.Client
 {
@@ -162,7 +163,7 @@ namespace MiteTec.Business.Client
 
         private void PrintDoc_PrintForm_AddTest_Data_Confirmation()
         {
-            MiteTec.Model.Doctor doctor = new Doctor().GetDoctorByDoctorCode(_req.OrderingPhysician);
+            MiteTec.Model.Doctor doctor = new Doctors().GetDoctorByDoctorCode(_req.OrderingPhysician);
 
             pr.SetFont("Arial", 12);
             pr.PrintStringAt("Client Name:", 0.5, pr.ypos);

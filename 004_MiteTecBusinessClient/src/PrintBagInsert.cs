@@ -6,7 +6,7 @@ using System.Drawing.Text;
 using NLog;
 using System.Linq;
 using MiteTec.Model;
-using Printer = MiteTec.Printing.Utility.Printer;
+using Printer = MiteTec.Business.Client.Printer;
 
 namespace MiteTec.Business.Client
 {
@@ -632,7 +632,7 @@ namespace MiteTec.Business.Client
         private static IEnumerable<ManifestTestComponentsTz> GetManifestTestComponentsTzList(string manifestId,
     string testCode)
         {
-            var manifest = new Manifest();
+            var manifest = new Manifests();
             return manifest.GetManifestTestComponentsTz(manifestId, testCode, null);
         }
     }

@@ -2,6 +2,7 @@ using MiteTec.Model;
 using System;
 using System.Drawing;
 using System.Drawing.Printing;
+using Enumerations = MiteTec.Model.Enumerations;
 
 namespace MiteTec.Business.Client
 {
@@ -124,7 +125,7 @@ namespace MiteTec.Business.Client
         {
             pr.xpos = 0;
             pr.ypos = 0;
-            MiteTec.Model.Doctor doctor = new Doctor().GetDoctorByDoctorCode(_req.OrderingPhysician);
+            MiteTec.Model.Doctor doctor = new Doctors().GetDoctorByDoctorCode(_req.OrderingPhysician);
 
             string strReqId = _req.ReqId;
             string strFirstName = _req.Patient.LastName + "," + _req.Patient.FirstName;

@@ -448,7 +448,7 @@ namespace MiteTec.Business.Client
             else if (!string.IsNullOrEmpty(specimen.SourceDescription))
             {
                 if (specimen.AccessionType == AccessionType.CollectionContainer || specimen.AccessionType == AccessionType.ContainerPlaceHolder
-                    || specimen.AccessionType == AccessionType.Derm || specimen.AccessionType == AccessionType.Surg || specimen.AccessionType == AccessionType.PlaceHolderTissue)
+                    || specimen.AccessionType == AccessionType.DermatoPathology || specimen.AccessionType == AccessionType.SurgicalPathology || specimen.AccessionType == AccessionType.PlaceHolderTissue)
                 {
                     pr.xpos = section3;
                     pr.PrintString(string.Format("SRC: {0}", specimen.SourceDescription));
@@ -605,7 +605,7 @@ namespace MiteTec.Business.Client
             pr.ypos = 0;
 
             // Old label prints the ordering doctor's name, fetched by doctor code for every label.
-            Doctor doc = new Doctor().GetDoctorByDoctorCode(_req.OrderingPhysician);
+            Doctor doc = new Doctors().GetDoctorByDoctorCode(_req.OrderingPhysician);
 
             string reqId = _req.ReqId;
             string name = _req.Patient.LastName + "," + _req.Patient.FirstName;

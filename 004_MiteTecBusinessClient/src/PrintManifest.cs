@@ -830,7 +830,7 @@ namespace MiteTec.Business.Client
         private static IEnumerable<ManifestTestComponentsTz> GetManifestTestComponentsTzList(string manifestId,
                                                                                              string testCode)
         {
-            var manifest = new Manifest();
+            var manifest = new Manifests();
             return manifest.GetManifestTestComponentsTz(manifestId, testCode, null);
         }
 

@@ -93,7 +93,7 @@ namespace MiteTec.Business.Client
             _req = req;
             if (!string.IsNullOrEmpty(_req.OrderingPhysician))
             {
-                _orderingPhys = new Doctor().GetDoctorByDoctorCode(_req.OrderingPhysician);
+                _orderingPhys = new Doctors().GetDoctorByDoctorCode(_req.OrderingPhysician);
             }
             _printerName = prs.PrinterName;
             _maskSSN = prs.MaskSSN;
@@ -516,7 +516,7 @@ namespace MiteTec.Business.Client
                 else
                     pr.PrintString("Bill Pt. Insurance");
             }
-            else if (_billMethod == BillingType.CAB)
+            else if (_billMethod == BillingType.CabBill)
             {               
                     pr.PrintString("CAB");
             }
@@ -589,7 +589,7 @@ namespace MiteTec.Business.Client
 
                 foreach (var ccDocCode in _req.CcDoctors)
                 {
-                    var ccDoc = new Doctor().GetDoctorByDoctorCode(ccDocCode);
+                    var ccDoc = new Doctors().GetDoctorByDoctorCode(ccDocCode);
                     pr.xpos = 4.2;
                     pr.PrintString(ccDoc.Name);
                     pr.Newline();
@@ -1225,7 +1225,7 @@ namespace MiteTec.Business.Client
                         DateTime lvalue;
                         // DateTime answers are parsed with the en-US provider and printed as
                         // MM/dd/yyyy; TripDetails answers are never printed.
-                        if (printItem.DataType == AOEDataType.DateTime && DateTime.TryParse(printItem.AOEResultValue, _provider, DateTimeStyles.AssumeLocal, out lvalue))
+                        if (printItem.DataType == AOEDataType.Date && DateTime.TryParse(printItem.AOEResultValue, _provider, DateTimeStyles.AssumeLocal, out lvalue))
                         {
                             value = lvalue.ToString("MM/dd/yyyy");
                         }

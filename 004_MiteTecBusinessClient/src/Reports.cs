@@ -166,7 +166,7 @@ namespace MiteTec.Business.Client {
 
                     // The audit entry is recorded before the write, so a failed write still leaves
                     // an audit record.
-                    AuditReportAccess(report, AuditAction.ReportSave);
+                    AuditReportAccess(report, AuditAction.SaveReport);
 
                     // The procedure date from the search row is preferred; the report date is used
                     // only when it is null.

@@ -16,7 +16,7 @@ using System.Text;
 
 namespace MiteTec.Business.Client
 {
-    public class Requisition
+    public class Requisitions
     {
         private static NLog.Logger _logger = NLog.LogManager.GetCurrentClassLogger();
 
@@ -583,7 +583,7 @@ namespace MiteTec.Business.Client
             sbEventLongTest.AppendFormat("Requestor Phone #:    {0}{1}{1}", client.Phone1 ?? "", Environment.NewLine);
 
             ClientServices clientServices = new ClientServices();
-            clientServices.InsertClientServices(ClientServiceEvent.AddOn.ToString(), DateTime.Now, string.Empty, user.UserInfo.Name,
+            clientServices.InsertClientServices(ClientServiceEvent.AddOnRequest.ToString(), DateTime.Now, string.Empty, user.UserInfo.Name,
                 client.Phone1, requisition.AccountNo, string.Empty, string.Empty, client.Name, string.Empty, string.Empty, string.Empty,
                 client.Phlebotomists, string.Empty, pscCode, sbEventLongTest.ToString());
         }
@@ -722,7 +722,7 @@ namespace MiteTec.Business.Client
                     TestAOEQuestion question = order.Test.AOEQuestions.Where(q => q.ResultCode == trigger.ChildResultCode).FirstOrDefault();
                     if (question != null)
                     {
-                        if (trigger.TriggerType == AOETriggerType.CountResult)
+                        if (trigger.TriggerType == AOETriggerType.MultiChild)
                         {
                             //
                             //Trigger the specified number of prompts for counting results.  Example would be CYTO1-CYTO12 prompts.
@@ -737,7 +737,7 @@ namespace MiteTec.Business.Client
                                 AddChildAOEPrompt(newPrompts, question, trigger.ChildIsRequired, seq + 1);
                             }
                         }
-                        else if (trigger.TriggerType == AOETriggerType.DirectTrigger)
+                        else if (trigger.TriggerType == AOETriggerType.SingleChild)
                         {
                             // A direct trigger reuses the triggering result's own sequence, so
                             // each repeated parent gets its own child prompt.
@@ -769,7 +769,7 @@ namespace MiteTec.Business.Client
 
                 if (rslt)
                 {
-                    if (question.DataType == AOEDataType.MultipleSelect)
+                    if (question.DataType == AOEDataType.MultiList)
                     {
                         // Multiple-select answers hold several codes joined by '.'. For example,
                         // "A.B" matches a trigger value of "B". The comparison ignores case.
@@ -906,7 +906,7 @@ namespace MiteTec.Business.Client
             //
             if (accessionType == AccessionType.HistReview && !foundDate)
             {
-                collectedDate = GetDefaultCollectedDateTime(requisition, AccessionType.Clinical);
+                collectedDate = GetDefaultCollectedDateTime(requisition, AccessionType.ClinicalLab);
             }
 
             return collectedDate;
@@ -989,7 +989,7 @@ namespace MiteTec.Business.Client
             //
             //For clinical tests AOE results should be synced with other tests.
             //
-            if (test.AccessionType == AccessionType.Clinical || test.AccessionType == AccessionType.HistReview)
+            if (test.AccessionType == AccessionType.ClinicalLab || test.AccessionType == AccessionType.HistReview)
             {
                 // Answers are copied from sibling clinical or history orders only into prompts
                 // that are still empty.
@@ -1215,10 +1215,10 @@ namespace MiteTec.Business.Client
             //
             //Pick up the lowest accession type from our two accession types.
             //
-            var clinicalTests = requisition.Orders.Where(o => o.Test.AccessionType == AccessionType.Clinical);
+            var clinicalTests = requisition.Orders.Where(o => o.Test.AccessionType == AccessionType.ClinicalLab);
             if (clinicalTests.Count() > 0)
             {
-                accessionType = AccessionType.Clinical;
+                accessionType = AccessionType.ClinicalLab;
             }
 
             var histTests = requisition.Orders.Where(o => o.Test.AccessionType == AccessionType.HistReview);
@@ -1309,7 +1309,7 @@ namespace MiteTec.Business.Client
             {
                 //Clean-up process for hidden system prompts that may have gotten left
                 //out during previous routines.
-                if (prompt.DataType == AOEDataType.SystemResult &&
+                if (prompt.DataType == AOEDataType.System &&
                         prompt.IsVisible == false && string.IsNullOrEmpty(prompt.AOEResultValue))
                 {
                     promptsToRemove.Add(prompt);
@@ -1549,18 +1549,18 @@ namespace MiteTec.Business.Client
 
             // EClient is offered only when at least one of the account's three bill types is
             // EClient. Insurance and self-pay are always offered, in that order.
-            if (account.PapBillType == BillingType.EClient ||
-                account.SurgicalBillType == BillingType.EClient ||
-                account.LabBillType == BillingType.EClient)
+            if (account.PapBillType == BillingType.ClientBill ||
+                account.SurgicalBillType == BillingType.ClientBill ||
+                account.LabBillType == BillingType.ClientBill)
             {
                 rlst.Add(new KeyValuePair<BillingType, string>(
-                    BillingType.EClient,
-                    EnumUtil<BillingType>.GetEnumAsString(BillingType.EClient)));
+                    BillingType.ClientBill,
+                    EnumUtil<BillingType>.GetEnumAsString(BillingType.ClientBill)));
             }
 
             rlst.Add(new KeyValuePair<BillingType, String>(
-                BillingType.PatientInsurance,
-                EnumUtil<BillingType>.GetEnumAsString(BillingType.PatientInsurance)));
+                BillingType.PatientBill,
+                EnumUtil<BillingType>.GetEnumAsString(BillingType.PatientBill)));
 
             rlst.Add(new KeyValuePair<BillingType, String>(
                 BillingType.PatientSelfPay,
@@ -1584,7 +1584,7 @@ namespace MiteTec.Business.Client
                 // Clinical and history go to the pap bill type, FNA and generic-label to the lab
                 // bill type, and PapDirect to Unspecified. Every other type falls to the surgical
                 // bill type.
-                case AccessionType.Clinical:
+                case AccessionType.ClinicalLab:
                 case AccessionType.HistReview:
                     bt = account.PapBillType;
                     break;
@@ -1598,7 +1598,7 @@ namespace MiteTec.Business.Client
                     break;
 
                 case AccessionType.PapDirect:
-                    bt = BillingType.Unspecified;
+                    bt = BillingType.None;
                     break;
                 
                 default:
@@ -1675,7 +1675,7 @@ namespace MiteTec.Business.Client
         {
             RefreshAOEPrompts(order);
 
-            if (order.Test.AccessionType == AccessionType.Clinical || 
+            if (order.Test.AccessionType == AccessionType.ClinicalLab || 
                 order.Test.AccessionType == AccessionType.HistReview)
             {
                 SyncAOEResultsToReqFromTest(requisition, order);
@@ -1701,13 +1701,13 @@ namespace MiteTec.Business.Client
             // Copies this order's answers to other clinical or history orders. Only prompts with
             // the same code and sequence, an existing empty result, and an allowed value are
             // filled.
-            if (order.AccessionType == AccessionType.Clinical || order.AccessionType == AccessionType.HistReview)
+            if (order.AccessionType == AccessionType.ClinicalLab || order.AccessionType == AccessionType.HistReview)
             {
                 foreach (var prompt in order.AOEPrompts)
                 {
                     var promptsToUpdate = from o in requisition.Orders
                                           from p in o.AOEPrompts
-                                          where (o.AccessionType == AccessionType.Clinical || o.AccessionType == AccessionType.HistReview)
+                                          where (o.AccessionType == AccessionType.ClinicalLab || o.AccessionType == AccessionType.HistReview)
                                              && o != order
                                              && p.ResultCode == prompt.ResultCode
                                              && p.ResultSequence == prompt.ResultSequence
@@ -1740,13 +1740,13 @@ namespace MiteTec.Business.Client
             // Pulls a value from the first other clinical or history order that has an answer for
             // the same code and sequence. It fills only an empty prompt and only with a value the
             // prompt allows.
-            if (order.AccessionType == AccessionType.Clinical || order.AccessionType == AccessionType.HistReview)
+            if (order.AccessionType == AccessionType.ClinicalLab || order.AccessionType == AccessionType.HistReview)
             {
                 foreach (var prompt in order.AOEPrompts)
                 {
                     var otherPrompts = from o in requisition.Orders
                                        from p in o.AOEPrompts
-                                       where (o.AccessionType == AccessionType.Clinical || o.AccessionType == AccessionType.HistReview)
+                                       where (o.AccessionType == AccessionType.ClinicalLab || o.AccessionType == AccessionType.HistReview)
                                           && o != order
                                           && p.ResultCode == prompt.ResultCode
                                           && p.ResultSequence == prompt.ResultSequence
@@ -1778,7 +1778,7 @@ namespace MiteTec.Business.Client
 
                 if (hpvLRF != null && aoe != null)
                 {
-                    var orders = requisition.Orders.Where(o => o.TestCode.StartsWith("0HPV") && o.AccessionType == AccessionType.Clinical);
+                    var orders = requisition.Orders.Where(o => o.TestCode.StartsWith("0HPV") && o.AccessionType == AccessionType.ClinicalLab);
                     bool requiredHRRF = false;
                     bool requiredLRRF = false;
 
@@ -1832,7 +1832,7 @@ namespace MiteTec.Business.Client
             //Now perform any extra things that need to happen when a test is removed,
             //such as cleaning up specimens and recoding bill type.
             //
-            if (orderToRemove.Test.AccessionType == AccessionType.Clinical || orderToRemove.Test.AccessionType == AccessionType.HistReview)
+            if (orderToRemove.Test.AccessionType == AccessionType.ClinicalLab || orderToRemove.Test.AccessionType == AccessionType.HistReview)
             {
                 SyncAccessionTypes(account, requisition);
             }
@@ -1973,14 +1973,14 @@ namespace MiteTec.Business.Client
 
         private BillingType GetOrderBillingType(Model.Requisition requisition, AccessionType accessionType, ClientAccount account)
         {
-            BillingType type = BillingType.Unspecified;
+            BillingType type = BillingType.None;
 
             foreach (OrderedTest order in requisition.Orders)
             {
                 // The last order of the same accession type with a set pay method decides.
                 // Research cases with none fall back to self-pay, and everything else falls back
                 // to the account default.
-                if (order.AccessionType == accessionType && order.PayMethod != BillingType.Unspecified)
+                if (order.AccessionType == accessionType && order.PayMethod != BillingType.None)
                 {
                     type = order.PayMethod;
                 }
@@ -1989,7 +1989,7 @@ namespace MiteTec.Business.Client
             //
             //Research use studies
             //
-            if (type == BillingType.Unspecified)
+            if (type == BillingType.None)
             {
                 if (requisition.IsResearchCase)
                 {
@@ -2096,7 +2096,7 @@ namespace MiteTec.Business.Client
         {
             bool rec = false;
 
-            if (order.Test.AccessionType == AccessionType.Hemato)
+            if (order.Test.AccessionType == AccessionType.HematoPathology)
             {
                 bool comp = false;
                 bool morph = false;

@@ -6,7 +6,7 @@ using MiteTec.Model;
 using MiteTec.Model.Enumerations;
 using PathSys.AbnBuilder.Model;
 using ChargeLookup.Model;
-using UserAccess;
+using static MiteTec.Business.Client.UserAccess;
 
 namespace MiteTec.Business.Client
 {

@@ -121,9 +121,9 @@ namespace MiteTec.Business.Client
         {
             Specimen matchingSpecimen = null;
 
-            // A requirement with TransportZone.None matches an existing specimen in any zone. The
+            // A requirement with TransportZone.Unknown matches an existing specimen in any zone. The
             // first such match wins.
-            Specimen match = specimens.Where(s => (s.Container.SpecimenCode == requirement.Container.SpecimenCode) && ((s.TransportZone == requirement.TransportZone) || (requirement.TransportZone == TransportZone.None)) && (s.AccessionType == accessionType)).FirstOrDefault();
+            Specimen match = specimens.Where(s => (s.Container.SpecimenCode == requirement.Container.SpecimenCode) && ((s.TransportZone == requirement.TransportZone) || (requirement.TransportZone == TransportZone.Unknown)) && (s.AccessionType == accessionType)).FirstOrDefault();
 
             if (match != null)
             {

@@ -148,7 +148,7 @@ namespace MiteTec.Business.Client
         {
             // Only these five accession types use setup-driven extras; other types return with no
             // change.
-            if (accessionType == AccessionType.MicroBio || accessionType == AccessionType.BloodBank || accessionType == AccessionType.Cellular || accessionType == AccessionType.PreMarital || accessionType == AccessionType.Tissue)
+            if (accessionType == AccessionType.MicroBiology || accessionType == AccessionType.BloodBank || accessionType == AccessionType.Cellular || accessionType == AccessionType.PreMarital || accessionType == AccessionType.Tissue)
             {
                 foreach (var order in requisition.Orders.Where(o=>o.AccessionType == accessionType).ToList())
                 {
@@ -212,7 +212,7 @@ namespace MiteTec.Business.Client
         /// </summary>
         public void BalanceSpecimens(Requisition requisition, AccessionType accessionType, bool keepExistingAssociations, bool ignoreVolume)
         {
-            if (accessionType == AccessionType.MicroBio || accessionType == AccessionType.BloodBank || accessionType == AccessionType.Cellular || accessionType == AccessionType.PreMarital || accessionType == AccessionType.Tissue)
+            if (accessionType == AccessionType.MicroBiology || accessionType == AccessionType.BloodBank || accessionType == AccessionType.Cellular || accessionType == AccessionType.PreMarital || accessionType == AccessionType.Tissue)
             {
                 // Snapshot of candidate specimens. Entries are removed as they become exclusive or
                 // full, while requisition.Specimens itself is not changed here.
@@ -226,7 +226,7 @@ namespace MiteTec.Business.Client
                 // Orders of all five special accession types are gathered, not only accessionType.
                 // Specimens are still filtered by the order's own type at line 209, so cross-type
                 // orders only match their own specimens.
-                List<AssignableOrder> orders = GetAssignableOrders(requisition.Orders.Where(o => o.AccessionType == AccessionType.MicroBio || o.AccessionType == AccessionType.BloodBank || o.AccessionType == AccessionType.Cellular || o.AccessionType == AccessionType.PreMarital||o.AccessionType == AccessionType.Tissue).ToList());
+                List<AssignableOrder> orders = GetAssignableOrders(requisition.Orders.Where(o => o.AccessionType == AccessionType.MicroBiology || o.AccessionType == AccessionType.BloodBank || o.AccessionType == AccessionType.Cellular || o.AccessionType == AccessionType.PreMarital||o.AccessionType == AccessionType.Tissue).ToList());
                 // The sort is stable and false sorts before true, so non-combinable orders are
                 // placed first. Within those, orders with a specimen group go before ungrouped
                 // ones, then the lower DepartmentSamplePriority goes first. Exclusive containers
@@ -371,7 +371,7 @@ namespace MiteTec.Business.Client
             List<AssignableOrder> results = new List<AssignableOrder>();
             foreach (OrderedTest order in orders)
             {
-                if (order.AccessionType == AccessionType.MicroBio || order.AccessionType == AccessionType.BloodBank || order.AccessionType == AccessionType.Cellular || order.AccessionType == AccessionType.PreMarital || order.AccessionType == AccessionType.Tissue)
+                if (order.AccessionType == AccessionType.MicroBiology || order.AccessionType == AccessionType.BloodBank || order.AccessionType == AccessionType.Cellular || order.AccessionType == AccessionType.PreMarital || order.AccessionType == AccessionType.Tissue)
                 {
                     if (order.RequiresSpecimen)
                     {
@@ -404,7 +404,7 @@ namespace MiteTec.Business.Client
 
         private void RemoveAllSpecimenAndOrderAssignments(Requisition requisition, AccessionType accessionType)
         {
-            if (accessionType == AccessionType.MicroBio || accessionType == AccessionType.BloodBank || accessionType == AccessionType.Cellular || accessionType == AccessionType.PreMarital || accessionType == AccessionType.Tissue)
+            if (accessionType == AccessionType.MicroBiology || accessionType == AccessionType.BloodBank || accessionType == AccessionType.Cellular || accessionType == AccessionType.PreMarital || accessionType == AccessionType.Tissue)
             {
                 // Only links are removed here; the specimens themselves stay in the requisition.
                 foreach (Specimen specimen in requisition.Specimens.Where(s => s.AccessionType == accessionType))
@@ -438,7 +438,7 @@ namespace MiteTec.Business.Client
 
         private void DoSpecimenRecommendations(Requisition requisition, AccessionType accessionType)
         {
-            if (accessionType == AccessionType.MicroBio || accessionType == AccessionType.BloodBank || accessionType == AccessionType.Cellular || accessionType == AccessionType.PreMarital|| accessionType == AccessionType.Tissue)
+            if (accessionType == AccessionType.MicroBiology || accessionType == AccessionType.BloodBank || accessionType == AccessionType.Cellular || accessionType == AccessionType.PreMarital|| accessionType == AccessionType.Tissue)
             {
                 foreach (AssignableOrder ao in GetAssignableOrders(requisition.Orders.Where(o => o.AccessionType == accessionType).ToList()))
                 {
@@ -481,7 +481,7 @@ namespace MiteTec.Business.Client
         public override void UpdateSpecimensFromAOE(AccessionType accessionType, Requisition requisition)
         {
             List<Specimen> specimensToAdd = new List<Specimen>();
-            if (accessionType != AccessionType.MicroBio && accessionType != AccessionType.BloodBank && accessionType != AccessionType.Cellular && accessionType != AccessionType.PreMarital && accessionType != AccessionType.Tissue)
+            if (accessionType != AccessionType.MicroBiology && accessionType != AccessionType.BloodBank && accessionType != AccessionType.Cellular && accessionType != AccessionType.PreMarital && accessionType != AccessionType.Tissue)
             {
                 //store away collected stuff to make overrides more seamless
                 Dictionary<OrderedTest, Dictionary<string, int>> sampleIds = new Dictionary<OrderedTest, Dictionary<string, int>>();
@@ -501,7 +501,7 @@ namespace MiteTec.Business.Client
 
                 foreach (OrderedTest order in GetOrdersOfType(accessionType, requisition.Orders))
                 {
-                    List<OrderedTestAOEPrompt> specPrompts = GetTriggeredAOEPrompts(order, AOETriggerType.AddSpecimen);
+                    List<OrderedTestAOEPrompt> specPrompts = GetTriggeredAOEPrompts(order, AOETriggerType.Specimen);
                     List<OrderedTestAOEPrompt> containerPrompts = GetTriggeredAOEPrompts(order, AOETriggerType.AddContainer);
 
                     List<Specimen> specimens = CreateSpecimensForAOEPrompts(requisition, accessionType, order.TransportZone, specPrompts, containerPrompts);
@@ -684,7 +684,7 @@ namespace MiteTec.Business.Client
         {
             //look for dupes and combine where possible
             foreach (var specGrp in specimens.Where(s => 
-                    s.AccessionType != AccessionType.MicroBio 
+                    s.AccessionType != AccessionType.MicroBiology 
                     && s.AccessionType != AccessionType.Cellular
                     && s.AccessionType != AccessionType.BloodBank
                     && s.AccessionType != AccessionType.PreMarital
@@ -717,7 +717,7 @@ namespace MiteTec.Business.Client
 
         private static void UpdateClinicalSpecimenSource(IList<Specimen> specimens)
         {
-            foreach (Specimen specimen in specimens.Where(s => s.AccessionType == AccessionType.MicroBio || s.AccessionType == AccessionType.BloodBank || s.AccessionType == AccessionType.Cellular || s.AccessionType == AccessionType.Tissue))
+            foreach (Specimen specimen in specimens.Where(s => s.AccessionType == AccessionType.MicroBiology || s.AccessionType == AccessionType.BloodBank || s.AccessionType == AccessionType.Cellular || s.AccessionType == AccessionType.Tissue))
             {
                 // The first non-empty DSOUR answer among the linked orders sets the source.
                 // PreMarital is not in this list.
@@ -748,7 +748,7 @@ namespace MiteTec.Business.Client
         public override void CleanUpUnusedSpecimens(Requisition requisition)
         {
             CleanUpUnusedSpecimens(requisition, 
-                s => s.AccessionType == AccessionType.MicroBio 
+                s => s.AccessionType == AccessionType.MicroBiology 
                     || s.AccessionType == AccessionType.BloodBank 
                     || s.AccessionType == AccessionType.Cellular 
                     || s.AccessionType == AccessionType.PreMarital

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
-using MiteTec.Model.Custom_Panels;
 
 namespace MiteTec.Model
 {

@@ -1284,7 +1284,7 @@ namespace MiteTec.Model
                                    {
                                        foreach (Specimen spec in Specimens)
                                        {
-                                           if (spec.TransportZone == MiteTec.Model.Enumerations.TransportZoneType.Unknown)
+                                           if (spec.TransportZone == MiteTec.Model.Enumerations.TransportZone.Unknown)
                                            {
                                                isValid = false;
                                            }

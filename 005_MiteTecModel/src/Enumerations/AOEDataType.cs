@@ -13,6 +13,7 @@ namespace MiteTec.Model.Enumerations
         String,
         TestSource,
         System,
-        MultiList
+        MultiList,
+        TripDetails
     }
 }

@@ -8,6 +8,8 @@ namespace MiteTec.Model.Enumerations
         SingleChild,
         MultiChild,
         Specimen,
-        SpecimenSource
+        SpecimenSource,
+        AddContainer,
+        SpecimenIncrement
     }
 }

@@ -17,6 +17,14 @@ namespace MiteTec.Model.Enumerations
         PatientBill = 4,
 
         [Description("CAB Bill")]
-        CabBill = 5
+        CabBill = 5,
+
+        PatientSelfPay = 6,
+
+        CustomerAccount = 7,
+
+        InsuranceSelfPay = 8,
+
+        Unknown = 9
     }
 }

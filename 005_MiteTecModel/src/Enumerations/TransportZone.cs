@@ -12,6 +12,10 @@ namespace MiteTec.Model.Enumerations
         Unknown = 0x00,
         Ambient = 0x01,
         Refrigerated = 0x02,
-        Frozen = 0x04
+        Frozen = 0x04,
+        BillOnly = 0x08,
+        UrineOnly = 0x10,
+        UrineAndPhlebOnly = 0x20,
+        OutsideTesting = 0x40
 	}
 }

@@ -2,6 +2,11 @@ namespace MiteTec.Model.Enumerations.Extensions
 {
     public static class EnumExtensions
     {
+        public static string GetEnumAsString<T>(this T input) where T : struct, System.Enum
+        {
+            return EnumUtil<T>.GetEnumAsString(input);
+        }
+
         public static string ToAccessionTypeCode(this AccessionType input)
         {
             return input.ToAccessionTypeCode(false);
