@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.ServiceModel;
+using MiteTec.Business.Client;
+using MiteTec.Business.Service.Contracts;
+using MiteTec.Model;
+using MiteTec.Model.Enumerations;
+using PathConnectStandIn;
+using Xunit;
+using Settings = MiteTec.Business.Client.Properties.Settings;
+
+namespace MiteTec.Tests
+{
+    /// <summary>
+    /// J7: signing in through UserAccess against the PathConnect stand-in, started in-process on
+    /// free ports. 004's settings are set in code (a test DLL's config file is not read under mono).
+    /// </summary>
+    public class SignInTests : IDisposable
+    {
+        private readonly StandInServer _server;
+
+        public SignInTests()
+        {
+            var loginPort = StandInServer.FreePort();
+            var servicePort = StandInServer.FreePort();
+            while (servicePort == loginPort)
+            {
+                servicePort = StandInServer.FreePort();
+            }
+            _server = new StandInServer(Data(), loginPort, servicePort);
+            _server.Start();
+            Settings.Default["SiteMinderLogonURL"] = _server.SignInUrl;
+            Settings.Default["PathConnectWebServiceURL"] = _server.ServiceUrl;
+        }
+
+        public void Dispose()
+        {
+            UserAccess.CurrentUser.Dispose();
+            _server.Stop();
+        }
+
+        private static StandInData Data()
+        {
+            var data = new StandInData();
+            data.Users.Add(new StandInUser
+            {
+                UserName = "labuser", Password = "secret", Name = "Lab User", LogonId = 7, Role = UserRole.Client,
+                AccountNos = new List<string> { "100", "200" }, PscCodes = new List<string> { "P01" }
+            });
+            data.Users.Add(new StandInUser { UserName = "other", Password = "other", AccountNos = new List<string> { "300" } });
+            data.ClientAccounts.Add(new StandInClient { AccountNo = "100", Name = "Main Street Clinic", Permission = UserPermission.ReportingAllowed });
+            data.ClientAccounts.Add(new StandInClient { AccountNo = "200", Name = "Oak Avenue Pediatrics" });
+            data.ClientAccounts.Add(new StandInClient { AccountNo = "300", Name = "Other Clinic" });
+            data.Pscs.Add(new StandInPsc { PscCode = "P01", Name = "Springfield PSC" });
+            return data;
+        }
+
+        private static bool SignIn(string user, string password)
+        {
+            UserAccess.SiteMinderAuthenticationHelper = new SilentSiteMinderAuthenticationHelper(user, password);
+            return UserAccess.CurrentUser.AuthenticateUser();
+        }
+
+        [Fact]
+        public void RightPasswordSignsInAndListsTheUsersLocations()
+        {
+            Assert.True(SignIn("labuser", "secret"));
+            var user = UserAccess.CurrentUser;
+            Assert.Equal("labuser", user.UserInfo.UserName);
+            Assert.Equal("Lab User", user.UserInfo.Name);
+            Assert.Equal(7, user.UserInfo.LogonId);
+
+            var locations = user.GetUserLocations();
+            Assert.Equal(new[] { "100", "200" }, locations.OfType<ClientAccount>().Select(c => c.AccountNo));
+            Assert.Equal(new[] { "P01" }, locations.OfType<Psc>().Select(p => p.PscCode));
+            Assert.Equal("Main Street Clinic", locations[0].Name);
+            Assert.True(locations[0].HasPermission(UserPermission.ReportingAllowed));
+
+            user.SetCurrentLocation(locations[2]);
+            Assert.True(user.InPscMode);
+            Assert.Equal("P01", user.CurrentPsc.PscCode);
+            Assert.Equal("P01", _server.Sessions.Find(user.SessionId).CurrentLocation);
+
+            user.SetCurrentLocation(locations[1]);
+            Assert.False(user.InPscMode);
+            Assert.Equal("200", user.CurrentClient.AccountNo);
+            Assert.Equal("200", _server.Sessions.Find(user.SessionId).CurrentLocation);
+        }
+
+        [Fact]
+        public void WrongPasswordDoesNotSignIn()
+        {
+            Assert.False(SignIn("labuser", "wrong"));
+            Assert.Null(UserAccess.CurrentUser.SessionId);
+            Assert.Null(UserAccess.CurrentUser.UserInfo);
+        }
+
+        [Fact]
+        public void TheRenewedSessionIsTheOneTheNextCallSends()
+        {
+            Assert.True(SignIn("labuser", "secret"));
+            var user = UserAccess.CurrentUser;
+            // GetCurrentUser's reply has already renewed the sign-in token.
+            var before = user.SessionId;
+            Assert.NotNull(_server.Sessions.Find(before));
+
+            // Two calls: the second works only with the token that the first reply renewed.
+            Assert.Equal(3, user.GetUserLocations().Count);
+            var after = user.SessionId;
+            Assert.NotEqual(before, after);
+            Assert.Null(_server.Sessions.Find(before));
+            Assert.Equal("labuser", _server.Sessions.Find(after).UserName);
+
+            user.SessionId = before;
+            Assert.ThrowsAny<FaultException>(() => user.PathConnectWebServiceProxy.GetCurrentUser());
+        }
+
+        [Fact]
+        public void TryCallRetriesOnceWithAFreshToken()
+        {
+            Assert.True(SignIn("labuser", "secret"));
+            using (var proxy = new ExpiringProxy(1))
+            {
+                var wrapper = new SiteMinderPathConnectWebServiceWrapper(proxy.Proxy);
+
+                Assert.Equal("labuser", wrapper.GetCurrentUser().UserName);
+
+                Assert.Equal(2, proxy.SessionIds.Count);
+                Assert.NotEqual(proxy.SessionIds[0], proxy.SessionIds[1]);
+                // The first token was never sent, so the server still has it: the second is a new sign-in.
+                Assert.NotNull(_server.Sessions.Find(proxy.SessionIds[0]));
+            }
+        }
+
+        [Fact]
+        public void TryCallLetsASecondProtocolExceptionThrough()
+        {
+            Assert.True(SignIn("labuser", "secret"));
+            using (var proxy = new ExpiringProxy(2))
+            {
+                var wrapper = new SiteMinderPathConnectWebServiceWrapper(proxy.Proxy);
+
+                Assert.Throws<ProtocolException>(() => wrapper.GetUserPscs(UserAccess.CurrentUser.UserInfo));
+                Assert.Equal(2, proxy.SessionIds.Count);
+            }
+        }
+
+        [Fact]
+        public void SampleDataFileLoadsWithItsPdf()
+        {
+            var data = StandInData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleData.xml"));
+            Assert.Contains(data.Users, u => u.UserName == "labuser" && u.AccountNos.Count == 2 && u.PscCodes.Count == 1);
+            var queued = data.Reports.Single(r => r.AccessionID == data.ReportQueue[0].AccessionID);
+            Assert.True(queued.Pdf.Length >= 500);
+            Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(queued.Pdf, 0, 4));
+        }
+
+        /// <summary>
+        /// A channel to the stand-in, as UserAccess makes it, behind a proxy whose first calls throw
+        /// ProtocolException (what an expired SiteMinder session gives on .NET; under mono no HTTP
+        /// answer gives one). It notes the session id current at each service call.
+        /// </summary>
+        private class ExpiringProxy : RealProxy, IRemotingTypeInfo, IDisposable
+        {
+            private readonly ChannelFactory<IPathConnectWebService> _factory;
+            private readonly IPathConnectWebService _channel;
+            private readonly int _failures;
+
+            public ExpiringProxy(int failures)
+                : base(typeof(IPathConnectWebService))
+            {
+                _failures = failures;
+                _factory = new ChannelFactory<IPathConnectWebService>(new BasicHttpBinding(), new EndpointAddress(Settings.Default.PathConnectWebServiceURL));
+                _factory.Endpoint.EndpointBehaviors.Add(new SiteMinderSessionInspectorBehavior());
+                _channel = _factory.CreateChannel();
+            }
+
+            public List<string> SessionIds { get; } = new List<string>();
+
+            public IPathConnectWebService Proxy { get { return (IPathConnectWebService)GetTransparentProxy(); } }
+
+            public string TypeName { get; set; }
+
+            public bool CanCastTo(Type fromType, object o)
+            {
+                return fromType.IsInstanceOfType(_channel);
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                try
+                {
+                    if (call.MethodBase.DeclaringType == typeof(IPathConnectWebService))
+                    {
+                        SessionIds.Add(UserAccess.CurrentUser.SessionId);
+                        if (SessionIds.Count <= _failures)
+                        {
+                            return new ReturnMessage(new ProtocolException("The SiteMinder session has expired."), call);
+                        }
+                    }
+                    return new ReturnMessage(call.MethodBase.Invoke(_channel, call.Args), null, 0, call.LogicalCallContext, call);
+                }
+                catch (TargetInvocationException ex)
+                {
+                    return new ReturnMessage(ex.InnerException, call);
+                }
+            }
+
+            public void Dispose()
+            {
+                _factory.Abort();
+            }
+        }
+    }
+}
