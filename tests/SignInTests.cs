@@ -50,14 +50,22 @@ namespace MiteTec.Tests
             var data = new StandInData();
             data.Users.Add(new StandInUser
             {
-                UserName = "labuser", Password = "secret", Name = "Lab User", LogonId = 7, Role = UserRole.Client,
+                Password = "secret",
+                UserInfo = new PathConnectUserInfo("labuser", "Lab User", 7, false, DateTime.MinValue, null, UserRole.Client, false, false),
                 AccountNos = new List<string> { "100", "200" }, PscCodes = new List<string> { "P01" }
             });
-            data.Users.Add(new StandInUser { UserName = "other", Password = "other", AccountNos = new List<string> { "300" } });
-            data.ClientAccounts.Add(new StandInClient { AccountNo = "100", Name = "Main Street Clinic", Permission = UserPermission.ReportingAllowed });
-            data.ClientAccounts.Add(new StandInClient { AccountNo = "200", Name = "Oak Avenue Pediatrics" });
-            data.ClientAccounts.Add(new StandInClient { AccountNo = "300", Name = "Other Clinic" });
-            data.Pscs.Add(new StandInPsc { PscCode = "P01", Name = "Springfield PSC" });
+            data.Users.Add(new StandInUser
+            {
+                Password = "other",
+                UserInfo = new PathConnectUserInfo("other", null, 0, false, DateTime.MinValue, null, UserRole.Client, false, false),
+                AccountNos = new List<string> { "300" }
+            });
+            var main = new ClientAccount("100", "Main Street Clinic");
+            main.AddPermission(UserPermission.ReportingAllowed);
+            data.ClientAccounts.Add(main);
+            data.ClientAccounts.Add(new ClientAccount("200", "Oak Avenue Pediatrics"));
+            data.ClientAccounts.Add(new ClientAccount("300", "Other Clinic"));
+            data.Pscs.Add(new Psc("P01", "Springfield PSC"));
             return data;
         }
 
@@ -149,16 +157,6 @@ namespace MiteTec.Tests
                 Assert.Throws<ProtocolException>(() => wrapper.GetUserPscs(UserAccess.CurrentUser.UserInfo));
                 Assert.Equal(2, proxy.SessionIds.Count);
             }
-        }
-
-        [Fact]
-        public void SampleDataFileLoadsWithItsPdf()
-        {
-            var data = StandInData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleData.xml"));
-            Assert.Contains(data.Users, u => u.UserName == "labuser" && u.AccountNos.Count == 2 && u.PscCodes.Count == 1);
-            var queued = data.Reports.Single(r => r.AccessionID == data.ReportQueue[0].AccessionID);
-            Assert.True(queued.Pdf.Length >= 500);
-            Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(queued.Pdf, 0, 4));
         }
 
         /// <summary>

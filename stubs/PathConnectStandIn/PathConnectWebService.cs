@@ -32,9 +32,7 @@ namespace PathConnectStandIn
 
         public PathConnectUserInfo GetCurrentUser()
         {
-            var user = CurrentUser();
-            return new PathConnectUserInfo(user.UserName, user.Name, user.LogonId, user.Agreement, user.AgreementDateTime,
-                user.PathSysInits, user.Role, user.AllowChargesReport, user.DisallowReporting);
+            return CurrentUser().UserInfo;
         }
 
         /// <summary>
@@ -48,7 +46,6 @@ namespace PathConnectStandIn
                 return signedIn.AccountNos
                     .Select(no => _data.ClientAccounts.FirstOrDefault(c => c.AccountNo == no))
                     .Where(c => c != null)
-                    .Select(ToClientAccount)
                     .ToList();
             }
         }
@@ -64,7 +61,6 @@ namespace PathConnectStandIn
                 return signedIn.PscCodes
                     .Select(code => _data.Pscs.FirstOrDefault(p => p.PscCode == code))
                     .Where(p => p != null)
-                    .Select(ToPsc)
                     .ToList();
             }
         }
@@ -97,29 +93,19 @@ namespace PathConnectStandIn
         }
 
         /// <summary>
-        /// The account's finished reports of the accession of this type, with their PDFs.
+        /// The account's finished reports of the accession of this type, with their PDFs; none when
+        /// the report is another account's.
         /// </summary>
         public List<Report> GetReport(string accountNo, int accessionID, string reportType)
         {
             RequireAccount(accountNo);
             lock (_data)
             {
-                return _data.Reports
-                    .Where(r => r.AccountNo == accountNo && r.AccessionID == accessionID && r.ReportType == reportType && !r.IsPending)
-                    .Select(r => new Report
-                    {
-                        AccessionID = r.AccessionID,
-                        AccessionNo = r.AccessionNo,
-                        LastName = r.LastName,
-                        FirstName = r.FirstName,
-                        SSN = r.SSN,
-                        ReportType = r.ReportType,
-                        ReportDate = r.ReportDate ?? r.ProcedureDate ?? DateTime.MinValue,
-                        VersionNo = r.VersionNo,
-                        GUID = r.GUID,
-                        PDF = r.Pdf
-                    })
-                    .ToList();
+                if (AccountOf(accessionID, reportType) != accountNo)
+                {
+                    return new List<Report>();
+                }
+                return _data.Reports.Where(r => r.AccessionID == accessionID && r.ReportType == reportType).ToList();
             }
         }
 
@@ -131,7 +117,7 @@ namespace PathConnectStandIn
             RequireAccount(accountNo);
             lock (_data)
             {
-                return QueuedReports(accountNo).Select(q => ToSearchResult(q.Value, q.Key.ReportQueueID)).ToList();
+                return _data.ReportQueue.Where(r => r.AccountNo == accountNo).ToList();
             }
         }
 
@@ -143,7 +129,7 @@ namespace PathConnectStandIn
             RequireAccount(accountNo);
             lock (_data)
             {
-                var queued = QueuedReports(accountNo).Select(q => q.Value).ToList();
+                var queued = _data.ReportQueue.Where(r => r.AccountNo == accountNo).ToList();
                 return new List<ReportDeliveryCounts>
                 {
                     new ReportDeliveryCounts
@@ -157,7 +143,7 @@ namespace PathConnectStandIn
         }
 
         /// <summary>
-        /// Removes the queue entry (of one of the user's accounts) and notes where the report went.
+        /// Takes the report (of one of the user's accounts) off its queue and notes where it went.
         /// Returns the released ReportQueueID, or null when there is no such entry.
         /// </summary>
         public int? ReportQueueRelease(int reportQueueID, int? reportJobID, string deliveryID, string user_inits)
@@ -165,15 +151,14 @@ namespace PathConnectStandIn
             var user = CurrentUser();
             lock (_data)
             {
-                var entry = _data.ReportQueue.FirstOrDefault(q => q.ReportQueueID == reportQueueID);
-                var report = entry == null ? null : FindReport(entry.AccessionID, entry.ReportType);
-                if (report == null || !user.AccountNos.Contains(report.AccountNo))
+                var row = _data.ReportQueue.FirstOrDefault(r => r.ReportQueueID == reportQueueID);
+                if (row == null || !user.AccountNos.Contains(row.AccountNo))
                 {
                     return null;
                 }
-                _data.ReportQueue.Remove(entry);
+                row.ReportQueueID = null;
                 Audit(user_inits, "ReportQueueRelease", string.Format("queue entry {0}, accession {1} {2}, job {3}, delivered to {4}",
-                    reportQueueID, report.AccessionNo, report.ReportType, reportJobID, deliveryID));
+                    reportQueueID, row.AccessionNo, row.ReportType, reportJobID, deliveryID));
                 return reportQueueID;
             }
         }
@@ -186,8 +171,7 @@ namespace PathConnectStandIn
             var user = CurrentUser();
             lock (_data)
             {
-                var report = FindReport(accessionID, reportType);
-                if (report == null || !user.AccountNos.Contains(report.AccountNo))
+                if (FindReport(accessionID, reportType) == null || !user.AccountNos.Contains(AccountOf(accessionID, reportType)))
                 {
                     throw new FaultException(string.Format("No {0} report of accession {1} for this user.", reportType, accessionID));
                 }
@@ -241,7 +225,7 @@ namespace PathConnectStandIn
             }
             lock (_data)
             {
-                var user = _data.Users.FirstOrDefault(u => u.UserName == session.UserName);
+                var user = _data.Users.FirstOrDefault(u => u.UserInfo.UserName == session.UserName);
                 if (user == null)
                 {
                     throw new FaultException(string.Format("User {0} no longer exists.", session.UserName));
@@ -281,12 +265,11 @@ namespace PathConnectStandIn
             RequireAccount(accountNo);
             lock (_data)
             {
-                return _data.Reports
-                    .Where(r => r.AccountNo == accountNo && r.IsPending == pending)
+                return _data.SearchResults
+                    .Where(r => r.AccountNo == accountNo && (FindReport(r.AccessionID, r.ReportType) == null) == pending)
                     .Where(r => string.IsNullOrEmpty(ssn) || r.SSN == ssn)
                     .Where(r => string.IsNullOrEmpty(doctorCode) || r.DoctorCode == doctorCode)
                     .Where(r => InRange(r.ReportDate ?? r.ProcedureDate, startDate, endDate))
-                    .Select(r => ToSearchResult(r, QueueId(r)))
                     .ToList();
             }
         }
@@ -306,88 +289,25 @@ namespace PathConnectStandIn
         }
 
         /// <summary>
-        /// The account's queue entries with their reports, in queue order.
+        /// A finished report of this accession and type; null when there is none (it is pending).
         /// </summary>
-        private IEnumerable<KeyValuePair<StandInQueueEntry, StandInReport>> QueuedReports(string accountNo)
+        private Report FindReport(int accessionID, string reportType)
         {
-            return _data.ReportQueue
-                .Select(q => new KeyValuePair<StandInQueueEntry, StandInReport>(q, FindReport(q.AccessionID, q.ReportType)))
-                .Where(q => q.Value != null && q.Value.AccountNo == accountNo)
-                .ToList();
+            return _data.Reports.FirstOrDefault(r => r.AccessionID == accessionID && r.ReportType == reportType);
         }
 
-        private StandInReport FindReport(int accessionID, string reportType)
+        /// <summary>
+        /// The account of the report of this accession and type (its search row's); null when there is none.
+        /// </summary>
+        private string AccountOf(int accessionID, string reportType)
         {
-            return _data.Reports.FirstOrDefault(r => r.AccessionID == accessionID && r.ReportType == reportType && !r.IsPending);
-        }
-
-        private int? QueueId(StandInReport report)
-        {
-            var entry = _data.ReportQueue.FirstOrDefault(q => q.AccessionID == report.AccessionID && q.ReportType == report.ReportType);
-            return entry == null ? (int?)null : entry.ReportQueueID;
+            var row = _data.SearchResults.FirstOrDefault(r => r.AccessionID == accessionID && r.ReportType == reportType);
+            return row == null ? null : row.AccountNo;
         }
 
         private void Audit(string userName, string action, string detail)
         {
             _data.AuditEntries.Add(new StandInAuditEntry { UserName = userName, Action = action, Detail = detail, Time = DateTime.Now });
-        }
-
-        private ReportSearchResults ToSearchResult(StandInReport report, int? reportQueueID)
-        {
-            var client = _data.ClientAccounts.FirstOrDefault(c => c.AccountNo == report.AccountNo);
-            return new ReportSearchResults
-            {
-                LastName = report.LastName,
-                FirstName = report.FirstName,
-                SSN = report.SSN,
-                MRN = report.MRN,
-                DOB = report.DOB,
-                RequisitionID = report.RequisitionID,
-                ReportType = report.ReportType,
-                AccessionNo = report.AccessionNo,
-                AccessionID = report.AccessionID,
-                ProcedureDate = report.ProcedureDate,
-                ReportDate = report.ReportDate,
-                DoctorCode = report.DoctorCode,
-                DoctorName = report.DoctorName,
-                AccountNo = report.AccountNo,
-                ClientName = client == null ? null : client.Name,
-                ReportQueueID = reportQueueID,
-                IsAbnormal = report.IsAbnormal,
-                IsStat = report.IsStat,
-                HasReport = report.Pdf != null && !report.IsPending ? "Y" : "N"
-            };
-        }
-
-        private static ClientAccount ToClientAccount(StandInClient client)
-        {
-            var account = new ClientAccount(client.AccountNo, client.Name)
-            {
-                Address1 = client.Address1 ?? "",
-                City = client.City ?? "",
-                State = client.State ?? "",
-                ZipCode = client.ZipCode ?? "",
-                Phone1 = client.Phone1 ?? "",
-                IsActive = client.IsActive,
-                UsePathConnectReportDelivery = client.UsePathConnectReportDelivery
-            };
-            account.AddPermission(client.Permission);
-            return account;
-        }
-
-        private static Psc ToPsc(StandInPsc psc)
-        {
-            var result = new Psc(psc.PscCode, psc.Name)
-            {
-                Address1 = psc.Address1 ?? "",
-                City = psc.City ?? "",
-                State = psc.State ?? "",
-                ZipCode = psc.ZipCode ?? "",
-                Phone1 = psc.Phone1 ?? "",
-                IsActive = psc.IsActive
-            };
-            result.AddPermission(psc.Permission);
-            return result;
         }
     }
 }

@@ -5,6 +5,7 @@
 // background job: started with & or < /dev/null) it runs until killed.
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 
@@ -32,7 +33,8 @@ namespace PathConnectStandIn
                 return 1;
             }
             Console.WriteLine("PathConnect stand-in, data from {0}: {1} users, {2} client accounts, {3} PSCs, {4} reports, {5} queued.",
-                dataPath, data.Users.Count, data.ClientAccounts.Count, data.Pscs.Count, data.Reports.Count, data.ReportQueue.Count);
+                dataPath, data.Users.Count, data.ClientAccounts.Count, data.Pscs.Count, data.SearchResults.Count,
+                data.ReportQueue.Count());
             Console.WriteLine("Sign-in page (SiteMinderLogonURL):     {0}", server.SignInUrl);
             Console.WriteLine("Web service (PathConnectWebServiceURL): {0}", server.ServiceUrl);
 

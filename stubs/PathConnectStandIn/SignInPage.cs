@@ -91,8 +91,8 @@ namespace PathConnectStandIn
                 var user = FindUser(form.ContainsKey("USER") ? form["USER"] : null, form.ContainsKey("PASSWORD") ? form["PASSWORD"] : null);
                 if (user != null)
                 {
-                    response.AddHeader("Set-Cookie", string.Format("SMSESSION={0}; path=/", _sessions.Open(user.UserName)));
-                    page = "<html><body><p>Signed in as " + WebUtility.HtmlEncode(user.UserName) + ".</p></body></html>";
+                    response.AddHeader("Set-Cookie", string.Format("SMSESSION={0}; path=/", _sessions.Open(user.UserInfo.UserName)));
+                    page = "<html><body><p>Signed in as " + WebUtility.HtmlEncode(user.UserInfo.UserName) + ".</p></body></html>";
                 }
                 else
                 {
@@ -119,7 +119,7 @@ namespace PathConnectStandIn
         {
             lock (_data)
             {
-                return _data.Users.FirstOrDefault(u => u.UserName == userName && u.Password == password && !string.IsNullOrEmpty(password));
+                return _data.Users.FirstOrDefault(u => u.UserInfo.UserName == userName && u.Password == password && !string.IsNullOrEmpty(password));
             }
         }
 
