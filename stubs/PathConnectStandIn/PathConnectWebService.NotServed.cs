@@ -628,5 +628,30 @@ namespace PathConnectStandIn
         {
             throw NotServed();
         }
+
+        public List<ReportSearchResults> SearchReports(string accountNo, string ssn, string doctorCode, DateTime? startDate, DateTime? endDate)
+        {
+            throw NotServed();
+        }
+
+        public List<ReportSearchResults> SearchPendingReports(string accountNo, string ssn, string doctorCode, DateTime? startDate, DateTime? endDate)
+        {
+            throw NotServed();
+        }
+
+        public List<ReportDeliveryCounts> GetReportDeliveryQueueCounts(string accountNo)
+        {
+            throw NotServed();
+        }
+
+        public void SendToInterface(int accessionID, string user_inits, string reportType)
+        {
+            throw NotServed();
+        }
+
+        public void AuditUserAction(AuditAction action, Guid reportGuid, string username)
+        {
+            throw NotServed();
+        }
     }
 }

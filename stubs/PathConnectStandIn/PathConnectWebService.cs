@@ -9,7 +9,6 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using MiteTec.Business.Service.Contracts;
 using MiteTec.Model;
-using MiteTec.Model.Enumerations;
 
 namespace PathConnectStandIn
 {
@@ -70,7 +69,7 @@ namespace PathConnectStandIn
         /// </summary>
         public bool SetCurrentClient(UserLoginAuditInfo userInfo)
         {
-            return SetCurrentLocation(userInfo, CurrentUser().AccountNos, "SetCurrentClient");
+            return SetCurrentLocation(userInfo, CurrentUser().AccountNos);
         }
 
         /// <summary>
@@ -79,17 +78,7 @@ namespace PathConnectStandIn
         /// </summary>
         public bool SetCurrentPsc(UserLoginAuditInfo userInfo)
         {
-            return SetCurrentLocation(userInfo, CurrentUser().PscCodes, "SetCurrentPsc");
-        }
-
-        public List<ReportSearchResults> SearchReports(string accountNo, string ssn, string doctorCode, DateTime? startDate, DateTime? endDate)
-        {
-            return SearchReports(accountNo, ssn, doctorCode, startDate, endDate, false);
-        }
-
-        public List<ReportSearchResults> SearchPendingReports(string accountNo, string ssn, string doctorCode, DateTime? startDate, DateTime? endDate)
-        {
-            return SearchReports(accountNo, ssn, doctorCode, startDate, endDate, true);
+            return SetCurrentLocation(userInfo, CurrentUser().PscCodes);
         }
 
         /// <summary>
@@ -122,28 +111,7 @@ namespace PathConnectStandIn
         }
 
         /// <summary>
-        /// One entry counting the account's queued reports, the abnormal and the stat ones.
-        /// </summary>
-        public List<ReportDeliveryCounts> GetReportDeliveryQueueCounts(string accountNo)
-        {
-            RequireAccount(accountNo);
-            lock (_data)
-            {
-                var queued = _data.ReportQueue.Where(r => r.AccountNo == accountNo).ToList();
-                return new List<ReportDeliveryCounts>
-                {
-                    new ReportDeliveryCounts
-                    {
-                        ReportCount = queued.Count,
-                        AbnormalCount = queued.Count(r => r.IsAbnormal),
-                        StatCount = queued.Count(r => r.IsStat)
-                    }
-                };
-            }
-        }
-
-        /// <summary>
-        /// Takes the report (of one of the user's accounts) off its queue and notes where it went.
+        /// Takes the report (of one of the user's accounts) off its queue.
         /// Returns the released ReportQueueID, or null when there is no such entry.
         /// </summary>
         public int? ReportQueueRelease(int reportQueueID, int? reportJobID, string deliveryID, string user_inits)
@@ -157,40 +125,7 @@ namespace PathConnectStandIn
                     return null;
                 }
                 row.ReportQueueID = null;
-                Audit(user_inits, "ReportQueueRelease", string.Format("queue entry {0}, accession {1} {2}, job {3}, delivered to {4}",
-                    reportQueueID, row.AccessionNo, row.ReportType, reportJobID, deliveryID));
                 return reportQueueID;
-            }
-        }
-
-        /// <summary>
-        /// Stores the report (of one of the user's accounts) as sent to the interface.
-        /// </summary>
-        public void SendToInterface(int accessionID, string user_inits, string reportType)
-        {
-            var user = CurrentUser();
-            lock (_data)
-            {
-                if (FindReport(accessionID, reportType) == null || !user.AccountNos.Contains(AccountOf(accessionID, reportType)))
-                {
-                    throw new FaultException(string.Format("No {0} report of accession {1} for this user.", reportType, accessionID));
-                }
-                _data.InterfaceSends.Add(new StandInInterfaceSend { AccessionID = accessionID, ReportType = reportType, UserInits = user_inits, Time = DateTime.Now });
-            }
-        }
-
-        /// <summary>
-        /// Stores the action on the report as an audit entry.
-        /// </summary>
-        public void AuditUserAction(AuditAction action, Guid reportGuid, string username)
-        {
-            CurrentUser();
-            lock (_data)
-            {
-                var report = _data.Reports.FirstOrDefault(r => r.GUID == reportGuid);
-                Audit(username, action.ToString(), report == null
-                    ? string.Format("report {0}", reportGuid)
-                    : string.Format("report {0}, accession {1} {2}", reportGuid, report.AccessionNo, report.ReportType));
             }
         }
 
@@ -245,7 +180,7 @@ namespace PathConnectStandIn
             }
         }
 
-        private bool SetCurrentLocation(UserLoginAuditInfo userInfo, List<string> allowed, string action)
+        private bool SetCurrentLocation(UserLoginAuditInfo userInfo, List<string> allowed)
         {
             var session = CurrentSession();
             if (userInfo == null || !allowed.Contains(userInfo.AccountNo))
@@ -253,47 +188,7 @@ namespace PathConnectStandIn
                 return false;
             }
             session.CurrentLocation = userInfo.AccountNo;
-            lock (_data)
-            {
-                Audit(session.UserName, action, string.Format("{0} from computer {1}", userInfo.AccountNo, userInfo.ComputerName));
-            }
             return true;
-        }
-
-        private List<ReportSearchResults> SearchReports(string accountNo, string ssn, string doctorCode, DateTime? startDate, DateTime? endDate, bool pending)
-        {
-            RequireAccount(accountNo);
-            lock (_data)
-            {
-                return _data.SearchResults
-                    .Where(r => r.AccountNo == accountNo && (FindReport(r.AccessionID, r.ReportType) == null) == pending)
-                    .Where(r => string.IsNullOrEmpty(ssn) || r.SSN == ssn)
-                    .Where(r => string.IsNullOrEmpty(doctorCode) || r.DoctorCode == doctorCode)
-                    .Where(r => InRange(r.ReportDate ?? r.ProcedureDate, startDate, endDate))
-                    .ToList();
-            }
-        }
-
-        /// <summary>
-        /// True when the dates leave the day open, or the day lies within them (both days included).
-        /// </summary>
-        private static bool InRange(DateTime? date, DateTime? startDate, DateTime? endDate)
-        {
-            if (startDate == null && endDate == null)
-            {
-                return true;
-            }
-            return date != null
-                && (startDate == null || date.Value.Date >= startDate.Value.Date)
-                && (endDate == null || date.Value.Date <= endDate.Value.Date);
-        }
-
-        /// <summary>
-        /// A finished report of this accession and type; null when there is none (it is pending).
-        /// </summary>
-        private Report FindReport(int accessionID, string reportType)
-        {
-            return _data.Reports.FirstOrDefault(r => r.AccessionID == accessionID && r.ReportType == reportType);
         }
 
         /// <summary>
@@ -305,9 +200,5 @@ namespace PathConnectStandIn
             return row == null ? null : row.AccountNo;
         }
 
-        private void Audit(string userName, string action, string detail)
-        {
-            _data.AuditEntries.Add(new StandInAuditEntry { UserName = userName, Action = action, Detail = detail, Time = DateTime.Now });
-        }
     }
 }

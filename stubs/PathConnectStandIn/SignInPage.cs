@@ -3,12 +3,12 @@
 // hidden fields); POST checks USER and PASSWORD against the data's users and, when they match,
 // answers with a new SMSESSION cookie. Wrong credentials get the form again and no cookie.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Web;
 
 namespace PathConnectStandIn
 {
@@ -87,8 +87,8 @@ namespace PathConnectStandIn
                 {
                     body = reader.ReadToEnd();
                 }
-                var form = ParseForm(body);
-                var user = FindUser(form.ContainsKey("USER") ? form["USER"] : null, form.ContainsKey("PASSWORD") ? form["PASSWORD"] : null);
+                var form = HttpUtility.ParseQueryString(body);
+                var user = FindUser(form["USER"], form["PASSWORD"]);
                 if (user != null)
                 {
                     response.AddHeader("Set-Cookie", string.Format("SMSESSION={0}; path=/", _sessions.Open(user.UserInfo.UserName)));
@@ -121,20 +121,6 @@ namespace PathConnectStandIn
             {
                 return _data.Users.FirstOrDefault(u => u.UserInfo.UserName == userName && u.Password == password && !string.IsNullOrEmpty(password));
             }
-        }
-
-        /// <summary>
-        /// Splits an application/x-www-form-urlencoded body into names and values.
-        /// </summary>
-        private static Dictionary<string, string> ParseForm(string body)
-        {
-            var form = new Dictionary<string, string>();
-            foreach (var pair in body.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                var parts = pair.Split(new[] { '=' }, 2);
-                form[WebUtility.UrlDecode(parts[0])] = parts.Length > 1 ? WebUtility.UrlDecode(parts[1]) : "";
-            }
-            return form;
         }
 
         /// <summary>

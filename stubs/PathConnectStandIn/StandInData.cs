@@ -1,8 +1,8 @@
 // Stand-in for the PathConnect web service and its SiteMinder sign-in page, which can't be had here.
 // This file: the data the stand-in serves, read from a DataContract XML file at start. Each kind of
 // entity has one list, of the model's own types where the model has one; later kinds are added as
-// further lists. Changes (released queue entries, audit entries, interface sends) live in memory
-// only: the file is never written.
+// further lists. Changes (released queue entries) live in memory only:
+// the file is never written.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,9 +15,8 @@ namespace PathConnectStandIn
 {
     /// <summary>
     /// The root of a data file: one list per kind of entity. Members are read in alphabetical order.
-    /// SearchResults holds one row per report of an accession, as the searches serve it: a row with
-    /// a ReportQueueID waits in its account's delivery queue (release clears it); a row whose
-    /// accession and type have no entry in Reports is pending. Reports holds the finished reports,
+    /// SearchResults holds one row per report of an accession: a row with a ReportQueueID waits in
+    /// its account's delivery queue (release clears it). Reports holds the reports with their PDFs,
     /// as GetReport serves them.
     /// </summary>
     [DataContract(Namespace = Namespace)]
@@ -25,9 +24,7 @@ namespace PathConnectStandIn
     {
         public const string Namespace = "http://schemas.mitetec.com/pathconnect/standin";
 
-        [DataMember] public List<StandInAuditEntry> AuditEntries { get; set; } = new List<StandInAuditEntry>();
         [DataMember] public List<ClientAccount> ClientAccounts { get; set; } = new List<ClientAccount>();
-        [DataMember] public List<StandInInterfaceSend> InterfaceSends { get; set; } = new List<StandInInterfaceSend>();
         [DataMember] public List<StandInPdfFile> PdfFiles { get; set; } = new List<StandInPdfFile>();
         [DataMember] public List<Psc> Pscs { get; set; } = new List<Psc>();
         [DataMember] public List<Report> Reports { get; set; } = new List<Report>();
@@ -53,9 +50,7 @@ namespace PathConnectStandIn
             {
                 data = (StandInData)new DataContractSerializer(typeof(StandInData)).ReadObject(reader);
             }
-            data.AuditEntries = data.AuditEntries ?? new List<StandInAuditEntry>();
             data.ClientAccounts = data.ClientAccounts ?? new List<ClientAccount>();
-            data.InterfaceSends = data.InterfaceSends ?? new List<StandInInterfaceSend>();
             data.PdfFiles = data.PdfFiles ?? new List<StandInPdfFile>();
             data.Pscs = data.Pscs ?? new List<Psc>();
             data.Reports = data.Reports ?? new List<Report>();
@@ -103,29 +98,5 @@ namespace PathConnectStandIn
     {
         [DataMember] public string File { get; set; }
         [DataMember] public Guid ReportGUID { get; set; }
-    }
-
-    /// <summary>
-    /// What a user did: sign-in to a location, report access, queue release.
-    /// </summary>
-    [DataContract(Namespace = StandInData.Namespace)]
-    public class StandInAuditEntry
-    {
-        [DataMember] public string Action { get; set; }
-        [DataMember] public string Detail { get; set; }
-        [DataMember] public DateTime Time { get; set; }
-        [DataMember] public string UserName { get; set; }
-    }
-
-    /// <summary>
-    /// A report sent to the account's interface.
-    /// </summary>
-    [DataContract(Namespace = StandInData.Namespace)]
-    public class StandInInterfaceSend
-    {
-        [DataMember] public int AccessionID { get; set; }
-        [DataMember] public string ReportType { get; set; }
-        [DataMember] public DateTime Time { get; set; }
-        [DataMember] public string UserInits { get; set; }
     }
 }
