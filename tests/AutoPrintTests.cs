@@ -9,7 +9,6 @@ using MiteTec.Business.Client;
 using MiteTec.ReportAutoPrint;
 using PathConnectStandIn;
 using Xunit;
-using Settings = MiteTec.Business.Client.Properties.Settings;
 
 namespace MiteTec.Tests
 {
@@ -21,19 +20,8 @@ namespace MiteTec.Tests
     public class AutoPrintTests : IDisposable
     {
         private const string PdfOutFolder = "/tmp/cups-pdf-out";
-        private readonly StandInServer _server;
+        private readonly StandIn _standIn = new StandIn(StandIn.SampleData());
         private readonly string _serviceName = "AutoPrintTest-" + Guid.NewGuid().ToString("N");
-
-        public AutoPrintTests()
-        {
-            var data = StandInData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleData.xml"));
-            var loginPort = StandInServer.FreePort();
-            var servicePort = StandInServer.FreePort();
-            _server = new StandInServer(data, loginPort, servicePort == loginPort ? StandInServer.FreePort() : servicePort);
-            _server.Start();
-            Settings.Default["SiteMinderLogonURL"] = _server.SignInUrl;
-            Settings.Default["PathConnectWebServiceURL"] = _server.ServiceUrl;
-        }
 
         private string TracePath
         {
@@ -42,8 +30,7 @@ namespace MiteTec.Tests
 
         public void Dispose()
         {
-            UserAccess.CurrentUser.Dispose();
-            _server.Stop();
+            _standIn.Dispose();
             File.Delete(TracePath);
         }
 
@@ -81,8 +68,7 @@ namespace MiteTec.Tests
             Assert.Contains("S24-0001 accession report(s) printed to PDF.", trace);
             Assert.Contains("S24-0001 accession report(s) released from delivery queue..", trace);
 
-            UserAccess.SiteMinderAuthenticationHelper = new SilentSiteMinderAuthenticationHelper("labuser", "secret");
-            Assert.True(UserAccess.CurrentUser.AuthenticateUser());
+            Assert.True(_standIn.SignIn("labuser", "secret"));
             Assert.Empty(new Reports().GetReportDeliveryQueue("100"));
 
             // CUPS writes the job's PDF, named after the document, shortly after lp returns.
@@ -102,7 +88,7 @@ namespace MiteTec.Tests
             var trace = File.ReadAllText(TracePath);
             Assert.Contains("Credential username cannot be blank; terminating service.", trace);
             Assert.DoesNotContain("Authentication", trace);
-            Assert.Single(_server.Data.ReportQueue);
+            Assert.Single(_standIn.Data.ReportQueue);
         }
 
         [Fact]

@@ -23,26 +23,11 @@ namespace MiteTec.Tests
     /// </summary>
     public class SignInTests : IDisposable
     {
-        private readonly StandInServer _server;
-
-        public SignInTests()
-        {
-            var loginPort = StandInServer.FreePort();
-            var servicePort = StandInServer.FreePort();
-            while (servicePort == loginPort)
-            {
-                servicePort = StandInServer.FreePort();
-            }
-            _server = new StandInServer(Data(), loginPort, servicePort);
-            _server.Start();
-            Settings.Default["SiteMinderLogonURL"] = _server.SignInUrl;
-            Settings.Default["PathConnectWebServiceURL"] = _server.ServiceUrl;
-        }
+        private readonly StandIn _standIn = new StandIn(Data());
 
         public void Dispose()
         {
-            UserAccess.CurrentUser.Dispose();
-            _server.Stop();
+            _standIn.Dispose();
         }
 
         private static StandInData Data()
@@ -69,10 +54,9 @@ namespace MiteTec.Tests
             return data;
         }
 
-        private static bool SignIn(string user, string password)
+        private bool SignIn(string user, string password)
         {
-            UserAccess.SiteMinderAuthenticationHelper = new SilentSiteMinderAuthenticationHelper(user, password);
-            return UserAccess.CurrentUser.AuthenticateUser();
+            return _standIn.SignIn(user, password);
         }
 
         [Fact]
@@ -93,12 +77,12 @@ namespace MiteTec.Tests
             user.SetCurrentLocation(locations[2]);
             Assert.True(user.InPscMode);
             Assert.Equal("P01", user.CurrentPsc.PscCode);
-            Assert.Equal("P01", _server.Sessions.Find(user.SessionId).CurrentLocation);
+            Assert.Equal("P01", _standIn.Server.Sessions.Find(user.SessionId).CurrentLocation);
 
             user.SetCurrentLocation(locations[1]);
             Assert.False(user.InPscMode);
             Assert.Equal("200", user.CurrentClient.AccountNo);
-            Assert.Equal("200", _server.Sessions.Find(user.SessionId).CurrentLocation);
+            Assert.Equal("200", _standIn.Server.Sessions.Find(user.SessionId).CurrentLocation);
         }
 
         [Fact]
@@ -116,14 +100,14 @@ namespace MiteTec.Tests
             var user = UserAccess.CurrentUser;
             // GetCurrentUser's reply has already renewed the sign-in token.
             var before = user.SessionId;
-            Assert.NotNull(_server.Sessions.Find(before));
+            Assert.NotNull(_standIn.Server.Sessions.Find(before));
 
             // Two calls: the second works only with the token that the first reply renewed.
             Assert.Equal(3, user.GetUserLocations().Count);
             var after = user.SessionId;
             Assert.NotEqual(before, after);
-            Assert.Null(_server.Sessions.Find(before));
-            Assert.Equal("labuser", _server.Sessions.Find(after).UserName);
+            Assert.Null(_standIn.Server.Sessions.Find(before));
+            Assert.Equal("labuser", _standIn.Server.Sessions.Find(after).UserName);
 
             user.SessionId = before;
             Assert.ThrowsAny<FaultException>(() => user.PathConnectWebServiceProxy.GetCurrentUser());
@@ -142,7 +126,7 @@ namespace MiteTec.Tests
                 Assert.Equal(2, proxy.SessionIds.Count);
                 Assert.NotEqual(proxy.SessionIds[0], proxy.SessionIds[1]);
                 // The first token was never sent, so the server still has it: the second is a new sign-in.
-                Assert.NotNull(_server.Sessions.Find(proxy.SessionIds[0]));
+                Assert.NotNull(_standIn.Server.Sessions.Find(proxy.SessionIds[0]));
             }
         }
 

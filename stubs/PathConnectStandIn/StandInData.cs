@@ -1,8 +1,7 @@
 // Stand-in for the PathConnect web service and its SiteMinder sign-in page, which can't be had here.
 // This file: the data the stand-in serves, read from a DataContract XML file at start. Each kind of
-// entity has one list, of the model's own types where the model has one; later kinds are added as
-// further lists. Changes (released queue entries) live in memory only:
-// the file is never written.
+// entity has one list, of the model's own types where the model has one; each area's lists are in a
+// file of their own (StandInData.<Area>.cs). Changes live in memory only: the file is never written.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,7 +19,7 @@ namespace PathConnectStandIn
     /// as GetReport serves them.
     /// </summary>
     [DataContract(Namespace = Namespace)]
-    public class StandInData
+    public partial class StandInData
     {
         public const string Namespace = "http://schemas.mitetec.com/pathconnect/standin";
 
@@ -50,12 +49,10 @@ namespace PathConnectStandIn
             {
                 data = (StandInData)new DataContractSerializer(typeof(StandInData)).ReadObject(reader);
             }
-            data.ClientAccounts = data.ClientAccounts ?? new List<ClientAccount>();
-            data.PdfFiles = data.PdfFiles ?? new List<StandInPdfFile>();
-            data.Pscs = data.Pscs ?? new List<Psc>();
-            data.Reports = data.Reports ?? new List<Report>();
-            data.SearchResults = data.SearchResults ?? new List<ReportSearchResults>();
-            data.Users = data.Users ?? new List<StandInUser>();
+            foreach (var list in typeof(StandInData).GetProperties().Where(p => p.CanWrite && p.GetValue(data) == null))
+            {
+                list.SetValue(data, Activator.CreateInstance(list.PropertyType));
+            }
 
             foreach (var user in data.Users)
             {
