@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 
@@ -78,6 +79,10 @@ namespace MiteTec.Business.Client
 
             // Set working units to inches
             g.PageUnit = GraphicsUnit.Inch;
+            // libgdiplus: a printer's device units are points (its DpiX is the printer's
+            // resolution), an image's (print preview) are pixels of DpiX.
+            if (OnLibgdiplus)
+                _textScale = (g.DpiX == e.PageSettings.PrinterResolution.X ? 72f : g.DpiX) / TextUnitsPerInch;
 
             // Store the page origin
             ypos = 0;
@@ -162,7 +167,9 @@ namespace MiteTec.Business.Client
             // Set after DisposeFont so it guards the font created next, not the one being
             // replaced.
             _preventDisposeLastFont = preventDisposeFont;
-            font = new Font(fontName, fontStyle);
+            // libgdiplus draws a PrivateFontCollection font (the barcode font) as empty boxes; the
+            // same family installed for fontconfig, created by its name, draws.
+            font = OnLibgdiplus ? new Font(fontName.FontFamily.Name, fontName.Size, fontStyle, fontName.Unit) : new Font(fontName, fontStyle);
             fontheight = font.GetHeight(g);
         }
 
@@ -198,22 +205,22 @@ namespace MiteTec.Business.Client
 
         public void PrintString(string s)
         {
-            g.DrawString(s, font, Brushes.Black, (float)xpos, (float)ypos);
-            xpos += g.MeasureString(s, font).Width;
+            DrawText(s, Brushes.Black, new RectangleF((float)xpos, (float)ypos, 0, 0), null);
+            xpos += MeasureString(s).Width;
         }
 
         public void PrintInverseString(string s)
         {
-            SizeF stringSize = g.MeasureString(s, font);
+            SizeF stringSize = MeasureString(s);
             g.FillRectangle(new SolidBrush(Color.Black), (float)xpos, (float)ypos, stringSize.Width, stringSize.Height);
-            g.DrawString(s, font, Brushes.White, (float)xpos, (float)ypos);
-            xpos += g.MeasureString(s, font).Width;
+            DrawText(s, Brushes.White, new RectangleF((float)xpos, (float)ypos, 0, 0), null);
+            xpos += MeasureString(s).Width;
         }
 
         public void PrintStringWrapped(string s, RectangleF rectangle)
         {
-            g.DrawString(s, font, Brushes.Black, rectangle);
-            xpos += g.MeasureString(s, font).Width;
+            DrawText(s, Brushes.Black, rectangle, null);
+            xpos += MeasureString(s).Width;
         }
 
         public void PrintStringScaled(string s, float xFactor, float yFactor)
@@ -221,16 +228,16 @@ namespace MiteTec.Business.Client
             g.ScaleTransform(xFactor,yFactor);
             // Coordinates are divided by the scale factors so the text lands at xpos/ypos in
             // unscaled page space.
-            g.DrawString(s, font, Brushes.Black, (float)xpos / xFactor, (float)ypos / yFactor);
-            xpos += g.MeasureString(s, font).Width;
+            DrawText(s, Brushes.Black, new RectangleF((float)xpos / xFactor, (float)ypos / yFactor, 0, 0), null);
+            xpos += MeasureString(s).Width;
             RestoreBaseTransform();
         }
 
         public void PrintStringRotated(string s, float angle)
         {
             g.RotateTransform(angle);
-            g.DrawString(s, font, Brushes.Black, (float)xpos, (float)ypos);
-            xpos += g.MeasureString(s, font).Width;
+            DrawText(s, Brushes.Black, new RectangleF((float)xpos, (float)ypos, 0, 0), null);
+            xpos += MeasureString(s).Width;
             RestoreBaseTransform();
         }
 
@@ -244,7 +251,36 @@ namespace MiteTec.Business.Client
         public void PrintStringInBounds(string s, double x1, double y1, double width, double height)
         {
             RectangleF boundingRect = new RectangleF((float)x1, (float)y1, (float)width, (float)height);
-            g.DrawString(s, font, Brushes.Black, boundingRect);
+            DrawText(s, Brushes.Black, boundingRect, null);
+        }
+
+        private static readonly bool OnLibgdiplus = Type.GetType("Mono.Runtime") != null;
+
+        /// <summary>
+        /// libgdiplus (mono) ignores PageUnit in DrawString and MeasureString: it lays text out in
+        /// device units with fonts sized at 96 per inch. BeginPage sets the scale that makes those
+        /// units 1/96 in; .NET needs none and uses the PageUnit (inches here).
+        /// </summary>
+        private static readonly float TextUnitsPerInch = OnLibgdiplus ? 96f : 1f;
+        private float _textScale = 1f;
+
+        /// <summary>
+        /// Draws the text in the layout rectangle (width and height 0: unbounded) at the rectangle's
+        /// place: drawn at 0,0 after a translation there, which is right on both platforms.
+        /// </summary>
+        private void DrawText(string s, Brush brush, RectangleF rectangle, StringFormat format)
+        {
+            GraphicsState state = g.Save();
+            g.TranslateTransform(rectangle.X, rectangle.Y);
+            g.ScaleTransform(_textScale, _textScale);
+            g.DrawString(s, font, brush, new RectangleF(0, 0, rectangle.Width * TextUnitsPerInch, rectangle.Height * TextUnitsPerInch), format);
+            g.Restore(state);
+        }
+
+        private SizeF MeasureString(string s)
+        {
+            SizeF size = g.MeasureString(s, font);
+            return new SizeF(size.Width / TextUnitsPerInch, size.Height / TextUnitsPerInch);
         }
 
         /// <summary>
@@ -274,7 +310,7 @@ namespace MiteTec.Business.Client
             // Box height is one line at the current spacing; width is the measured text, so the
             // fill and border hug the string.
             float height = font.GetHeight(g) * spacing;
-            float stringwidth = g.MeasureString(s, font).Width;
+            float stringwidth = MeasureString(s).Width;
 
             RectangleF stringrect = new System.Drawing.RectangleF((float)xpos, (float)ypos, stringwidth, height);
 
@@ -285,14 +321,14 @@ namespace MiteTec.Business.Client
                 // text is drawn last so it stays on top.
                 g.FillRectangle(Brushes.LightGray, stringrect);
             }
-            g.DrawString(s, font, Brushes.Black, stringrect, stringFormat);
-            xpos += g.MeasureString(s, font).Width;
+            DrawText(s, Brushes.Black, stringrect, stringFormat);
+            xpos += MeasureString(s).Width;
         }
 
         public void PrintStringRight(string s, double r)
         {
             // Right-aligns so the text ends at r; a string wider than r starts at a negative x.
-            xpos = r - g.MeasureString(s, font).Width;
+            xpos = r - MeasureString(s).Width;
             PrintString(s);
         }
 
@@ -305,7 +341,7 @@ namespace MiteTec.Business.Client
 
         public void CenterPrint(string s)
         {
-            double width = g.MeasureString(s, font).Width / 2.0;
+            double width = MeasureString(s).Width / 2.0;
             // Centered on the full paper width, not the printable area, so margins are not taken
             // into account.
             xpos = (pagewidth / 2) - width;
@@ -341,7 +377,7 @@ namespace MiteTec.Business.Client
 
         public void CenterPrintColumn(string s, double startxpos, double columnwidth)
         {
-            double margin = (columnwidth - g.MeasureString(s, font).Width) / 2.0;
+            double margin = (columnwidth - MeasureString(s).Width) / 2.0;
             xpos = startxpos + margin;
             PrintString(s);
         }

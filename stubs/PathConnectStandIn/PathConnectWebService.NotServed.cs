@@ -189,11 +189,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public Doctor GetDoctorByDoctorCode(string doctorCode)
-        {
-            throw NotServed();
-        }
-
         public List<Doctor> GetDoctorsByName(string name)
         {
             throw NotServed();

@@ -1,0 +1,215 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using MiteTec.Business.Client;
+using MiteTec.Model;
+using MiteTec.Model.Enumerations;
+using Xunit;
+
+namespace MiteTec.Tests
+{
+    /// <summary>
+    /// J34, J38, J39: requisitions, add-on sheets and plain text printed through 004's Printer to the
+    /// CUPS PDF printer (stubs/cups-pdf-printer.sh); each job's PDF is found by a mark of its own and
+    /// read with pdftotext.
+    /// </summary>
+    public class PrintingTests : IDisposable
+    {
+        private const string PdfOutFolder = "/tmp/cups-pdf-out";
+        private readonly StandIn _standIn = new StandIn(StandIn.SampleData());
+        private readonly string _mark = "T" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+
+        /// <summary>
+        /// 004 finds Fonts\ and Resources\ as BaseDirectory + "Fonts\\...": an application's base
+        /// ends with a separator, the AppDomain that xunit makes on mono has none, so one is added.
+        /// </summary>
+        static PrintingTests()
+        {
+            var domain = AppDomain.CurrentDomain;
+            if (!domain.BaseDirectory.EndsWith("/"))
+            {
+                var setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(domain);
+                setup.ApplicationBase = domain.BaseDirectory + "/";
+            }
+        }
+
+        public void Dispose()
+        {
+            _standIn.Dispose();
+        }
+
+        /// <summary>
+        /// Runs the print call and returns the text of each page of the PDF that CUPS writes for it
+        /// (the new PDF in the out folder that holds this test's mark).
+        /// </summary>
+        internal static List<string> PrintedPages(string mark, Action print)
+        {
+            var before = new HashSet<string>(Directory.GetFiles(PdfOutFolder));
+            print();
+            for (var i = 0; i < 300; i++)
+            {
+                foreach (var file in Directory.GetFiles(PdfOutFolder).Where(f => !before.Contains(f)))
+                {
+                    var text = PdfToText(file);
+                    if (text != null && text.Contains(mark))
+                    {
+                        return text.Split('\f').Take(text.Split('\f').Length - 1).ToList();
+                    }
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("No PDF holding " + mark + " appeared in " + PdfOutFolder);
+        }
+
+        private static string PdfToText(string file)
+        {
+            var process = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + file + "\" -")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            });
+            var text = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            return process.ExitCode == 0 ? text : null;
+        }
+
+        private ClientAccount Account()
+        {
+            return _standIn.Data.ClientAccounts.First(a => a.AccountNo == "100");
+        }
+
+        /// <summary>
+        /// A requisition of account 100 ordered by doctor D10, with one order per (accession type,
+        /// transport zone, modifier) given.
+        /// </summary>
+        private Requisition Requisition(DateTime dob, params Tuple<AccessionType, TransportZone, string>[] orders)
+        {
+            var req = new Requisition
+            {
+                ReqId = "R" + _mark,
+                ClientAccount = Account(),
+                Doctor = new Doctor { DoctorCode = "D10" },
+                ReqDateTime = new DateTime(2024, 3, 1, 9, 0, 0, DateTimeKind.Local),
+                EnteredBy = "labuser",
+                Status = "A",
+                InternalComment = "Call before noon",
+                IcdCodes = new BindingList<IcdCode> { new Icd10Code { Code = "Z00.00" } },
+                ReportComment = "Fax copy",
+                Patient = new Patient
+                {
+                    LastName = "Doe" + _mark,
+                    FirstName = "Jane",
+                    Dob = dob,
+                    Ssn = "111-22-3333",
+                    Sex = "F",
+                    Mrn = "M1001",
+                    Address1 = "5 Elm Street",
+                    City = "Springfield",
+                    State = "IL",
+                    ZipCode = "62701"
+                }
+            };
+            var number = 1;
+            foreach (var order in orders)
+            {
+                req.Orders.Add(new OrderedTest(req)
+                {
+                    Test = new Test { TestCode = "TC" + number, TestName = "Test number " + number, AccessionType = order.Item1 },
+                    AccessionType = order.Item1,
+                    TransportZone = order.Item2,
+                    Modifier = order.Item3,
+                    AccessionNumber = "A24-" + number,
+                    Priority = TestPriority.Routine,
+                    AOEPrompts = new BindingList<OrderedTestAOEPrompt>(),
+                    IcdCodes = new BindingList<IcdCode> { new Icd10Code { Code = "Z00.0" + number } }
+                });
+                number++;
+            }
+            return req;
+        }
+
+        private static Tuple<AccessionType, TransportZone, string> Order(AccessionType accessionType, TransportZone zone, string modifier = null)
+        {
+            return Tuple.Create(accessionType, zone, modifier);
+        }
+
+        private List<string> PrintReq(Requisition req, bool maskSsn)
+        {
+            var printReq = new PrintReq(Account(), req, new PrintReqSettings { PrinterName = "PDF", MaskSSN = maskSsn });
+            return PrintedPages(_mark, printReq.PrintDocument);
+        }
+
+        [Fact]
+        public void PrintReq_PrintsOneSheetPerAccessionTypeAndZone_InOrder_WithBarcodeAndMaskedSsn()
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+            var req = Requisition(new DateTime(1980, 4, 12),
+                Order(AccessionType.MicroBiology, TransportZone.Refrigerated),
+                Order(AccessionType.ClinicalLab, TransportZone.Frozen),
+                Order(AccessionType.ClinicalLab, TransportZone.Ambient),
+                Order(AccessionType.ClinicalLab, TransportZone.BillOnly));
+
+            var pages = PrintReq(req, true);
+
+            // Clinical (L) before Micro (M); Ambient with BillOnly before Frozen.
+            Assert.Equal(3, pages.Count);
+            Assert.Contains("Req #R" + _mark + ".L.A - A24-3", pages[0]);
+            Assert.Contains("*R" + _mark + ".L.A*", pages[0]);
+            Assert.Contains("Test number 3 (TC3)", pages[0]);
+            Assert.Contains("Test number 4 (TC4)", pages[0]);
+            Assert.Contains("Req #R" + _mark + ".L.F - A24-2", pages[1]);
+            Assert.Contains("Req #R" + _mark + ".M.R - A24-1", pages[2]);
+            Assert.DoesNotContain("Test number 1", pages[0]);
+            Assert.All(pages, page =>
+            {
+                Assert.Contains("Main Street Clinic", page);
+                Assert.Contains("Doe" + _mark + ", Jane", page);
+                Assert.Contains("xxx-xx-3333", page);
+                Assert.DoesNotContain("111-22-3333", page);
+                Assert.Contains("John Smith, MD", page);
+            });
+        }
+
+        [Fact]
+        public void PrintPlainText_PrintsTheTitleAndEveryLine_OnAsManyPagesAsItTakes()
+        {
+            var lines = Enumerable.Range(1, 80).Select(i => "Line " + i + " of " + _mark);
+
+            var pages = PrintedPages(_mark, new PrintPlainText(string.Join(Environment.NewLine, lines), "Title " + _mark, false).PrintDocument);
+
+            Assert.Equal(2, pages.Count);
+            Assert.Contains("Title " + _mark, pages[0]);
+            Assert.DoesNotContain("Title", pages[1]);
+            Assert.Contains("Page: 1", pages[0]);
+            Assert.Contains("Page: 2", pages[1]);
+            var printed = string.Join("\n", pages);
+            Assert.All(lines, line => Assert.Contains(line + "\n", printed.Replace(" \n", "\n")));
+        }
+
+        [Fact]
+        public void PrintAddOn_PrintsTheConfirmationSheet()
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+            var req = Requisition(new DateTime(1980, 4, 12), Order(AccessionType.ClinicalLab, TransportZone.Ambient));
+
+            var pages = PrintedPages(_mark, new PrintAddOn(false, Account(), req, req.Orders[0], "PDF", null).PrintDocument);
+
+            var page = Assert.Single(pages);
+            Assert.Contains("ADDITIONAL TEST CONFIRMATION SHEET", page);
+            Assert.Contains("Main Street Clinic", page);
+            Assert.Contains("Smith, John", page);
+            Assert.Contains("Doe" + _mark, page);
+            Assert.Contains("A24-1", page);
+            Assert.Contains("TC1-Test number 1", page);
+            Assert.Contains("Z00.00", page);
+            Assert.Contains("labuser", page);
+        }
+    }
+}
