@@ -177,6 +177,74 @@ namespace MiteTec.Tests
             });
         }
 
+        [Theory]
+        [InlineData("2001-03-01", "AGE: 10 ")]
+        [InlineData("2001-03-02", "AGE: 9 ")]
+        [InlineData("2010-03-02", "AGE: <1 ")]
+        public void PrintReq_PrintsTheAgeInWholeYearsOnTheRequisitionDate(string dob, string age)
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+            var req = Requisition(DateTime.Parse(dob), Order(AccessionType.ClinicalLab, TransportZone.Ambient));
+            req.ReqDateTime = new DateTime(2011, 3, 1, 9, 0, 0, DateTimeKind.Local);
+
+            Assert.Contains(age, Assert.Single(PrintReq(req, false)));
+        }
+
+        [Fact]
+        public void PrintReq_PrintsTheAbnBlock_OnlyOnSheetsWithAModifiedMedicareOrder()
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+            var req = Requisition(new DateTime(1950, 1, 1),
+                Order(AccessionType.ClinicalLab, TransportZone.Ambient, "GA"),
+                Order(AccessionType.MicroBiology, TransportZone.Ambient));
+            req.Patient.PtInsuranceRecords = new List<PatientInsurance>
+            {
+                new PatientInsurance { Payor = new InsurancePayor { Name = "Medicare", Category = "MC", PathSysCode = "MCR" }, PatientInsuranceId = "1EG4" }
+            };
+
+            var pages = PrintReq(req, false);
+
+            Assert.Equal(2, pages.Count);
+            Assert.Contains("Test number 1 (TC1) (GA)", pages[0]);
+            Assert.Contains("I confirm an ABN signed by the patient", pages[0]);
+            Assert.DoesNotContain("I confirm an ABN signed by the patient", pages[1]);
+        }
+
+        [Fact]
+        public void PrintReq_InServiceMode_KeepsEachPageAsAnImage_AndPrintsNothing()
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+            var req = Requisition(new DateTime(1980, 4, 12),
+                Order(AccessionType.ClinicalLab, TransportZone.Ambient),
+                Order(AccessionType.ClinicalLab, TransportZone.Frozen));
+            var printReq = new PrintReq(Account(), req, new PrintReqSettings { PrinterName = "PDF", IsService = true });
+            var before = Directory.GetFiles(PdfOutFolder).Length;
+
+            printReq.PrintDocument();
+
+            Assert.Equal(2, printReq.PageImages.Count);
+            foreach (var bytes in printReq.PageImages)
+            {
+                using (var image = new Bitmap(new MemoryStream(bytes)))
+                {
+                    Assert.True(image.Width > 800 && image.Height > image.Width);
+                    Assert.Equal(1, image.GetFrameCount(System.Drawing.Imaging.FrameDimension.Page));
+                    // The sheet is drawn on it: its text and frames are dark.
+                    var dark = 0;
+                    for (var x = 0; x < image.Width; x += 3)
+                    {
+                        for (var y = 0; y < image.Height; y += 3)
+                        {
+                            dark += image.GetPixel(x, y).GetBrightness() < 0.5 ? 1 : 0;
+                        }
+                    }
+                    Assert.True(dark > 1000, dark + " dark pixels");
+                }
+            }
+            Thread.Sleep(2000);
+            Assert.Equal(before, Directory.GetFiles(PdfOutFolder).Length);
+        }
+
         [Fact]
         public void PrintPlainText_PrintsTheTitleAndEveryLine_OnAsManyPagesAsItTakes()
         {

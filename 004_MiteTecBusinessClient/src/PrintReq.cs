@@ -203,6 +203,7 @@ namespace MiteTec.Business.Client
                 _currentReq++;
                 _currentOrder = 0;
                 _currentSpecimen = 0;
+                _hasModifier = false;
                 _subReqPage = 1;
                 _orderStartYPos = 5.6;
                 _specimenStartYPos = 5.6;
@@ -267,15 +268,13 @@ namespace MiteTec.Business.Client
             // Both dates are reduced to their date part so time of day does not change the age.
             var d1 = DateTime.Parse(Convert.ToDateTime(_req.Patient.Dob).ToShortDateString());
             var d2 = DateTime.Parse(Convert.ToDateTime(_req.ReqDateTime).ToShortDateString());
-            var ts = d2 - d1;
-            // Age in years uses the mean Gregorian year of 365.2425 days and is truncated, e.g.
-            // 3652 days gives 9.998, printed as 9.
-            var exactDays = ts.TotalDays / 365.2425;
-            var strAge = Math.Truncate(exactDays).ToString();
+            // Age in whole years: the birthdays passed by the requisition date.
+            var years = d2.Year - d1.Year - (d2 < d1.AddYears(d2.Year - d1.Year) ? 1 : 0);
+            var strAge = years.ToString();
 
             // No date of birth, a birth date on or after the requisition date, or an age under one
             // year all print "<1".
-            if (d2 > d1 && _req.Patient.Dob.HasValue && exactDays >= 1)
+            if (d2 > d1 && _req.Patient.Dob.HasValue && years >= 1)
             {
                 pr.PrintString(strAge);                
             }
@@ -1606,7 +1605,9 @@ namespace MiteTec.Business.Client
 
                 using (Bitmap bmp = new Bitmap(pageInfo[i].Image.Width, pageInfo[i].Image.Height))
                 {
-                    bmp.SetResolution(pageInfo[i].Image.HorizontalResolution, pageInfo[i].Image.VerticalResolution);
+                    // mono's preview pages report a resolution of 0, which SetResolution refuses.
+                    if (pageInfo[i].Image.HorizontalResolution > 0)
+                        bmp.SetResolution(pageInfo[i].Image.HorizontalResolution, pageInfo[i].Image.VerticalResolution);
 
                     using (Graphics g = Graphics.FromImage(bmp))
                     {
