@@ -50,16 +50,25 @@ namespace MiteTec.Tests
         /// </summary>
         internal static List<string> PrintedPages(string mark, Action print)
         {
+            var text = PdfToText(PrintedPdf(mark, print), "-layout");
+            return text.Split('\f').Take(text.Split('\f').Length - 1).ToList();
+        }
+
+        /// <summary>
+        /// Runs the print call and returns the PDF that CUPS writes for it.
+        /// </summary>
+        internal static string PrintedPdf(string mark, Action print)
+        {
             var before = new HashSet<string>(Directory.GetFiles(PdfOutFolder));
             print();
             for (var i = 0; i < 300; i++)
             {
                 foreach (var file in Directory.GetFiles(PdfOutFolder).Where(f => !before.Contains(f)))
                 {
-                    var text = PdfToText(file);
+                    var text = PdfToText(file, "-layout");
                     if (text != null && text.Contains(mark))
                     {
-                        return text.Split('\f').Take(text.Split('\f').Length - 1).ToList();
+                        return file;
                     }
                 }
                 Thread.Sleep(100);
@@ -67,9 +76,13 @@ namespace MiteTec.Tests
             throw new TimeoutException("No PDF holding " + mark + " appeared in " + PdfOutFolder);
         }
 
-        private static string PdfToText(string file)
+        /// <summary>
+        /// pdftotext's output (with "-bbox": each word with its place in points); null while the
+        /// PDF is still being written.
+        /// </summary>
+        internal static string PdfToText(string file, string option)
         {
-            var process = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + file + "\" -")
+            var process = Process.Start(new ProcessStartInfo("pdftotext", option + " \"" + file + "\" -")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -250,7 +263,10 @@ namespace MiteTec.Tests
         {
             var lines = Enumerable.Range(1, 80).Select(i => "Line " + i + " of " + _mark);
 
-            var pages = PrintedPages(_mark, new PrintPlainText(string.Join(Environment.NewLine, lines), "Title " + _mark, false).PrintDocument);
+            var pdf = PrintedPdf(_mark, new PrintPlainText(string.Join(Environment.NewLine, lines), "Title " + _mark, false).PrintDocument);
+
+            var text = PdfToText(pdf, "-layout");
+            var pages = text.Split('\f').Take(text.Split('\f').Length - 1).ToList();
 
             Assert.Equal(2, pages.Count);
             Assert.Contains("Title " + _mark, pages[0]);
@@ -259,6 +275,10 @@ namespace MiteTec.Tests
             Assert.Contains("Page: 2", pages[1]);
             var printed = string.Join("\n", pages);
             Assert.All(lines, line => Assert.Contains(line + "\n", printed.Replace(" \n", "\n")));
+            // Every line starts at the 0.5 in (36 pt) left margin.
+            var lineStarts = PdfToText(pdf, "-bbox").Split('\n').Where(l => l.EndsWith(">Line</word>")).ToList();
+            Assert.Equal(80, lineStarts.Count);
+            Assert.All(lineStarts, word => Assert.Contains("xMin=\"36.", word));
         }
 
         [Fact]

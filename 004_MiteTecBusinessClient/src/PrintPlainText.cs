@@ -74,7 +74,7 @@ namespace MiteTec.Business.Client
             // Print call on the same instance starts past the end.
             while (m_currentLine < m_textLines.Length)
             {
-                pr.PrintString(m_textLines[m_currentLine]);
+                pr.PrintStringAt(m_textLines[m_currentLine], leftmargin, pr.ypos);
                 pr.Newline();
                 m_currentLine++;
                 // Breaks one inch above the bottom so the footer placed 0.75 in up stays clear of
