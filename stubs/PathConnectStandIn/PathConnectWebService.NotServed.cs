@@ -399,16 +399,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public string InsertClientService(string EventType, DateTime EventDate, string EventTitle, string Requestor, string RequestorPhone, string AccountNo, string PatientName, string AccessionNo, string AccountName, string SSN, string DoctorCode, string DoctorName, string Phlebotomists, string Comment, string PSC_Code, string MessageBody)
-        {
-            throw NotServed();
-        }
-
-        public ClientAccount GetClientAccountByAccountNo(string accountNo)
-        {
-            throw NotServed();
-        }
-
         public List<ClientAccount> GetClientAccountsByName(string accountName)
         {
             throw NotServed();
@@ -434,16 +424,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public List<GridLayoutItem> GetGridLayoutItems(string accountNo, string gridName)
-        {
-            throw NotServed();
-        }
-
-        public List<MenuItem> GetMenuItems(string menuName)
-        {
-            throw NotServed();
-        }
-
         public bool IsCourierCallInLocation(string LocationCode, string LocationType)
         {
             throw NotServed();
@@ -455,11 +435,6 @@ namespace PathConnectStandIn
         }
 
         public DateTime? GetCourierNextPickupTime(string LocationCode, string LocationType)
-        {
-            throw NotServed();
-        }
-
-        public int CheckClientServiceByCourierAccount(string AccountNo, string PSC)
         {
             throw NotServed();
         }
@@ -499,51 +474,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public List<AddOn> SearchAddOn(string accountNo, string status, DateTime? startDate, DateTime? endDate)
-        {
-            throw NotServed();
-        }
-
-        public List<Accession> GetAccessions(int processCount)
-        {
-            throw NotServed();
-        }
-
-        public void UpdateStatus(string accessionNo)
-        {
-            throw NotServed();
-        }
-
-        public List<HL7Message> GetHL7Messages(string listenerId, InterfaceDirection direction, string messageType)
-        {
-            throw NotServed();
-        }
-
-        public List<HL7Message> GetHl7MessagesByCount(int count, InterfaceDirection direction, string messageType)
-        {
-            throw NotServed();
-        }
-
-        public void DeleteHL7Message(HL7Message hl7Message, double processedElapsedTimeMs)
-        {
-            throw NotServed();
-        }
-
-        public void UpdateHL7MessageType(HL7Message hl7Message, string messageType)
-        {
-            throw NotServed();
-        }
-
-        public PatientRelation GetPatientRelationForInterface(string listenerId, string intfRelation, string relationshipType)
-        {
-            throw NotServed();
-        }
-
-        public InterfaceBillingType GetBillingTypeForInterface(string listenerId, string intfBillType)
-        {
-            throw NotServed();
-        }
-
         public void RemoveRequisitionFromManifest(RequisitionSearchResult requisition)
         {
             throw NotServed();
@@ -579,37 +509,12 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public CustomPanelList GetCustomPanelsByAccount(string account)
-        {
-            throw NotServed();
-        }
-
-        public int InsertCustomPanel(CustomPanel newPanel, string currentUser)
-        {
-            throw NotServed();
-        }
-
         public bool PostRequisitionAutoAccession(Requisition requisition)
         {
             throw NotServed();
         }
 
         public byte[] GetAbnDocument(Abn abn)
-        {
-            throw NotServed();
-        }
-
-        public void UpdateCustomPanel(CustomPanel customPanel, string currentUser, bool activeFlag)
-        {
-            throw NotServed();
-        }
-
-        public void InsertCustomPanelTest(CustomPanel customPanel, string testCode)
-        {
-            throw NotServed();
-        }
-
-        public void RemoveCustomPanelTest(CustomPanel customPanel, string testCode)
         {
             throw NotServed();
         }
