@@ -594,11 +594,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public byte[] GetAbnDocument(Abn abn)
-        {
-            throw NotServed();
-        }
-
         public void UpdateCustomPanel(CustomPanel customPanel, string currentUser, bool activeFlag)
         {
             throw NotServed();
@@ -625,31 +620,6 @@ namespace PathConnectStandIn
         }
 
         public List<ManifestTestComponentsTz> GetManifestTestComponentsTz(string manifestId, string testCode, string transportZone)
-        {
-            throw NotServed();
-        }
-
-        public List<ReportSearchResults> SearchReports(string accountNo, string ssn, string doctorCode, DateTime? startDate, DateTime? endDate)
-        {
-            throw NotServed();
-        }
-
-        public List<ReportSearchResults> SearchPendingReports(string accountNo, string ssn, string doctorCode, DateTime? startDate, DateTime? endDate)
-        {
-            throw NotServed();
-        }
-
-        public List<ReportDeliveryCounts> GetReportDeliveryQueueCounts(string accountNo)
-        {
-            throw NotServed();
-        }
-
-        public void SendToInterface(int accessionID, string user_inits, string reportType)
-        {
-            throw NotServed();
-        }
-
-        public void AuditUserAction(AuditAction action, Guid reportGuid, string username)
         {
             throw NotServed();
         }
