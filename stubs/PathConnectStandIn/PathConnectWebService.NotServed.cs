@@ -394,42 +394,12 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public byte[] GetAbnDocument(Abn abn)
-        {
-            throw NotServed();
-        }
-
         public List<MiteTec.Model.TestRule.TestRule> GetTestRules(string testName)
         {
             throw NotServed();
         }
 
         public List<ManifestTestComponentsTz> GetManifestTestComponentsTz(string manifestId, string testCode, string transportZone)
-        {
-            throw NotServed();
-        }
-
-        public List<ReportSearchResults> SearchReports(string accountNo, string ssn, string doctorCode, DateTime? startDate, DateTime? endDate)
-        {
-            throw NotServed();
-        }
-
-        public List<ReportSearchResults> SearchPendingReports(string accountNo, string ssn, string doctorCode, DateTime? startDate, DateTime? endDate)
-        {
-            throw NotServed();
-        }
-
-        public List<ReportDeliveryCounts> GetReportDeliveryQueueCounts(string accountNo)
-        {
-            throw NotServed();
-        }
-
-        public void SendToInterface(int accessionID, string user_inits, string reportType)
-        {
-            throw NotServed();
-        }
-
-        public void AuditUserAction(AuditAction action, Guid reportGuid, string username)
         {
             throw NotServed();
         }
