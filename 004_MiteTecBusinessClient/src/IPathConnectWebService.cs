@@ -4,6 +4,7 @@ using System.ServiceModel;
 using ChargeLookup.Model;
 using MiteTec.Model;
 using MiteTec.Model.Enumerations;
+using MiteTec.Model.Exceptions;
 using PathSys.AbnBuilder.Model;
 
 namespace MiteTec.Business.Service.Contracts
@@ -57,12 +58,15 @@ namespace MiteTec.Business.Service.Contracts
         void DeletePatient(string accountNo, PatientSearchResult patientSearchResult);
 
         [OperationContract]
+        [FaultContract(typeof(DataValidationException))]
         Patient SavePatient(ClientAccount account, Patient patient);
 
         [OperationContract]
+        [FaultContract(typeof(DataValidationException))]
         void MergePatientRecords(string account, string firstname, string lastname, DateTime dob, string sex, string zipcode, string userid);
 
         [OperationContract]
+        [FaultContract(typeof(DataValidationException))]
         List<PatientSearchResult> GetMatchingPatients(string account, string firstname, string lastname, DateTime dob, string sex, string zipcode);
 
         [OperationContract]
