@@ -39,7 +39,7 @@ namespace PathConnectStandIn
                         && (dob == null || p.Dob != null && p.Dob.Value.Date == dob.Value.Date)
                         && (p.LastName ?? "").StartsWith(lastName ?? "", StringComparison.OrdinalIgnoreCase)
                         && (p.FirstName ?? "").StartsWith(firstName ?? "", StringComparison.OrdinalIgnoreCase))
-                    .OrderBy(p => p.LastName).ThenBy(p => p.FirstName)
+                    .OrderBy(p => p.LastName, StringComparer.OrdinalIgnoreCase).ThenBy(p => p.FirstName, StringComparer.OrdinalIgnoreCase)
                     .Select(SearchResult).ToList();
             }
         }
