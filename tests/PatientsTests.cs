@@ -12,7 +12,7 @@ namespace MiteTec.Tests
 {
     /// <summary>
     /// J27 (patients) and J28 (insurance and guarantor editing) through 004's Patients, signed in at
-    /// account 100 of the stand-in's sample data: Jane Doe (111-22-3333, Blue Cross XYZ123456 in
+    /// account 100 of the stand-in's sample data: Jane Doe (111-22-3333, Blue Cross of Illinois (BCIL) XOF100200300 in
     /// force), her duplicate record DOE Jane (A00-00-0001), John Smith (222-33-4444, Medicare ended
     /// 2023-12-31, Blue Cross through his spouse) and, in account 200, Sam Lee.
     /// </summary>
@@ -39,7 +39,7 @@ namespace MiteTec.Tests
                 Ssn = "444-55-6666", LastName = "Brown", FirstName = "Ann", Address1 = "1 Lake Drive", City = "Springfield",
                 State = "IL", ZipCode = "62701", Sex = "F", Dob = new DateTime(1975, 5, 6)
             };
-            patient.PtInsuranceRecords.Add(Insurance("BCB", "BCB000222"));
+            patient.PtInsuranceRecords.Add(Insurance("BCIL", "XOF000222333"));
             return patient;
         }
 
@@ -60,7 +60,7 @@ namespace MiteTec.Tests
 
             _account.AllowMinimumPatientData = true;
             var bySsn = _patients.GetPatientBySsn(_account, "444-55-6666");
-            Assert.Equal(new object[] { 5, "Brown", "BCB000222", true },
+            Assert.Equal(new object[] { 5, "Brown", "XOF000222333", true },
                 new object[] { bySsn.PatientId, bySsn.LastName, bySsn.PtInsuranceRecords.Single().PatientInsuranceId, bySsn.AllowMinimalData });
 
             var found = _patients.SearchPatients(_account, null, "b", null, null, "F", null, null);
@@ -83,7 +83,7 @@ namespace MiteTec.Tests
             _patients.MergePatientRecords("100", "Jane", "Doe", dob, "F", "62701", "LU");
 
             Assert.Equal(new[] { "111-22-3333" }, _patients.GetMatchingPatients("100", "Jane", "Doe", dob, "F", "62701").Select(r => r.Ssn));
-            Assert.Equal(new[] { "XYZ123456", "XYZ000111" },
+            Assert.Equal(new[] { "XOF100200300", "XOF100200111" },
                 _patients.GetPatientBySsn(_account, "111-22-3333").PtInsuranceRecords.Select(i => i.PatientInsuranceId));
         }
 
@@ -106,19 +106,19 @@ namespace MiteTec.Tests
             var jane = _patients.GetPatientBySsn(_account, "111-22-3333");
             var answer = _patients.CheckInsuranceEligibilityDetails(jane, jane.PtInsuranceRecords[0]);
             Assert.Equal(EligibilityResult.Eligible, answer.EligibilityResult);
-            Assert.Equal("Blue Cross policy XYZ123456: covered since 2020-01-01.", answer.EligibilityResultDetails);
+            Assert.Equal("Blue Cross of Illinois policy XOF100200300: covered since 2020-01-01.", answer.EligibilityResultDetails);
 
             var john = _patients.GetPatientBySsn(_account, "222-33-4444");
             answer = _patients.CheckInsuranceEligibilityDetails(john, john.PtInsuranceRecords[0]);
             Assert.Equal(EligibilityResult.NotEligible, answer.EligibilityResult);
-            Assert.Equal("Medicare policy 1EG4TE5MK72: coverage ended on 2023-12-31.", answer.EligibilityResultDetails);
+            Assert.Equal("Medicare Part B Illinois policy 1EG4TE5MK72: coverage ended on 2023-12-31.", answer.EligibilityResultDetails);
         }
 
         [Fact]
         public void J28_AnAddedInsurancePromotedFirstAndTheGuarantorAreSaved()
         {
             var patient = _patients.GetPatientBySsn(_account, "111-22-3333");
-            var medicare = new PatientInsurance { PatientInsuranceId = "1AB2CD3EF45", Payor = new InsurancePayor { PathSysCode = "MCR", Name = "Medicare" },
+            var medicare = new PatientInsurance { PatientInsuranceId = "1AB2CD3EF45", Payor = new InsurancePayor { PathSysCode = "MCIL", Name = "Medicare Part B Illinois", Category = "MC" },
                 Subscriber = new InsuranceSubscriber() };
             _patients.CopyPatientToInsuranceSubscriber(patient, medicare.Subscriber);
             _patients.AddPatientInsuranceRecord(patient, medicare);
@@ -128,7 +128,7 @@ namespace MiteTec.Tests
             _patients.SavePatient(_account, patient);
 
             var saved = _patients.GetPatientBySsn(_account, "111-22-3333");
-            Assert.Equal(new[] { "1AB2CD3EF45", "XYZ123456" }, saved.PtInsuranceRecords.Select(i => i.PatientInsuranceId));
+            Assert.Equal(new[] { "1AB2CD3EF45", "XOF100200300" }, saved.PtInsuranceRecords.Select(i => i.PatientInsuranceId));
             var subscriber = saved.PtInsuranceRecords[0].Subscriber;
             Assert.Equal(new object[] { PatientRelation.Self, "Doe", new DateTime(1980, 4, 12), "5 Elm Street" },
                 new object[] { subscriber.PatientRelationToSubscriber, subscriber.LastName, subscriber.Dob, subscriber.Address1 });
@@ -182,9 +182,9 @@ namespace MiteTec.Tests
         [Fact]
         public void InsurancePriority_MovesOneStep_AndStaysAtTheEnds()
         {
-            var a = Insurance("BCB", "A");
-            var b = Insurance("BCB", "B");
-            var c = Insurance("BCB", "C");
+            var a = Insurance("BCIL", "A");
+            var b = Insurance("BCIL", "B");
+            var c = Insurance("BCIL", "C");
             var records = new List<PatientInsurance> { a, b, c };
 
             _patients.PromoteInsuranceRecordPriority(records, a);
@@ -220,7 +220,7 @@ namespace MiteTec.Tests
             var patient = NewPatient();
             var self = patient.PtInsuranceRecords[0];
             _patients.CopyPatientToInsuranceSubscriber(patient, self.Subscriber);
-            var spouse = Insurance("BCB", "S");
+            var spouse = Insurance("BCIL", "S");
             spouse.Subscriber = new InsuranceSubscriber { PatientRelationToSubscriber = PatientRelation.Spouse, LastName = "Brown", FirstName = "Bob" };
             _patients.CopyPatientAddressToInsuranceSubscriber(patient, spouse.Subscriber);
 

@@ -54,112 +54,7 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public List<InsurancePayor> GetInsurancePayorBySearch(string miteTecCode, string name, string address1, string address2, string city, string state, string zipCode)
-        {
-            throw NotServed();
-        }
-
-        public InsurancePayor GetClientInsurancePayorByMiteTecCode(string accountNo, string miteTecCode)
-        {
-            throw NotServed();
-        }
-
-        public InsurancePayor GetClientInsurancePayorByClientCode(string accountNo, string clientInsuranceCode)
-        {
-            throw NotServed();
-        }
-
-        public List<InsurancePayor> GetClientInsurancePayorBySearch(string accountNo, string miteTecCode, string name, string address1, string address2, string city, string state, string zipCode)
-        {
-            throw NotServed();
-        }
-
-        public Locality GetLocalityFromZipCode(string zipCode)
-        {
-            throw NotServed();
-        }
-
         public EligibilityResult CheckInsuranceEligibility(Patient patient, PatientInsurance ins)
-        {
-            throw NotServed();
-        }
-
-        public IcdCode GetIcd9CodeByCode(string icd9Code, bool leafOnly)
-        {
-            throw NotServed();
-        }
-
-        public IcdCode GetIcd10CodeByCode(string icd10Code, bool leafOnly)
-        {
-            throw NotServed();
-        }
-
-        public List<IcdCode> GetIcd9CodeBySearch(string match, bool leafOnly)
-        {
-            throw NotServed();
-        }
-
-        public List<IcdCode> GetIcd10CodeBySearch(string match, bool leafOnly)
-        {
-            throw NotServed();
-        }
-
-        public IcdCode GetIcd9CodeByDescription(string icd9Code, bool leafOnly)
-        {
-            throw NotServed();
-        }
-
-        public IcdCode GetIcd10CodeByDescription(string icd10Code, bool leafOnly)
-        {
-            throw NotServed();
-        }
-
-        public List<IcdCode> GetLmrpInclusionsIcd9(string cptCode)
-        {
-            throw NotServed();
-        }
-
-        public List<IcdCrosswalkMatch> GetIcd10CodeFromIcd9Code(string icd9Code)
-        {
-            throw NotServed();
-        }
-
-        public List<IcdCode> GetLmrpExclusionsIcd9(string cptCode)
-        {
-            throw NotServed();
-        }
-
-        public List<IcdCode> GetLmrpInclusionsIcd10(string cptCode)
-        {
-            throw NotServed();
-        }
-
-        public List<IcdCode> GetLmrpExclusionsIcd10(string cptCode)
-        {
-            throw NotServed();
-        }
-
-        public Doctor GetDoctorByDoctorCode(string doctorCode)
-        {
-            throw NotServed();
-        }
-
-        public List<Doctor> GetDoctorsByName(string name)
-        {
-            throw NotServed();
-        }
-
-        public Doctor GetDoctorByUpin(string upin)
-        {
-            throw NotServed();
-        }
-
-        public Doctor GetDoctorByNpi(string npi)
-        {
-            throw NotServed();
-        }
-
-        public List<Doctor> GetDoctorByAccountNo(string accountNo)
         {
             throw NotServed();
         }
@@ -350,21 +245,6 @@ namespace PathConnectStandIn
         }
 
         public string InsertClientService(string EventType, DateTime EventDate, string EventTitle, string Requestor, string RequestorPhone, string AccountNo, string PatientName, string AccessionNo, string AccountName, string SSN, string DoctorCode, string DoctorName, string Phlebotomists, string Comment, string PSC_Code, string MessageBody)
-        {
-            throw NotServed();
-        }
-
-        public ClientAccount GetClientAccountByAccountNo(string accountNo)
-        {
-            throw NotServed();
-        }
-
-        public List<ClientAccount> GetClientAccountsByName(string accountName)
-        {
-            throw NotServed();
-        }
-
-        public ClientAccount GetClientAccountByListenerIdAndServicingFacilityCandidates(string listenerId, List<string> servicingFacilityCandidates)
         {
             throw NotServed();
         }
@@ -565,11 +445,6 @@ namespace PathConnectStandIn
         }
 
         public List<MiteTec.Model.TestRule.TestRule> GetTestRules(string testName)
-        {
-            throw NotServed();
-        }
-
-        public Facility GetFacilityByCode(string FacilityCode)
         {
             throw NotServed();
         }
