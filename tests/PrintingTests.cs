@@ -186,7 +186,7 @@ namespace MiteTec.Tests
                 Assert.Contains("Doe" + _mark + ", Jane", page);
                 Assert.Contains("xxx-xx-3333", page);
                 Assert.DoesNotContain("111-22-3333", page);
-                Assert.Contains("John Smith, MD", page);
+                Assert.Contains("SMITH, JOHN", page);
             });
         }
 
