@@ -258,6 +258,65 @@ namespace MiteTec.Tests
             Assert.Equal(before, Directory.GetFiles(PdfOutFolder).Length);
         }
 
+        /// <summary>
+        /// A requisition with specimens: 123456 collected with an order, 123457 collected without
+        /// one, 123458 not collected, and a collected placeholder (NOSPN) container.
+        /// </summary>
+        private Requisition RequisitionWithSpecimens()
+        {
+            var req = Requisition(new DateTime(1980, 4, 12), Order(AccessionType.ClinicalLab, TransportZone.Ambient));
+            req.Orders[0].Test.Department = "CHEM";
+            req.Orders[0].Test.LineSort = "B";
+            var specimens = new[]
+            {
+                new Specimen(new SpecimenContainer { Name = "Red Top", Type = "SERUM", SpecimenCode = "RT" }) { SampleId = 123456, IsCollected = true, ActualCount = 2 },
+                new Specimen(new SpecimenContainer { Name = "Lavender Top", Type = "BLOOD", SpecimenCode = "LT" }) { SampleId = 123457, IsCollected = true, ActualCount = 1 },
+                new Specimen(new SpecimenContainer { Name = "Urine Cup", Type = "URINE", SpecimenCode = "UC" }) { SampleId = 123458 },
+                new Specimen(new SpecimenContainer { Name = "None", Type = "NONE", SpecimenCode = "NOSPN" }) { SampleId = 123459, IsCollected = true }
+            };
+            foreach (var specimen in specimens)
+            {
+                specimen.AccessionType = AccessionType.General;
+                specimen.TransportZone = TransportZone.Ambient;
+                req.Specimens.Add(specimen);
+            }
+            specimens[0].AssignedOrders.Add(new SpecimenOrderedTestAssignment { OrderedTest = req.Orders[0] });
+            return req;
+        }
+
+        [Fact]
+        public void PrintLabelsV3_PrintsOneLabelPerCollectedSpecimen_GoingOnWithoutDymoSettings()
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+
+            var pages = PrintedPages(_mark, new PrintLabelsV3(RequisitionWithSpecimens(), "PDF").PrintDocument);
+
+            Assert.Equal(2, pages.Count);
+            Assert.Contains("Doe" + _mark + ",Jane", pages[0]);
+            Assert.Contains("*123456*", pages[0]);
+            Assert.Contains("TC1", pages[0]);
+            Assert.Contains("Dept: CHEM", pages[0]);
+            Assert.Contains("Red Top", pages[0]);
+            // The second (older layout) label is not read: CUPS's filters turn and clip the pages
+            // after the first of a landscape job (mono's PostScript holds them right); PrintLabels
+            // below reads that layout.
+        }
+
+        [Fact]
+        public void PrintLabels_PrintsOneLabelPerContainerCollected()
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+
+            var pages = PrintedPages(_mark, new PrintLabels(RequisitionWithSpecimens(), "PDF").PrintDocument);
+
+            Assert.Equal(3, pages.Count);
+            Assert.Contains("Red Top", pages[0]);
+            Assert.Contains("Red Top", pages[1]);
+            Assert.Contains("Lavender Top", pages[2]);
+            Assert.All(pages, page => Assert.Contains("R" + _mark, page));
+            Assert.All(pages, page => Assert.Contains("Smith, John", page));
+        }
+
         [Fact]
         public void PrintPlainText_PrintsTheTitleAndEveryLine_OnAsManyPagesAsItTakes()
         {
