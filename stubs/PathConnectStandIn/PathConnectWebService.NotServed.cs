@@ -304,11 +304,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public List<Test> SearchTestsByTestCode(string accountNo, string testCode)
-        {
-            throw NotServed();
-        }
-
         public List<Test> SearchTestsByExternalTestCode(string accountNo, string testCode)
         {
             throw NotServed();
@@ -330,26 +325,6 @@ namespace PathConnectStandIn
         }
 
         public List<Test> SearchTestsByChartable(string accountNo, bool chartable)
-        {
-            throw NotServed();
-        }
-
-        public List<TestAOEQuestion> GetTestAOEQuestions(string testCode)
-        {
-            throw NotServed();
-        }
-
-        public List<TestIcdDefault> GetTestIcdDefaults(string testCode)
-        {
-            throw NotServed();
-        }
-
-        public List<SpecimenContainer> GetSpecimenContainers()
-        {
-            throw NotServed();
-        }
-
-        public List<SpecimenRequirement> GetSpecimenRequirementsByTestCode(string testCode)
         {
             throw NotServed();
         }
@@ -554,21 +529,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public DateTime? GetLastOrderDate(string accountNo, string ssn, string orderedTestCode)
-        {
-            throw NotServed();
-        }
-
-        public DateTime? GetLastOrderDateForResult(string accountNo, string ssn, string resultCode, string resultValue)
-        {
-            throw NotServed();
-        }
-
-        public DateTime? GetLastOrderDateForOrderAndResult(string accountNo, string ssn, string orderedTestCode, string resultCode, string resultValue)
-        {
-            throw NotServed();
-        }
-
         public TestChargeInfo GetTestCharges(ChargeCodeSearchInfo searchInfo)
         {
             throw NotServed();
@@ -610,11 +570,6 @@ namespace PathConnectStandIn
         }
 
         public void RemoveCustomPanelTest(CustomPanel customPanel, string testCode)
-        {
-            throw NotServed();
-        }
-
-        public List<MiteTec.Model.TestRule.TestRule> GetTestRules(string testName)
         {
             throw NotServed();
         }

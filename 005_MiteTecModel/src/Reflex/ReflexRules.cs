@@ -119,6 +119,7 @@ namespace MiteTec.Model.Reflex
     [KnownType(typeof(OrderTrigger))]
     [KnownType(typeof(OrTrigger))]
     [KnownType(typeof(QualitativeResultTrigger))]
+    [KnownType(typeof(TimeSinceLastOrderTrigger))]
     public class ReflexRule : DomainObject
     {
         #region fields and auto properties
