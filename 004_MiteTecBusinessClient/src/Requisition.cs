@@ -2133,11 +2133,11 @@ namespace MiteTec.Business.Client
                         default:
                             break;
                     }
+                }
 
-                    if (!comp && morph && flow && (cyto || fsh || mol))
-                    {
-                        rec = true;
-                    }
+                if (!comp && morph && flow && (cyto || fsh || mol))
+                {
+                    rec = true;
                 }
             }
 
