@@ -165,9 +165,8 @@ namespace MiteTec.Business.Client
         {
             BindingList<Specimen> specimens = requisition.Specimens;
 
-            // The lookup uses the given transportZone, but a new specimen is always created as
-            // Ambient. A later call with a non-Ambient zone therefore finds no match and adds
-            // another specimen.
+            // A specimen of the same container, zone and accession type is counted once more;
+            // otherwise a new one is created in the given zone.
             Specimen returnSpecimen = specimens.Where(s => (s.Container.SpecimenCode == container.SpecimenCode) && (s.TransportZone == transportZone) && (s.AccessionType == accessionType)).FirstOrDefault();
 
             if (returnSpecimen != null)
@@ -178,7 +177,7 @@ namespace MiteTec.Business.Client
             {
                 returnSpecimen = new Specimen(container)
                 {
-                    TransportZone = TransportZone.Ambient,
+                    TransportZone = transportZone,
                     Volume = 0,
                     RecommendedCount = 1,
                     ActualCount = 0,

@@ -312,11 +312,7 @@ namespace MiteTec.Business.Client
                                                     matchingSpecimen.Container.SpecimenCode == req.Container.SpecimenCode &&
                                                     matchingSpecimen.TransportZone == req.TransportZone)
                                                 {
-                                                    // This tests the outer requirement's
-                                                    // AllowCombinedSpecimen for every assignment, not
-                                                    // each assignment's own req. The other volume
-                                                    // recalculations in this class test req/rq instead.
-                                                    if (sr.AllowCombinedSpecimen || Math.Abs(matchingSpecimen.Volume) < .000001)
+                                                    if (req.AllowCombinedSpecimen || Math.Abs(matchingSpecimen.Volume) < .000001)
                                                     {
                                                         matchingSpecimen.Volume += req.RequiredVolume;
                                                     }
