@@ -317,6 +317,125 @@ namespace MiteTec.Tests
             Assert.All(pages, page => Assert.Contains("Smith, John", page));
         }
 
+        /// <summary>
+        /// Three requisitions of account 100 on manifest M + mark, stored in the stand-in: Doe's
+        /// clinical panel with an ambient (RT) specimen (and a frozen one, FZ, when asked), Roe's
+        /// cancelled copy of it, and Poe's refrigerated culture with a STAT order beside it.
+        /// </summary>
+        private Manifest ManifestWithRequisitions(bool frozen)
+        {
+            var specimenId = 1;
+            var reqs = new List<Requisition>();
+            Func<string, string, TransportZone, AccessionType, Requisition> make = (name, status, zone, accessionType) =>
+            {
+                var req = Requisition(new DateTime(1980, 4, 12), Order(accessionType, zone));
+                reqs.Add(req);
+                req.ReqId = "R" + _mark + reqs.Count;
+                req.PlacerOrderId = "PO" + reqs.Count;
+                req.Patient.Mrn = "MRN" + reqs.Count;
+                req.Patient.LastName = name + _mark;
+                req.Status = status;
+                req.ManifestId = "M" + _mark;
+                req.Doctor = _standIn.Data.Doctors.First(d => d.DoctorCode == "D10");
+                _standIn.Data.Requisitions.Add(req);
+                return req;
+            };
+            Action<OrderedTest, string, TransportZone> assign = (order, code, zone) =>
+                order.AssignedSpecimens.Add(new OrderedTestSpecimenAssignment
+                {
+                    Specimen = new Specimen(new SpecimenContainer { Name = code, SpecimenCode = code }) { SampleId = specimenId++, TransportZone = zone, IsCollected = true }
+                });
+            foreach (var name in new[] { "Doe", "Roe" })
+            {
+                var req = make(name, name == "Roe" ? "C" : "A", TransportZone.Ambient, AccessionType.ClinicalLab);
+                req.Orders[0].Test.TestName = "Basic panel";
+                assign(req.Orders[0], "RT", TransportZone.Ambient);
+                if (frozen)
+                {
+                    assign(req.Orders[0], "FZ", TransportZone.Frozen);
+                }
+            }
+            var culture = make("Poe", "A", TransportZone.Refrigerated, AccessionType.MicroBiology);
+            culture.Orders[0].Test.TestName = "Urine culture";
+            assign(culture.Orders[0], "UC", TransportZone.Refrigerated);
+            culture.Orders.Add(new OrderedTest(culture)
+            {
+                Test = new Test { TestCode = "TC9", TestName = "Stat culture" },
+                AccessionType = AccessionType.MicroBiology,
+                TransportZone = TransportZone.Refrigerated,
+                Priority = TestPriority.Stat,
+                AOEPrompts = new BindingList<OrderedTestAOEPrompt>()
+            });
+            assign(culture.Orders[1], "UC", TransportZone.Refrigerated);
+            return new Manifest
+            {
+                ManifestId = "M" + _mark,
+                ManifestDateTime = new DateTime(2024, 3, 1),
+                Requisitions = new Requisitions().SearchRequisitionsByManifestId("100", null, "M" + _mark, true)
+            };
+        }
+
+        [Fact]
+        public void PrintManifest_ListsTheManifestsRequisitions_WithTheirTests_TaggingTheCancelledOne()
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+            var manifest = ManifestWithRequisitions(false);
+
+            var pages = PrintedPages(_mark, new PrintManifest(Account(), manifest, "PDF", "Standard Report").PrintDocument);
+
+            var page = Assert.Single(pages);
+            Assert.Contains("Manifest List", page);
+            Assert.Contains("M" + _mark, page);
+            Assert.Contains("Ambient: Ambient/Refrigerated", page);
+            Assert.Contains("_____ Basic panel", page);
+            Assert.Contains("_____ Urine culture", page);
+            Assert.Contains("_____ Stat culture", page);
+            Assert.Contains("R" + _mark + "2 (Cancelled)", page);
+            // Sorted by name: Doe, Poe, Roe; each row with its MRN, physician and order id.
+            var names = new[] { "DOE", "POE", "ROE" }.Select(n => page.IndexOf(n + _mark + ", JANE")).ToList();
+            Assert.True(names[0] >= 0 && names[0] < names[1] && names[1] < names[2]);
+            Assert.Contains("Smith, John", page);
+            Assert.Contains("MRN1", page);
+            Assert.Contains("PO1", page);
+        }
+
+        [Theory]
+        [InlineData("Ordering Provider")]
+        [InlineData("Patient Name")]
+        public void PrintManifest_SortedReports_PrintEachRowsFieldsOnOneLine(string manifestSetting)
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+            var manifest = ManifestWithRequisitions(false);
+
+            var page = Assert.Single(PrintedPages(_mark, new PrintManifest(Account(), manifest, "PDF", manifestSetting).PrintDocument));
+
+            foreach (var row in new[] { "1", "2", "3" })
+            {
+                var line = page.Split('\n').Single(l => l.Contains("MRN" + row));
+                Assert.Contains("Smith, John", line);
+                Assert.Contains("PO" + row, line);
+            }
+        }
+
+        [Fact]
+        public void PrintBagInsert_CountsRequisitionsAndSpecimensByType_AndPrintsOneSheetPerBag()
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+            var manifest = ManifestWithRequisitions(true);
+
+            var bagInsert = new PrintBagInsert(Account(), manifest, "PDF", "Standard Report", 2);
+
+            // Doe's and Roe's panels each count once ambient and once frozen; the STAT order is
+            // left out.
+            Assert.Equal("Clin 2/F 2;  Mic 1;  ", bagInsert.ManifestReqCounts());
+            Assert.Equal("Clin 2/F 2;  Mic 1;  ", bagInsert.ManifestSpecCounts());
+            var pages = PrintedPages("M" + _mark, bagInsert.PrintDocument);
+            Assert.Equal(2, pages.Count);
+            Assert.Contains("*M" + _mark + ".1*", pages[0]);
+            Assert.Contains("*M" + _mark + ".2*", pages[1]);
+            Assert.All(pages, page => Assert.Contains("Clin 2/F 2; Mic 1;", page));
+        }
+
         [Fact]
         public void PrintPlainText_PrintsTheTitleAndEveryLine_OnAsManyPagesAsItTakes()
         {

@@ -1101,9 +1101,6 @@ namespace MiteTec.Business.Client
                 pr.xpos = col4;
                 pr.PrintString(phys);
                 pr.xpos = col5;
-                // ypos is moved up a second time, so the order id prints one line above the other
-                // fields.
-                pr.ypos -= pr.fontheight;
                 pr.PrintString(orderID);
                 pr.Newline();
                 pr.Newline();

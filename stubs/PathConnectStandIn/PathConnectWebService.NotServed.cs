@@ -204,11 +204,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public List<RequisitionSearchResult> SearchRequisitionsByManifestId(string accountNo, string pscCode, string manifestId, bool showSubReqs)
-        {
-            throw NotServed();
-        }
-
         public int GetRequisitionCountByManifestId(string accountNo, string pscCode, string manifestId)
         {
             throw NotServed();
@@ -305,11 +300,6 @@ namespace PathConnectStandIn
         }
 
         public bool PostRequisitionAutoAccession(Requisition requisition)
-        {
-            throw NotServed();
-        }
-
-        public List<ManifestTestComponentsTz> GetManifestTestComponentsTz(string manifestId, string testCode, string transportZone)
         {
             throw NotServed();
         }
