@@ -36,20 +36,20 @@ namespace MiteTec.Business.Client
             }
 
             var localTimeZone = TimeZoneInfo.Local;
-            // The zone label follows whether daylight saving is in effect now, not at the input
-            // time, so a date on the other side of a switch gets the current label.
-            if (localTimeZone.IsDaylightSavingTime(DateTime.Now.ToLocalTime()))
-            {
-                currentUserTimeZoneValue = EnumUtil<TimeZoneDesignations>.GetEnumValueStringFromDescription(localTimeZone.DaylightName, true);
-            }
-            else
-            {
-                currentUserTimeZoneValue = EnumUtil<TimeZoneDesignations>.GetEnumValueStringFromDescription(localTimeZone.StandardName, true);
-            }
-
             // ConvertTime throws if the Kind does not match the source zone, and the checks above
             // keep the two aligned.
             var userTimeZoneDateTime = TimeZoneInfo.ConvertTime(inputDateTime, inputDateTimeZone, localTimeZone);
+
+            // The zone label follows whether daylight saving is in effect at the time shown. mono
+            // names zones by abbreviation ("CDT"), which is then the label itself.
+            if (localTimeZone.IsDaylightSavingTime(userTimeZoneDateTime))
+            {
+                currentUserTimeZoneValue = EnumUtil<TimeZoneDesignations>.GetEnumValueStringFromDescription(localTimeZone.DaylightName, true) ?? Designation(localTimeZone.DaylightName);
+            }
+            else
+            {
+                currentUserTimeZoneValue = EnumUtil<TimeZoneDesignations>.GetEnumValueStringFromDescription(localTimeZone.StandardName, true) ?? Designation(localTimeZone.StandardName);
+            }
 
             string dateValue = userTimeZoneDateTime.ToShortDateString();
             string timeValueWithoutSec = userTimeZoneDateTime.ToShortTimeString();
@@ -66,6 +66,14 @@ namespace MiteTec.Business.Client
             else
                 return string.Empty;
 }
+
+        /// <summary>
+        /// The zone name when it is itself a designation (an abbreviation such as "CDT"), else null.
+        /// </summary>
+        private static string Designation(string zoneName)
+        {
+            return Enum.IsDefined(typeof(TimeZoneDesignations), zoneName) ? zoneName : null;
+        }
 
         /// <summary>
         /// Treats the input as Central time whatever its Kind, so a value already in Utc or Local

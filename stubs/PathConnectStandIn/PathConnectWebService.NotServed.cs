@@ -224,86 +224,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public CumulativeRptClinical GetCumulativeRptClinicalByPatient(string Test_Code, DateTime ResultDateFrom, DateTime ResultDateTo, string Account_No, string SSN)
-        {
-            throw NotServed();
-        }
-
-        public CumulativeRptClinical GetCumulativeRptClinicalByPhys(string Test_Code, DateTime ResultDateFrom, DateTime ResultDateTo, string Account_No, string Phys_Code)
-        {
-            throw NotServed();
-        }
-
-        public CumulativeRptClinical GetCumulativeRptClinicalByAccount(string Test_Code, DateTime ResultDateFrom, DateTime ResultDateTo, string Account_No)
-        {
-            throw NotServed();
-        }
-
-        public List<SurgicalResult> GetCumulativeRptSurgicalByPatient(string Procedure_Name, DateTime ProcedureDateFrom, DateTime ProcedureDateTo, string SSN, string Account_No)
-        {
-            throw NotServed();
-        }
-
-        public List<SurgicalResult> GetCumulativeRptSurgicalByPhys(string Procedure_Name, DateTime ProcedureDateFrom, DateTime ProcedureDateTo, string Account_No, string Phys_Code)
-        {
-            throw NotServed();
-        }
-
-        public List<SurgicalResult> GetCumulativeRptSurgicalByAccount(string Procedure_Name, DateTime ProcedureDateFrom, DateTime ProcedureDateTo, string Account_No)
-        {
-            throw NotServed();
-        }
-
-        public List<CytologyResult> GetCumulativeRptCytoPapByPatient(string Diagnosis, DateTime ProcedureDateFrom, DateTime ProcedureDateTo, string SSN, string Account_No)
-        {
-            throw NotServed();
-        }
-
-        public List<CytologyResult> GetCumulativeRptCytoPapByPhys(string Diagnosis, DateTime ProcedureDateFrom, DateTime ProcedureDateTo, string Account_No, string Phys_Code)
-        {
-            throw NotServed();
-        }
-
-        public List<CytologyResult> GetCumulativeRptCytoPapByAccount(string Diagnosis, DateTime ProcedureDateFrom, DateTime ProcedureDateTo, string Account_No)
-        {
-            throw NotServed();
-        }
-
-        public List<CytologyPapTotals> GetCumulativeRptCytoPapTotByAccount(string Diagnosis, DateTime ProcedureDateFrom, DateTime ProcedureDateTo, string Account_No)
-        {
-            throw NotServed();
-        }
-
-        public List<CytologyPapTotals> GetCumulativeRptCytoPapTotByAll(string Diagnosis, DateTime ProcedureDateFrom, DateTime ProcedureDateTo, string Account_No)
-        {
-            throw NotServed();
-        }
-
-        public List<CytologyResult> GetCumulativeRptCytoDNAByPatient(bool Test_HPV, bool Test_HPV16, bool Test_HPV18, bool Test_HPVO, bool Test_HSV, bool Test_Gonorrhoeae, bool Test_Chlamydia, bool Test_DTEX, bool Test_CERF, string Test_Result, DateTime ProcedureDateFrom, DateTime ProcedureDateTo, string SSN, string Account_No)
-        {
-            throw NotServed();
-        }
-
-        public List<CytologyResult> GetCumulativeRptCytoDNAByPhys(bool Test_HPV, bool Test_HPV16, bool Test_HPV18, bool Test_HPVO, bool Test_HSV, bool Test_Gonorrhoeae, bool Test_Chlamydia, bool Test_DTEX, bool Test_CERF, string Test_Result, DateTime ProcedureDateFrom, DateTime ProcedureDateTo, string Account_No, string Phys_Code)
-        {
-            throw NotServed();
-        }
-
-        public List<CytologyResult> GetCumulativeRptCytoDNAByAccount(bool Test_HPV, bool Test_HPV16, bool Test_HPV18, bool Test_HPVO, bool Test_HSV, bool Test_Gonorrhoeae, bool Test_Chlamydia, bool Test_DTEX, bool Test_CERF, string Test_Result, DateTime ProcedureDateFrom, DateTime ProcedureDateTo, string Account_No)
-        {
-            throw NotServed();
-        }
-
-        public List<CytologyDNATotals> GetCumulativeRptCytoDNATotByAccount(bool Test_HPV, bool Test_HPV16, bool Test_HPV18, bool Test_HPVO, bool Test_HSV, bool Test_Gonorrhoeae, bool Test_Chlamydia, bool Test_DTEX, bool Test_CERF, string Test_Result, DateTime ProcedureDateFrom, DateTime ProcedureDateTo, string Account_No)
-        {
-            throw NotServed();
-        }
-
-        public List<CytologyDNATotals> GetCumulativeRptCytoDNATotByAll(bool Test_HPV, bool Test_HPV16, bool Test_HPV18, bool Test_HPVO, bool Test_HSV, bool Test_Gonorrhoeae, bool Test_Chlamydia, bool Test_DTEX, bool Test_CERF, string Test_Result, DateTime ProcedureDateFrom, DateTime ProcedureDateTo, string Account_No)
-        {
-            throw NotServed();
-        }
-
         public List<Test> SearchTestsByTestCode(string accountNo, string testCode)
         {
             throw NotServed();
@@ -419,21 +339,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public List<ChargesReportItem> GetNewChargesByAccount(string accountNo, BillingType billMethod)
-        {
-            throw NotServed();
-        }
-
-        public List<ChargesReportItem> GetChargesByAccountByDate(string accountNo, BillingType billMethod, DateTime fromDate, DateTime toDate, bool byProcedureDate)
-        {
-            throw NotServed();
-        }
-
-        public void AcceptCharges(string accountNo, BillingType billMethod)
-        {
-            throw NotServed();
-        }
-
         public List<GridLayoutItem> GetGridLayoutItems(string accountNo, string gridName)
         {
             throw NotServed();
@@ -444,37 +349,7 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public bool IsCourierCallInLocation(string LocationCode, string LocationType)
-        {
-            throw NotServed();
-        }
-
-        public DateTime? GetCourierCutoffTime(string LocationCode, string LocationType)
-        {
-            throw NotServed();
-        }
-
-        public DateTime? GetCourierNextPickupTime(string LocationCode, string LocationType)
-        {
-            throw NotServed();
-        }
-
         public int CheckClientServiceByCourierAccount(string AccountNo, string PSC)
-        {
-            throw NotServed();
-        }
-
-        public List<CourierSchedule> GetCourierSchedule(bool IsCallInLocation, string LocationCode, string LocationType)
-        {
-            throw NotServed();
-        }
-
-        public List<ComplianceProblemInfo> ValidateClinicalTestsForRequisition(Requisition Requisition, bool overrideModifiers)
-        {
-            throw NotServed();
-        }
-
-        public List<ComplianceProblemInfo> ValidateClinicalTests(IList<Test> tests, IList<IcdCode> icdCodes, string codingSystem)
         {
             throw NotServed();
         }
@@ -565,16 +440,6 @@ namespace PathConnectStandIn
         }
 
         public DateTime? GetLastOrderDateForOrderAndResult(string accountNo, string ssn, string orderedTestCode, string resultCode, string resultValue)
-        {
-            throw NotServed();
-        }
-
-        public TestChargeInfo GetTestCharges(ChargeCodeSearchInfo searchInfo)
-        {
-            throw NotServed();
-        }
-
-        public IList<TestChargeInfo> GetTestChargesForRequisition(Requisition requisition)
         {
             throw NotServed();
         }
