@@ -158,10 +158,10 @@ namespace MiteTec.Tests
         public void ComplianceCheck_ReportsEachClinicalTestWhoseDiagnosesDoNotSupportIt()
         {
             var check = new ComplianceCheck();
-            var tests = new[] { Test("GLU", "82947"), Test("LIPID", "80061") };
+            var tests = new[] { Test("A1C", "83036"), Test("GLU", "82947") };
             var problem = check.ValidateClinicalTests(tests, new IcdCode[] { new Icd10Code { Code = "Z00.00" } }, "I10").Single();
             Assert.Equal(ComplianceProblemType.MedNecExc, problem.ProblemType);
-            Assert.Equal("GLU", problem.TestCode1);
+            Assert.Equal("A1C", problem.TestCode1);
             Assert.True(problem.AllowMedicareABN);
             Assert.Equal(ComplianceProblemType.MedNecInc, check.ValidateClinicalTests(tests, new IcdCode[] { new Icd10Code { Code = "R51.9" } }, "I10").Single().ProblemType);
             Assert.Empty(check.ValidateClinicalTests(tests, new IcdCode[] { new Icd10Code { Code = "E11.9" } }, "I10"));
@@ -169,12 +169,12 @@ namespace MiteTec.Tests
 
             var requisition = Requisition("BCBS");
             requisition.IcdCodes = new BindingList<IcdCode> { new Icd10Code { Code = "R51.9" } };
-            Order(requisition, Test("GLU", "82947"));
-            var pathology = Order(requisition, Test("GLU2", "82947"));
+            Order(requisition, Test("A1C", "83036"));
+            var pathology = Order(requisition, Test("A1C2", "83036"));
             pathology.Test.AccessionType = AccessionType.SurgicalPathology;
-            var supported = Order(requisition, Test("GLU3", "82947"));
+            var supported = Order(requisition, Test("A1C3", "83036"));
             supported.IcdCodes = new BindingList<IcdCode> { new Icd10Code { Code = "E11.9" } };
-            Assert.Equal(new[] { "GLU" }, check.ValidateClinicalTestsForRequisition(requisition).Select(p => p.TestCode1));
+            Assert.Equal(new[] { "A1C" }, check.ValidateClinicalTestsForRequisition(requisition).Select(p => p.TestCode1));
         }
 
         [Fact]

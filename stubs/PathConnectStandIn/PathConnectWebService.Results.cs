@@ -431,7 +431,7 @@ namespace PathConnectStandIn
         {
             var codes = icdCodes.Select(c => c.Code).ToList();
             Func<List<StandInLmrpCode>, List<string>> listed = lmrp => lmrp
-                .Where(l => l.CptCode == cptCode && l.IcdCode.CodingSystem == codingSystem).Select(l => l.IcdCode.Code).ToList();
+                .Where(l => l.CptCode == cptCode && l.CodingSystem == codingSystem).Select(l => l.IcdCode).ToList();
             var excluded = listed(_data.LmrpExclusions).Intersect(codes).ToList();
             if (excluded.Count > 0)
             {
