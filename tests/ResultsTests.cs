@@ -20,7 +20,7 @@ namespace MiteTec.Tests
     {
         private static readonly DateTime From = new DateTime(2024, 1, 1), To = new DateTime(2024, 12, 31);
         private readonly StandIn _standIn;
-        private readonly string _tz = Environment.GetEnvironmentVariable("TZ");
+        private readonly string _tz = Environment.GetEnvironmentVariable("TZ"), _tzDir = Environment.GetEnvironmentVariable("TZDIR");
 
         public ResultsTests()
         {
@@ -33,12 +33,14 @@ namespace MiteTec.Tests
         public void Dispose()
         {
             _standIn.Dispose();
+            Environment.SetEnvironmentVariable("TZDIR", _tzDir);
             SetLocalZone(_tz);
         }
 
         /// <summary>
         /// mono finds "Central Standard Time" only in a TZDIR folder that holds it (.ci/run makes
-        /// one); without it, a copy of America/Chicago under that name in a temporary folder.
+        /// one); without it, a copy of America/Chicago under that name in a temporary folder, while
+        /// the test runs.
         /// </summary>
         private static void ProvideCentralTimeZone()
         {
