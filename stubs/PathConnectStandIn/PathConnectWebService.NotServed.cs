@@ -209,26 +209,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public string InsertClientService(string EventType, DateTime EventDate, string EventTitle, string Requestor, string RequestorPhone, string AccountNo, string PatientName, string AccessionNo, string AccountName, string SSN, string DoctorCode, string DoctorName, string Phlebotomists, string Comment, string PSC_Code, string MessageBody)
-        {
-            throw NotServed();
-        }
-
-        public List<GridLayoutItem> GetGridLayoutItems(string accountNo, string gridName)
-        {
-            throw NotServed();
-        }
-
-        public List<MenuItem> GetMenuItems(string menuName)
-        {
-            throw NotServed();
-        }
-
-        public int CheckClientServiceByCourierAccount(string AccountNo, string PSC)
-        {
-            throw NotServed();
-        }
-
         public List<Manifest> GetManifestsBySearch(string accountNo, string pscCode, AccessionType? accessionType, DateTime? fromDate, DateTime? toDate, bool openOnly)
         {
             throw NotServed();
@@ -245,51 +225,6 @@ namespace PathConnectStandIn
         }
 
         public void UpdateManifestStatus(string accountNo, string pscCode, string manifestId, string status)
-        {
-            throw NotServed();
-        }
-
-        public List<AddOn> SearchAddOn(string accountNo, string status, DateTime? startDate, DateTime? endDate)
-        {
-            throw NotServed();
-        }
-
-        public List<Accession> GetAccessions(int processCount)
-        {
-            throw NotServed();
-        }
-
-        public void UpdateStatus(string accessionNo)
-        {
-            throw NotServed();
-        }
-
-        public List<HL7Message> GetHL7Messages(string listenerId, InterfaceDirection direction, string messageType)
-        {
-            throw NotServed();
-        }
-
-        public List<HL7Message> GetHl7MessagesByCount(int count, InterfaceDirection direction, string messageType)
-        {
-            throw NotServed();
-        }
-
-        public void DeleteHL7Message(HL7Message hl7Message, double processedElapsedTimeMs)
-        {
-            throw NotServed();
-        }
-
-        public void UpdateHL7MessageType(HL7Message hl7Message, string messageType)
-        {
-            throw NotServed();
-        }
-
-        public PatientRelation GetPatientRelationForInterface(string listenerId, string intfRelation, string relationshipType)
-        {
-            throw NotServed();
-        }
-
-        public InterfaceBillingType GetBillingTypeForInterface(string listenerId, string intfBillType)
         {
             throw NotServed();
         }
@@ -319,37 +254,7 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public CustomPanelList GetCustomPanelsByAccount(string account)
-        {
-            throw NotServed();
-        }
-
-        public int InsertCustomPanel(CustomPanel newPanel, string currentUser)
-        {
-            throw NotServed();
-        }
-
         public bool PostRequisitionAutoAccession(Requisition requisition)
-        {
-            throw NotServed();
-        }
-
-        public byte[] GetAbnDocument(Abn abn)
-        {
-            throw NotServed();
-        }
-
-        public void UpdateCustomPanel(CustomPanel customPanel, string currentUser, bool activeFlag)
-        {
-            throw NotServed();
-        }
-
-        public void InsertCustomPanelTest(CustomPanel customPanel, string testCode)
-        {
-            throw NotServed();
-        }
-
-        public void RemoveCustomPanelTest(CustomPanel customPanel, string testCode)
         {
             throw NotServed();
         }
@@ -360,31 +265,6 @@ namespace PathConnectStandIn
         }
 
         public List<ManifestTestComponentsTz> GetManifestTestComponentsTz(string manifestId, string testCode, string transportZone)
-        {
-            throw NotServed();
-        }
-
-        public List<ReportSearchResults> SearchReports(string accountNo, string ssn, string doctorCode, DateTime? startDate, DateTime? endDate)
-        {
-            throw NotServed();
-        }
-
-        public List<ReportSearchResults> SearchPendingReports(string accountNo, string ssn, string doctorCode, DateTime? startDate, DateTime? endDate)
-        {
-            throw NotServed();
-        }
-
-        public List<ReportDeliveryCounts> GetReportDeliveryQueueCounts(string accountNo)
-        {
-            throw NotServed();
-        }
-
-        public void SendToInterface(int accessionID, string user_inits, string reportType)
-        {
-            throw NotServed();
-        }
-
-        public void AuditUserAction(AuditAction action, Guid reportGuid, string username)
         {
             throw NotServed();
         }
