@@ -354,51 +354,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public Requisition GetRequisitionByReqId(string accountNo, string reqId)
-        {
-            throw NotServed();
-        }
-
-        public DateTime? GetRequisitionLastUpdated(string accountNo, string reqId)
-        {
-            throw NotServed();
-        }
-
-        public Requisition GetRequisitionByAccountNoAndPlacerOrderId(string accountNo, string placerOrderId)
-        {
-            throw NotServed();
-        }
-
-        public Requisition SaveRequisition(Requisition requisition, bool saveInvalidReq)
-        {
-            throw NotServed();
-        }
-
-        public void CancelRequisition(string accountNo, string reqId, string UserName)
-        {
-            throw NotServed();
-        }
-
-        public List<RequisitionSearchResult> SearchRequisitionsByQuery(string accountNo, string pscCode, string status, DateTime? fromReqDate, DateTime? toReqDate, AccessionType? accessionType, TransportZone? transportZone, string ssn, string mrn, bool showSubReqs)
-        {
-            throw NotServed();
-        }
-
-        public List<RequisitionSearchResult> SearchRequisitionsByManifestId(string accountNo, string pscCode, string manifestId, bool showSubReqs)
-        {
-            throw NotServed();
-        }
-
-        public int GetRequisitionCountByManifestId(string accountNo, string pscCode, string manifestId)
-        {
-            throw NotServed();
-        }
-
-        public List<RequisitionSearchResult> SearchRequisitionsForDate(string accountNo, string pscCode, DateTime orderDate, bool showSubReqs)
-        {
-            throw NotServed();
-        }
-
         public string InsertClientService(string EventType, DateTime EventDate, string EventTitle, string Requestor, string RequestorPhone, string AccountNo, string PatientName, string AccessionNo, string AccountName, string SSN, string DoctorCode, string DoctorName, string Phlebotomists, string Comment, string PSC_Code, string MessageBody)
         {
             throw NotServed();
@@ -479,26 +434,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public List<Manifest> GetManifestsBySearch(string accountNo, string pscCode, AccessionType? accessionType, DateTime? fromDate, DateTime? toDate, bool openOnly)
-        {
-            throw NotServed();
-        }
-
-        public Manifest GetManifestByManifestId(string accountNo, string pscCode, string manifestId)
-        {
-            throw NotServed();
-        }
-
-        public Manifest GetOpenManifest(string accountNo, string pscCode, AccessionType accessionType)
-        {
-            throw NotServed();
-        }
-
-        public void UpdateManifestStatus(string accountNo, string pscCode, string manifestId, string status)
-        {
-            throw NotServed();
-        }
-
         public List<AddOn> SearchAddOn(string accountNo, string status, DateTime? startDate, DateTime? endDate)
         {
             throw NotServed();
@@ -544,16 +479,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public void RemoveRequisitionFromManifest(RequisitionSearchResult requisition)
-        {
-            throw NotServed();
-        }
-
-        public void AddRequisitionToManifest(RequisitionSearchResult requisition)
-        {
-            throw NotServed();
-        }
-
         public DateTime? GetLastOrderDate(string accountNo, string ssn, string orderedTestCode)
         {
             throw NotServed();
@@ -589,11 +514,6 @@ namespace PathConnectStandIn
             throw NotServed();
         }
 
-        public bool PostRequisitionAutoAccession(Requisition requisition)
-        {
-            throw NotServed();
-        }
-
         public byte[] GetAbnDocument(Abn abn)
         {
             throw NotServed();
@@ -620,11 +540,6 @@ namespace PathConnectStandIn
         }
 
         public Facility GetFacilityByCode(string FacilityCode)
-        {
-            throw NotServed();
-        }
-
-        public List<ManifestTestComponentsTz> GetManifestTestComponentsTz(string manifestId, string testCode, string transportZone)
         {
             throw NotServed();
         }
