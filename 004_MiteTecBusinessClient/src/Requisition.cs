@@ -1519,7 +1519,7 @@ namespace MiteTec.Business.Client
                     // Matches on code only, whatever the coding system.
                     if (order.IcdCodes[i].Code == icd.Code)
                     {
-                        order.IcdCodes.RemoveAt(i);
+                        order.IcdCodes.RemoveAt(i--);
                     }
 
                     if (order.DiagnosisType.Equals(diagType))
