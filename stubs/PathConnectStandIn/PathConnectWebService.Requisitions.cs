@@ -5,6 +5,7 @@
 // computed from the stored requisitions.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.ServiceModel;
 using MiteTec.Model;
@@ -148,7 +149,7 @@ namespace PathConnectStandIn
                     {
                         order.AccessionNumber = accessionNo;
                     }
-                    stored.AccessionNumbers = stored.AccessionNumbers ?? new System.ComponentModel.BindingList<string>();
+                    stored.AccessionNumbers = stored.AccessionNumbers ?? new BindingList<string>();
                     stored.AccessionNumbers.Add(accessionNo);
                 }
                 if (orders.Count > 0)
