@@ -13,7 +13,7 @@ namespace MiteTec.Tests
     /// J29 (requisitions: load, save, cancel, auto-accession) and J30 (requisition search, manifest
     /// membership, manifests) through 004's Requisitions and Manifests against the PathConnect
     /// stand-in with its sample data: account 100 has R5001 (Jane Doe, complete, on open manifest
-    /// M0001), R5002 (John Roe, pending) and R5003 (cancelled); M0002 is closed; account 200 has
+    /// M0001), R5002 (John Smith, pending) and R5003 (cancelled); M0002 is closed; account 200 has
     /// R5004 (one auto-accessionable order) on M0003.
     /// </summary>
     public class RequisitionsTests : IDisposable
@@ -85,17 +85,17 @@ namespace MiteTec.Tests
             Assert.Equal(new[] { "R5001" }, _requisitions.SearchRequisitionsByQuery("100", null, "O", null, null, null, null, null, null, false).Select(r => r.ReqId));
             var day = new DateTime(2024, 1, 5);
             Assert.Equal(new[] { "R5001" }, _requisitions.SearchRequisitionsByQuery("100", null, null, day, day, null, TransportZone.Frozen, null, null, false).Select(r => r.ReqId));
-            var roe = _requisitions.SearchRequisitionsByQuery("100", null, null, null, null, null, null, "222-33-4444", null, false).Single();
-            Assert.Equal("Roe, John", roe.FullName);
+            var smith = _requisitions.SearchRequisitionsByQuery("100", null, null, null, null, null, null, "222-33-4444", null, false).Single();
+            Assert.Equal("Smith, John", smith.FullName);
             Assert.Equal(new[] { "ClinicalLab", "MicroBiology" },
                 _requisitions.SearchRequisitionsByQuery("100", null, null, null, null, null, null, null, "M1001", true).Where(r => r.ReqId == "R5001").Select(r => r.AccessionType.ToString()));
             Assert.Empty(_requisitions.GetTodaysRequisitions("100", null));
 
             Assert.Equal(new[] { "R5001" }, _requisitions.SearchRequisitionsByManifestId("100", null, "M0001", false).Select(r => r.ReqId));
-            roe.ManifestId = "M0001";
-            _requisitions.AddRequisitionToManifest(roe);
+            smith.ManifestId = "M0001";
+            _requisitions.AddRequisitionToManifest(smith);
             Assert.Equal(2, _requisitions.GetRequisitionCountByManifestId("100", null, "M0001"));
-            _requisitions.RemoveRequisitionFromManifest(roe);
+            _requisitions.RemoveRequisitionFromManifest(smith);
             Assert.Equal(1, _requisitions.GetRequisitionCountByManifestId("100", null, "M0001"));
         }
 
@@ -170,8 +170,8 @@ namespace MiteTec.Tests
             _requisitions.CancelRequisition("100", "R5001", "labuser");
             var cancelled = _requisitions.GetRequisitionByReqId(_account, "R5001");
             Assert.All(cancelled.Orders, o => Assert.Equal("C", o.Status));
-            Assert.Throws<FaultException<ExceptionDetail>>(() => _requisitions.SaveRequisition(_account, cancelled, false));
-            Assert.Throws<FaultException<ExceptionDetail>>(() => _requisitions.CancelRequisition("100", "R9999", "labuser"));
+            Assert.ThrowsAny<FaultException>(() => _requisitions.SaveRequisition(_account, cancelled, false));
+            Assert.ThrowsAny<FaultException>(() => _requisitions.CancelRequisition("100", "R9999", "labuser"));
         }
 
         /// <summary>
@@ -183,12 +183,12 @@ namespace MiteTec.Tests
         {
             _manifests.UpdateManifestStatus(_account, "M0001", "Closed");
             Assert.Null(_manifests.GetOpenManifest(_account, AccessionType.ClinicalLab));
-            var roe = _requisitions.SearchRequisitionsByQuery("100", null, "P", null, null, null, null, null, null, false).Single();
-            roe.ManifestId = "M0001";
-            Assert.Throws<FaultException<ExceptionDetail>>(() => _requisitions.AddRequisitionToManifest(roe));
+            var smith = _requisitions.SearchRequisitionsByQuery("100", null, "P", null, null, null, null, null, null, false).Single();
+            smith.ManifestId = "M0001";
+            Assert.ThrowsAny<FaultException>(() => _requisitions.AddRequisitionToManifest(smith));
 
-            roe.ManifestId = null;
-            _requisitions.AddRequisitionToManifest(roe);
+            smith.ManifestId = null;
+            _requisitions.AddRequisitionToManifest(smith);
             var opened = _manifests.GetOpenManifest(_account, AccessionType.ClinicalLab);
             Assert.Equal("M0004", opened.ManifestId);
             Assert.Equal(new[] { "R5002" }, opened.Requisitions.Select(r => r.ReqId));

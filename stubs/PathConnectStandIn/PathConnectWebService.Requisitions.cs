@@ -1,7 +1,7 @@
 // Stand-in for the PathConnect web service and its SiteMinder sign-in page, which can't be had here.
 // This file: the requisition and manifest operations, over StandInData.Requisitions and
-// StandInData.Manifests. A location is given as an account number or, when that is null, a PSC
-// code; either must be one of the signed-in user's. Search rows and manifest test components are
+// StandInData.Manifests. A location is given as a PSC code or, when that is null, an account
+// number; either must be one of the signed-in user's. Search rows and manifest test components are
 // computed from the stored requisitions.
 using System;
 using System.Collections.Generic;
@@ -262,7 +262,7 @@ namespace PathConnectStandIn
         /// </summary>
         public List<Manifest> GetManifestsBySearch(string accountNo, string pscCode, AccessionType? accessionType, DateTime? fromDate, DateTime? toDate, bool openOnly)
         {
-            var location = RequireLocation(accountNo, pscCode);
+            var location = LocationCode(accountNo, pscCode);
             lock (_data)
             {
                 var from = (fromDate ?? DateTime.Today).Date;
@@ -280,7 +280,7 @@ namespace PathConnectStandIn
         /// </summary>
         public Manifest GetManifestByManifestId(string accountNo, string pscCode, string manifestId)
         {
-            var location = RequireLocation(accountNo, pscCode);
+            var location = LocationCode(accountNo, pscCode);
             lock (_data)
             {
                 var manifest = _data.Manifests.FirstOrDefault(m => m.LocationCode == location && m.ManifestId == manifestId);
@@ -294,7 +294,7 @@ namespace PathConnectStandIn
         /// </summary>
         public Manifest GetOpenManifest(string accountNo, string pscCode, AccessionType accessionType)
         {
-            var location = RequireLocation(accountNo, pscCode);
+            var location = LocationCode(accountNo, pscCode);
             lock (_data)
             {
                 var manifest = OpenManifest(location, accessionType);
@@ -307,7 +307,7 @@ namespace PathConnectStandIn
         /// </summary>
         public void UpdateManifestStatus(string accountNo, string pscCode, string manifestId, string status)
         {
-            var location = RequireLocation(accountNo, pscCode);
+            var location = LocationCode(accountNo, pscCode);
             lock (_data)
             {
                 var manifest = _data.Manifests.FirstOrDefault(m => m.LocationCode == location && m.ManifestId == manifestId);
@@ -366,7 +366,7 @@ namespace PathConnectStandIn
         /// </summary>
         private List<RequisitionSearchResult> SearchRows(string accountNo, string pscCode, bool showSubReqs, Func<Requisition, bool> match)
         {
-            var location = RequireLocation(accountNo, pscCode);
+            var location = LocationCode(accountNo, pscCode);
             lock (_data)
             {
                 var rows = new List<RequisitionSearchResult>();
@@ -451,21 +451,12 @@ namespace PathConnectStandIn
         }
 
         /// <summary>
-        /// The location code: the account number, or the PSC code when no account is given; a
-        /// fault unless it is one of the signed-in user's.
+        /// The location code: the PSC code when one is given, else the account number; a fault
+        /// unless it is one of the signed-in user's.
         /// </summary>
-        private string RequireLocation(string accountNo, string pscCode)
+        private string LocationCode(string accountNo, string pscCode)
         {
-            if (!string.IsNullOrEmpty(accountNo))
-            {
-                RequireAccount(accountNo);
-                return accountNo;
-            }
-            if (!CurrentUser().PscCodes.Contains(pscCode))
-            {
-                throw new FaultException(string.Format("PSC {0} is not one of this user's PSCs.", pscCode));
-            }
-            return pscCode;
+            return RequireLocation(accountNo, pscCode) ? pscCode : accountNo;
         }
 
         /// <summary>
