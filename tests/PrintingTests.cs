@@ -399,6 +399,25 @@ namespace MiteTec.Tests
             Assert.Contains("PO1", page);
         }
 
+        [Fact]
+        public void PrintManifest_RequisitionsWithAFrozenComponent_PrintAgainInTheFrozenSection_CancelledOnesToo()
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+            var manifest = ManifestWithRequisitions(true);
+
+            var text = string.Join("\f", PrintedPages(_mark, new PrintManifest(Account(), manifest, "PDF", "Standard Report").PrintDocument));
+
+            // Doe's panel and Roe's cancelled one print in the Ambient/Refrigerated section, then
+            // once more under the Frozen heading with their frozen component; the printing ends.
+            var frozen = text.IndexOf("Ambient: Frozen");
+            Assert.True(frozen > text.IndexOf("Ambient: Ambient/Refrigerated"));
+            Assert.Contains("_____ Basic panel (TC1)", text.Substring(frozen));
+            foreach (var name in new[] { "DOE", "ROE" })
+            {
+                Assert.Equal(2, text.Split(new[] { name + _mark }, StringSplitOptions.None).Length - 1);
+            }
+        }
+
         [Theory]
         [InlineData("Ordering Provider")]
         [InlineData("Patient Name")]

@@ -544,11 +544,11 @@ namespace MiteTec.Business.Client
 
                         foreach (var t in orderedTests)                          
                         {
-                            var frozenSpecimenCodes = FindAmbientOrderedTests(manifestTestComponentsTz, reqId, t);
+                            var frozenSpecimenCodes = FindAmbientOrderedTests(manifestTestComponentsTz, _currReqSearchResult.ReqId, t);
                             // A test that has frozen components is still printed here with its
                             // non-frozen component codes, and the requisition is flagged so a
                             // Frozen copy is queued after this group.
-                            if (FindFrozenOrderedTests(manifestTestComponentsTz, reqId, t).Count > 0)    
+                            if (FindFrozenOrderedTests(manifestTestComponentsTz, _currReqSearchResult.ReqId, t).Count > 0)    
                             {
                                 frozenCriteriaExist = true;                     //printed below
 
@@ -611,9 +611,8 @@ namespace MiteTec.Business.Client
                         if (frozenCriteriaExist)
                         {
                             var searchResult = DeepCopy(_currReqSearchResult);         //save a _currReqSearchResult.AccessionTypeText
-                            // The copy gets TransportZone.Ambient, which is used below to find
-                            // where the Ambient entries end.
-                            searchResult.TransportZone = TransportZone.Ambient;        //UPDATE the KEY
+                            // The copy gets TransportZone.Frozen, so it prints in the Frozen section.
+                            searchResult.TransportZone = TransportZone.Frozen;         //UPDATE the KEY
 
                             int idx = 0;
                             bool needsInsert = false;
@@ -672,7 +671,7 @@ namespace MiteTec.Business.Client
                         //TESTS
                         foreach (var t in orderedTests)
                         {
-                            var frozenSpecimenCodes = FindFrozenOrderedTests(manifestTestComponentsTz, reqId, t);
+                            var frozenSpecimenCodes = FindFrozenOrderedTests(manifestTestComponentsTz, _currReqSearchResult.ReqId, t);
                             // Tests without frozen components still print in the Frozen section,
                             // without a specimen code list.
                             if (frozenSpecimenCodes.Count > 0)                 //an ambient orderedtest list of zero is possible
@@ -848,8 +847,7 @@ namespace MiteTec.Business.Client
         private static List<string> FindFrozenOrderedTests
             (IEnumerable<ManifestTestComponentsTz> manifestTestComponentsTz, string reqId, string test)
         {
-            // Matches by requisition id, zone "F" and exact test description; reqId here already
-            // carries " (Cancelled)" for cancelled requisitions, so those match nothing.
+            // Matches by requisition id, zone "F" and exact test description.
             return manifestTestComponentsTz.Where(x => (x.ReqId.Equals(reqId) &&
                                                         x.TransportZone == "F" &&
                                                         (x.TestDescription.Equals(test)))).Select(x => x.ComponentTest).ToList();

@@ -94,14 +94,10 @@ namespace MiteTec.Model
             {
                 string description;
                 // Ambient and Refrigerated are shown together as one combined
-                // "Ambient/Refrigerated" style label; Frozen shows as empty text.
+                // "Ambient/Refrigerated" style label.
                 if(TransportZone == TransportZone.Ambient || TransportZone == TransportZone.Refrigerated)
                 {
                     description = string.Format("{0}/{1}", EnumUtil<TransportZone>.GetEnumAsString(TransportZone.Ambient), EnumUtil<TransportZone>.GetEnumAsString(TransportZone.Refrigerated));
-                }
-                else if (TransportZone == TransportZone.Frozen)
-                {
-                    description = string.Empty;
                 }
                 else
                 {
