@@ -195,6 +195,8 @@ namespace MiteTec.Tests
             Assert.Equal(new[] { a, c, b }, records);
             _patients.DemoteInsuranceRecordPriority(records, a);
             Assert.Equal(new[] { c, a, b }, records);
+            _patients.DemoteInsuranceRecordPriority(records, Insurance("BCIL", "D"));
+            Assert.Equal(new[] { c, a, b }, records);
         }
 
         [Fact]

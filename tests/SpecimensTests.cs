@@ -94,6 +94,7 @@ namespace MiteTec.Tests
             Assert.Empty(culture.AssignedSpecimens);
             var cup = handler.GetSpecimenContainers().Single(c => c.SpecimenCode == "CUP");
             var open = handler.GetAssignableOrdersForSpecimenContainer(cup, requisition.Orders);
+            Assert.Empty(handler.GetAssignableOrdersForSpecimenContainer(requisition.Specimens.Single().Container, requisition.Orders));
             Assert.Equal(new[] { culture }, open.Select(o => o.OrderedTest));
 
             var newCup = handler.AddSpecimen(cup, TransportZone.Refrigerated, requisition, AccessionType.MicroBiology);

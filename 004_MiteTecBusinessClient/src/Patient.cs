@@ -198,9 +198,8 @@ namespace MiteTec.Business.Client
             if (ptInsuranceRecords != null && currentInsurance != null)
             {
                 int currentIndex = ptInsuranceRecords.IndexOf(currentInsurance);
-                // A record that is not in the list (-1) passes this test and gets newIndex 0;
-                // SetInsuranceRecordIndex then removes nothing and inserts it at the front.
-                if (currentIndex < ptInsuranceRecords.Count - 1)
+                // The last record is already the lowest priority; a missing record (index -1) is left out.
+                if (currentIndex >= 0 && currentIndex < ptInsuranceRecords.Count - 1)
                 {
                     SetInsuranceRecordIndex(ptInsuranceRecords, currentInsurance, currentIndex + 1);
                 }

@@ -787,10 +787,8 @@ namespace MiteTec.Business.Client
                     // each unlinked component is offered.
                     if (order.Test.SpecimenRequirements.Count > 0 && order.AssignedSpecimens.Count == 0)
                     {
-                        // FindAll never returns null, so an order with no requirement for this
-                        // container is still added with an empty list.
                         List<SpecimenRequirement> existingReqs = order.Test.SpecimenRequirements.FindAll(delegate(SpecimenRequirement sr) { return sr.Container.SpecimenCode == container.SpecimenCode; });
-                        if (existingReqs != null)
+                        if (existingReqs.Count > 0)
                         {
                             results.Add(new AssignableOrder(order, null, existingReqs));
                         }
@@ -802,7 +800,7 @@ namespace MiteTec.Business.Client
                             if (component.SpecimenRequirements.Count > 0 && !order.AssignedSpecimens.Any(asp => asp.TestComponent == component))
                             {
                                 List<SpecimenRequirement> existingReqs = component.SpecimenRequirements.FindAll(delegate(SpecimenRequirement sr) { return sr.Container.SpecimenCode == container.SpecimenCode; });
-                                if (existingReqs != null)
+                                if (existingReqs.Count > 0)
                                 {
                                     results.Add(new AssignableOrder(order, component, existingReqs));
                                 }
