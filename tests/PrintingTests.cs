@@ -319,8 +319,9 @@ namespace MiteTec.Tests
 
         /// <summary>
         /// Three requisitions of account 100 on manifest M + mark, stored in the stand-in: Doe's
-        /// clinical panel with an ambient (RT) specimen (and a frozen one, FZ, when asked), Roe's
-        /// cancelled copy of it, and Poe's refrigerated culture with a STAT order beside it.
+        /// clinical panel with an ambient (RT) specimen (and, when asked, a frozen order with a
+        /// frozen specimen, FZ), Roe's cancelled copy of it (its panel with the FZ specimen), and
+        /// Poe's refrigerated culture with a STAT order beside it.
         /// </summary>
         private Manifest ManifestWithRequisitions(bool frozen)
         {
@@ -352,7 +353,17 @@ namespace MiteTec.Tests
                 assign(req.Orders[0], "RT", TransportZone.Ambient);
                 if (frozen)
                 {
-                    assign(req.Orders[0], "FZ", TransportZone.Frozen);
+                    var order = req.Orders[0];
+                    if (name == "Doe")
+                    {
+                        order = new OrderedTest(req)
+                        {
+                            Test = new Test { TestCode = "TC2", TestName = "Frozen panel" }, AccessionType = AccessionType.ClinicalLab,
+                            TransportZone = TransportZone.Frozen, AOEPrompts = new BindingList<OrderedTestAOEPrompt>()
+                        };
+                        req.Orders.Add(order);
+                    }
+                    assign(order, "FZ", TransportZone.Frozen);
                 }
             }
             var culture = make("Poe", "A", TransportZone.Refrigerated, AccessionType.MicroBiology);
@@ -407,11 +418,13 @@ namespace MiteTec.Tests
 
             var text = string.Join("\f", PrintedPages(_mark, new PrintManifest(Account(), manifest, "PDF", "Standard Report").PrintDocument));
 
-            // Doe's panel and Roe's cancelled one print in the Ambient/Refrigerated section, then
-            // once more under the Frozen heading with their frozen component; the printing ends.
+            // Doe's requisition (an ambient and a frozen order) and Roe's cancelled one print in the
+            // Ambient/Refrigerated section, then once more under the Frozen heading with their frozen
+            // component; the printing ends.
             var frozen = text.IndexOf("Ambient: Frozen");
             Assert.True(frozen > text.IndexOf("Ambient: Ambient/Refrigerated"));
             Assert.Contains("_____ Basic panel (TC1)", text.Substring(frozen));
+            Assert.Contains("_____ Frozen panel (TC2)", text.Substring(frozen));
             foreach (var name in new[] { "DOE", "ROE" })
             {
                 Assert.Equal(2, text.Split(new[] { name + _mark }, StringSplitOptions.None).Length - 1);

@@ -109,7 +109,7 @@ namespace MiteTec.Tests
             Assert.Equal("M0001", _manifests.GetOpenManifest(_account, AccessionType.ClinicalLab).ManifestId);
 
             var components = _manifests.GetManifestTestComponentsTz("M0001", null, null);
-            Assert.Equal(new[] { "CBC LAV A", "VITD SST F", "UCUL UCUP R" }, components.Select(c => c.TestCode + " " + c.SpecimenCode + " " + c.TransportZone));
+            Assert.Equal(new[] { "CBC NOSPN A", "VITD NOSPN F", "UCUL UCUP R" }, components.Select(c => c.TestCode + " " + c.SpecimenCode + " " + c.TransportZone));
             Assert.Equal(new[] { "VITD" }, _manifests.GetManifestTestComponentsTz("M0001", null, "F").Select(c => c.TestCode));
         }
 

@@ -393,7 +393,10 @@ namespace PathConnectStandIn
                 AccountNo = requisition.AccountNo, PscCode = requisition.PscCode, ReqId = requisition.ReqId,
                 ReqDateTime = requisition.ReqDateTime, CollectedDateTime = requisition.CollectedDateTime,
                 Status = requisition.Status, ManifestId = requisition.ManifestId, AccessionType = accessionType,
-                TransportZone = orders.Aggregate(TransportZone.Unknown, (zone, o) => zone | o.TransportZone),
+                // One zone a row, as the manifest groups it: any Ambient or Refrigerated order puts
+                // the row in that group (its frozen components make the Frozen copy), else the orders' zone.
+                TransportZone = orders.Select(o => o.TransportZone)
+                    .OrderBy(z => z == TransportZone.Ambient || z == TransportZone.Refrigerated ? 0 : 1).FirstOrDefault(),
                 Ssn = requisition.Ssn, Mrn = requisition.Mrn,
                 LastName = patient == null ? null : patient.LastName, FirstName = patient == null ? null : patient.FirstName,
                 DoctorName = requisition.Doctor == null ? null : requisition.Doctor.Name,
