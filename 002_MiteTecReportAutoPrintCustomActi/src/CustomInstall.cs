@@ -51,6 +51,7 @@ namespace MiteTec.ReportAutoPrint.CustomActions
                 licenseAcceptenceForm.ShowDialog();
                 if (licenseAcceptenceForm.LicenseAccepted)
                 {
+                    licenseAcceptenceForm.Dispose();
                     // Perform customizations via a config form.
                     ConfigureOptions configOptionsForm = new ConfigureOptions();
                     if (configOptionsForm.ShowDialog() == DialogResult.OK)
@@ -68,17 +69,17 @@ namespace MiteTec.ReportAutoPrint.CustomActions
                     else
                     {
                         configOptionsForm.Dispose();
-                        // On cancel, base.Install is never called, so nothing is installed and a
-                        // rollback is requested.
-                        base.Rollback(stateSaver);
+                        // On cancel, base.Install is never called, so nothing is installed and the
+                        // install is aborted (Windows Installer then rolls it back).
+                        throw new InstallException("The service options were cancelled.");
                     }
                 }
                 else
                 {
                     licenseAcceptenceForm.Dispose();
-                    // Declining the license leaves the install the same way a cancelled options
+                    // Declining the license aborts the install the same way a cancelled options
                     // form does.
-                    base.Rollback(stateSaver);
+                    throw new InstallException("The license was declined.");
                 }
             }
         }
@@ -190,7 +191,7 @@ namespace MiteTec.ReportAutoPrint.CustomActions
         {
             // Clean up trace files from the installation folder.
             _appfolder = Context.Parameters["INSTALLDIR"];
-            // Contains is tested against the full path, so any file in the folder whose path
+            // Contains is tested against the file name, so any file in the folder whose name
             // includes "trace" anywhere is deleted, not just *.trace files.
             RemoveFiles(_appfolder, "trace");
 
@@ -204,7 +205,7 @@ namespace MiteTec.ReportAutoPrint.CustomActions
                 // Only files directly in the folder are scanned; subfolders are left alone.
                 foreach (var file in Directory.GetFiles(appFolder))
                 {
-                    if (file.Contains(match))
+                    if (Path.GetFileName(file).Contains(match))
                     {
                         File.Delete(file);
                     }

@@ -36,93 +36,102 @@ namespace MiteTec.Printing.Utility
             int expectedDevModeSize = CalculateFileSize(hDevMode, devMode);
             _logger.Log(LogLevel.Trace, "expectedDevModeSize is " + expectedDevModeSize);
 
-            byte[] savedDevMode;
-            // Let's try the expected bin file
-            string setting = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, inputFileName);
-            _logger.Log(LogLevel.Trace, "Preparing to load savedDevStream. Using " + setting);
-
-
-            bool loadAnotherFile = false;
-            // FileMode.Open throws if the file is missing, so a missing primary file never reaches
-            // the fallback list.
-            using (Stream savedDevStream = new FileStream(setting, FileMode.Open, FileAccess.Read))
+            try
             {
-                savedDevMode = new byte[savedDevStream.Length];
-                savedDevStream.Read(savedDevMode, 0, (int)savedDevMode.Length);
-                savedDevStream.Close();
-            }
-            _logger.Log(LogLevel.Trace, "Finished loading savedDevStream.");
-            _logger.Log(LogLevel.Trace, "SavedDevMode: " + savedDevMode.Length);
-            _logger.Log(LogLevel.Trace, "ExpectedDevMode: " + expectedDevModeSize);
+                byte[] savedDevMode;
+                // Let's try the expected bin file
+                string setting = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, inputFileName);
+                _logger.Log(LogLevel.Trace, "Preparing to load savedDevStream. Using " + setting);
 
 
-            // A length mismatch usually means the file came from a different driver, so it must
-            // not be written over this DEVMODE block.
-            if (savedDevMode.Length != expectedDevModeSize) 
-            {
-                _logger.Log(LogLevel.Trace, "Sizes don't match");
-                _logger.Log(LogLevel.Error,
-                    $"{inputFileName} has an unexpected file size. Expected {expectedDevModeSize}, Actual {savedDevMode.Length}");
-                
-                // Let's try some other bin files
-                var myBinFiles = ConfigurationManager.AppSettings["DymoBinFiles"];
-                // A missing DymoBinFiles key makes myBinFiles null and Split throws. Entries are
-                // not trimmed, so spaces after commas stay part of the file name.
-                var binArray = myBinFiles.Split(',');
-                var binList = new List<string>(binArray);
-                
-                foreach (var nextBinFile in binList)
+                bool loadAnotherFile = false;
+                // FileMode.Open throws if the file is missing, so a missing primary file never reaches
+                // the fallback list.
+                using (Stream savedDevStream = new FileStream(setting, FileMode.Open, FileAccess.Read))
                 {
-                    // Once a match is applied, the rest of the list is skipped, but the loop still
-                    // runs to the end.
-                    if (!loadAnotherFile)
+                    savedDevMode = new byte[savedDevStream.Length];
+                    savedDevStream.Read(savedDevMode, 0, (int)savedDevMode.Length);
+                    savedDevStream.Close();
+                }
+                _logger.Log(LogLevel.Trace, "Finished loading savedDevStream.");
+                _logger.Log(LogLevel.Trace, "SavedDevMode: " + savedDevMode.Length);
+                _logger.Log(LogLevel.Trace, "ExpectedDevMode: " + expectedDevModeSize);
+
+
+                // A length mismatch usually means the file came from a different driver, so it must
+                // not be written over this DEVMODE block.
+                if (savedDevMode.Length != expectedDevModeSize) 
+                {
+                    _logger.Log(LogLevel.Trace, "Sizes don't match");
+                    _logger.Log(LogLevel.Error,
+                        $"{inputFileName} has an unexpected file size. Expected {expectedDevModeSize}, Actual {savedDevMode.Length}");
+                
+                    // Let's try some other bin files
+                    var myBinFiles = ConfigurationManager.AppSettings["DymoBinFiles"];
+                    // A missing DymoBinFiles key makes myBinFiles null and Split throws. Entries are
+                    // not trimmed, so spaces after commas stay part of the file name.
+                    var binArray = myBinFiles.Split(',');
+                    var binList = new List<string>(binArray);
+                
+                    foreach (var nextBinFile in binList)
                     {
-                        _logger.Log(LogLevel.Trace, "Preparing to load savedDevStream. Using " + nextBinFile);
-                        string settingTemp = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, nextBinFile);
-                        // A missing fallback file throws here and ends the whole search.
-                        using (Stream savedDevStream = new FileStream(settingTemp, FileMode.Open, FileAccess.Read))
+                        // Once a match is applied, the rest of the list is skipped, but the loop still
+                        // runs to the end.
+                        if (!loadAnotherFile)
                         {
-                            savedDevMode = new byte[savedDevStream.Length];
-                            savedDevStream.Read(savedDevMode, 0, (int)savedDevMode.Length);
-                            savedDevStream.Close();
-                        }
-                        _logger.Log(LogLevel.Trace, "Found SavedDevMode: " + savedDevMode.Length);
-                        // Set loadAnotherFile to true if we got the right match
-                        if (savedDevMode.Length == expectedDevModeSize) 
-                        {
-                            _logger.Log(LogLevel.Trace, "Matches ExpectedDevMode");
-                            _logger.Log(LogLevel.Trace, "Using this file instead - " + nextBinFile);
-                            loadAnotherFile = true;
-                            for (int i = 0; i < savedDevMode.Length; i++)
-                                Marshal.WriteByte(hDevModePtr, i, savedDevMode[i]);
-                            _logger.Log(LogLevel.Trace, "Done looping through settings");
+                            _logger.Log(LogLevel.Trace, "Preparing to load savedDevStream. Using " + nextBinFile);
+                            string settingTemp = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, nextBinFile);
+                            // A missing fallback file throws here and ends the whole search.
+                            using (Stream savedDevStream = new FileStream(settingTemp, FileMode.Open, FileAccess.Read))
+                            {
+                                savedDevMode = new byte[savedDevStream.Length];
+                                savedDevStream.Read(savedDevMode, 0, (int)savedDevMode.Length);
+                                savedDevStream.Close();
+                            }
+                            _logger.Log(LogLevel.Trace, "Found SavedDevMode: " + savedDevMode.Length);
+                            // Set loadAnotherFile to true if we got the right match
+                            if (savedDevMode.Length == expectedDevModeSize) 
+                            {
+                                _logger.Log(LogLevel.Trace, "Matches ExpectedDevMode");
+                                _logger.Log(LogLevel.Trace, "Using this file instead - " + nextBinFile);
+                                loadAnotherFile = true;
+                                for (int i = 0; i < savedDevMode.Length; i++)
+                                    Marshal.WriteByte(hDevModePtr, i, savedDevMode[i]);
+                                _logger.Log(LogLevel.Trace, "Done looping through settings");
+                            }
                         }
                     }
+                    // If nothing matched, savedDevMode holds the last file tried, so the message
+                    // reports that file's size.
+                    if (!loadAnotherFile)
+                    {
+                        throw new Exception(
+                            $"{setting} has an unexpected file size and I could not find a different match. Expected {expectedDevModeSize}, Actual {savedDevMode.Length}");
+                    }
                 }
-                // If nothing matched, savedDevMode holds the last file tried, so the message
-                // reports that file's size.
-                if (!loadAnotherFile)
+                else
                 {
-                    throw new Exception(
-                        $"{setting} has an unexpected file size and I could not find a different match. Expected {expectedDevModeSize}, Actual {savedDevMode.Length}");
+                    _logger.Log(LogLevel.Trace, "Sizes match");
+                    loadAnotherFile = true;
+
+                    for (int i = 0; i < savedDevMode.Length; i++)
+                        Marshal.WriteByte(hDevModePtr, i, savedDevMode[i]);
+                    _logger.Log(LogLevel.Trace, "Done looping through settings");
                 }
             }
-            else
+            catch
             {
-                _logger.Log(LogLevel.Trace, "Sizes match");
-                loadAnotherFile = true;
-
-                for (int i = 0; i < savedDevMode.Length; i++)
-                    Marshal.WriteByte(hDevModePtr, i, savedDevMode[i]);
-                _logger.Log(LogLevel.Trace, "Done looping through settings");
+                Win32Api.GlobalUnlock(hDevMode);
+                Win32Api.GlobalFree(hDevMode);
+                throw;
             }
 
 
             _logger.Log(LogLevel.Trace, "Done with getting settings. Unlocking and cleaning up...");
 
             // Unlock before SetHdevmode so the handle is not locked while it is read. Free only
-            // after that, because SetHdevmode copies from the handle. An exception above skips all
-            // three calls and leaks the handle.
+            // after that, because SetHdevmode copies from the handle. An exception above unlocks and
+            // frees the handle before it leaves.
             Win32Api.GlobalUnlock(hDevMode);
             printerSettings.SetHdevmode(hDevMode);
             Win32Api.GlobalFree(hDevMode);
@@ -135,12 +144,21 @@ namespace MiteTec.Printing.Utility
             var hDevModePtr = Win32Api.GlobalLock(hDevMode);
             var devMode = (DEVMODE)Marshal.PtrToStructure(hDevModePtr, typeof(DEVMODE));
             int size = CalculateFileSize(hDevMode, devMode);
-            using (FileStream fileStream = new FileStream(outputFilePath, FileMode.Create)) {
-                // Writes exactly the byte count the load side checks against, so a saved file
-                // reloads on the same driver.
-                for (int i = 0; i < size; i++) {
-                    fileStream.WriteByte(Marshal.ReadByte(hDevModePtr, i));
+            try
+            {
+                using (FileStream fileStream = new FileStream(outputFilePath, FileMode.Create)) {
+                    // Writes exactly the byte count the load side checks against, so a saved file
+                    // reloads on the same driver.
+                    for (int i = 0; i < size; i++) {
+                        fileStream.WriteByte(Marshal.ReadByte(hDevModePtr, i));
+                    }
                 }
+            }
+            catch
+            {
+                Win32Api.GlobalUnlock(hDevMode);
+                Win32Api.GlobalFree(hDevMode);
+                throw;
             }
             Win32Api.GlobalUnlock(hDevMode);
             Win32Api.GlobalFree(hDevMode);

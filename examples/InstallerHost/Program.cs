@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Configuration.Install;
 using System.Linq;
-using System.Reflection;
 using MiteTec.ReportAutoPrint.CustomActions;
 
 namespace InstallerHost
@@ -29,15 +28,8 @@ namespace InstallerHost
                 switch (args.Length > 0 ? args[0] : "")
                 {
                     case "install":
+                        // A declined licence or cancelled options throw an InstallException: nothing is written.
                         installer.Install(state);
-                        // CustomInstall sets _username only on the path that calls base.Install; on a
-                        // declined licence or cancelled options it calls base.Rollback and leaves it null,
-                        // and then .NET would not raise OnAfterInstall either.
-                        if (typeof(CustomInstall).GetField("_username", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(installer) == null)
-                        {
-                            Console.WriteLine("Install rolled back: licence declined or options cancelled; nothing written.");
-                            break;
-                        }
                         Raise(installer, "OnAfterInstall", state);
                         Console.WriteLine("Installed: service configuration written in {0}.", installer.Context.Parameters["INSTALLDIR"]);
                         break;
