@@ -132,6 +132,15 @@ namespace MiteTec.Tests
         }
 
         [Fact]
+        public void ARowWhoseReportIsNotFound_IsNotReleased()
+        {
+            _standIn.Data.Reports.RemoveAll(r => r.AccessionID == 1001);
+            _reports.SaveReports(new[] { Queued(1001) }, _folder, true);
+            Assert.Empty(SavedFiles());
+            Assert.NotNull(Queued(1001).ReportQueueID);
+        }
+
+        [Fact]
         public void FileName_TakesTheReportDate_WhenTheRowHasNoProcedureDate()
         {
             var row = Queued(1002);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -7,6 +8,7 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.ServiceModel;
+using System.Threading;
 using MiteTec.Business.Client;
 using MiteTec.Business.Service.Contracts;
 using MiteTec.Model;
@@ -91,6 +93,21 @@ namespace MiteTec.Tests
             Assert.False(SignIn("labuser", "wrong"));
             Assert.Null(UserAccess.CurrentUser.SessionId);
             Assert.Null(UserAccess.CurrentUser.UserInfo);
+        }
+
+        [Fact]
+        public void SignInsAtOnceEachGetTheirOwnToken()
+        {
+            var helper = new SilentSiteMinderAuthenticationHelper("labuser", "secret");
+            var tokens = new ConcurrentBag<string>();
+            var threads = Enumerable.Range(0, 4).Select(n => new Thread(() =>
+            {
+                for (var i = 0; i < 10; i++) tokens.Add(helper.GetSessionToken());
+            })).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            Assert.DoesNotContain(null, tokens);
+            Assert.Equal(40, tokens.Distinct().Count());
         }
 
         [Fact]

@@ -48,22 +48,24 @@ namespace MiteTec.Business.Client
                 fileName = "BlankABN.pdf";
             }
 
+            PDFFile file = null;
             try
             {
                 // The path is built from the application base directory, so the ABNs folder must
                 // be deployed next to the executable.
-                PDFFile file =
+                file =
                     PDFFile.Open(AppDomain.CurrentDomain.BaseDirectory + @"\ABNs\" + fileName);
 
                 file.SerialNumber = "YOUR-PDFRENDER4NET-SERIAL";
                 file.Print(printerSettings1); // Print to default printer
-
-                // Dispose is skipped if Print throws, because it is not in a finally block.
-                file.Dispose();
             }
             catch (Exception ex)
             {
                 _logger.Error(ex, "Exception printing ABN's");
+            }
+            finally
+            {
+                file?.Dispose();
             }
         }
 
@@ -78,20 +80,26 @@ namespace MiteTec.Business.Client
                 PageScaling = PageScaling.Fit
             };
 
+            MemoryStream pdfStream = null;
+            PDFFile file = null;
             try
             {
                 // A null pdfDocument makes the MemoryStream constructor throw, which is caught and
                 // logged here rather than reaching the caller.
-                PDFFile file = PDFFile.Open(new MemoryStream(pdfDocument));
+                pdfStream = new MemoryStream(pdfDocument);
+                file = PDFFile.Open(pdfStream);
 
                 file.SerialNumber = "YOUR-PDFRENDER4NET-SERIAL";
                 file.Print(printerSettings1);
-
-                file.Dispose();
             }
             catch (Exception ex)
             {
                 _logger.Error(ex, "Exception printing ABN's");
+            }
+            finally
+            {
+                file?.Dispose();
+                pdfStream?.Close();
             }
         }
     }

@@ -83,26 +83,26 @@ namespace MiteTec.Business.Client {
             };
 
             foreach (var report in reports) {
+                PDFFile pdfFile = null;
                 try {
 
                     // The stream is read-only over the whole PDF byte array, so the printer
                     // library cannot alter the report bytes.
                     pdfStream = new MemoryStream(report.PDF, 0, report.PDF.Length, false);
 
-                    var pdfFile = PDFFile.Open(pdfStream);
+                    pdfFile = PDFFile.Open(pdfStream);
                     // The serial number must be set before Print is called.
                     pdfFile.SerialNumber = PdfView4NetSerialNo;
                     printSettings.DocumentName = $"{report.AccessionNo}-{report.ReportType}";
 
                     pdfFile.Print(printSettings);
-                    // Dispose is skipped when Print throws; the finally block still closes the
-                    // stream.
-                    pdfFile.Dispose();
                 } catch (Exception ex) {
                     _logger.Error( ex, @"Exception printing report.");
                     // Rethrowing stops the loop, so reports after the failed one are not printed.
                     throw;
                 } finally {
+                    // The document and its stream are released whether or not Print throws.
+                    pdfFile?.Dispose();
                     pdfStream?.Close();
                 }
             }
@@ -141,8 +141,8 @@ namespace MiteTec.Business.Client {
                 // way.
                 string fileName = SaveReport(saveDirectory, reportSearchResult);
                 // A report is released only after its file is written, and only if it is in the
-                // queue. The saved path becomes the delivery ID.
-                if (releaseFromQueue && reportSearchResult.ReportQueueID != null)
+                // queue. The saved path becomes the delivery ID; a row with no report has none.
+                if (releaseFromQueue && reportSearchResult.ReportQueueID != null && fileName.Length > 0)
                     ReportQueueRelease(
                         reportSearchResult.ReportQueueID.Value,
                         null,
@@ -222,18 +222,20 @@ namespace MiteTec.Business.Client {
         }
 
         /// <summary>
-        /// Example: Doe, Jane, 5 Jan 2024, type X, version 1 gives Doe_Jane_20240105_X_1.pdf. Name
-        /// parts are not sanitized for invalid path characters.
+        /// Example: Doe, Jane, 5 Jan 2024, type X, version 1 gives Doe_Jane_20240105_X_1.pdf. A
+        /// character that cannot be in a file name (such as a path separator) becomes "_".
         /// </summary>
         public string CreateFileNameForReport(Report report, DateTime procedureDate)
         {
-            return string.Format(
+            string fileName = string.Format(
                 @"{0}_{1}_{2}_{3}_{4}.pdf",
                 report.LastName,
                 report.FirstName,
                 procedureDate.ToString("yyyyMMdd"),
                 report.ReportType,
                 report.VersionNo);
+            // A backslash separates folders on Windows and, with MONO_IOMAP, under mono too.
+            return string.Join("_", fileName.Replace('\\', '_').Split(Path.GetInvalidFileNameChars()));
         }
     }
 }

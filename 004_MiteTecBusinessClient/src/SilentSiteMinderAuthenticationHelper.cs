@@ -35,26 +35,35 @@ namespace MiteTec.Business.Client
         public event EventHandler LoginDismissed;
 
         /// <summary>
-        /// Each call performs a full login. The token is cleared before and after, so it is never
-        /// cached between calls. The return value is null when no SMSESSION cookie comes back.
+        /// Each call performs a full login. The token is cleared before and after, inside the lock,
+        /// so it is never cached between calls and concurrent calls each get their own login's
+        /// token. The return value is null when no SMSESSION cookie comes back.
         /// </summary>
         public string GetSessionToken()
         {
-            _sessionToken = null;
             lock (_lock)
             {
+                _sessionToken = null;
                 if (_sessionToken == null)
                 {
                     // Step 1 - request the login page
                     var webRequest = (HttpWebRequest)WebRequest.Create(Properties.Settings.Default.SiteMinderLogonURL);
                     // Any status other than 200 on the login page throws ApplicationException from
-                    // GetResponseContent.
+                    // GetResponseContent; the response is closed either way.
                     var webResponse = (HttpWebResponse)webRequest.GetResponse();
-                    var content = GetResponseContent(webResponse);
-                    // The form action is resolved against the scheme, host and port of the final
-                    // URL after redirects, so a relative action works.
-                    var authority = new Uri(webResponse.ResponseUri.GetLeftPart(UriPartial.Authority));
-                    webResponse.Close();
+                    string content;
+                    Uri loginPage;
+                    try
+                    {
+                        content = GetResponseContent(webResponse);
+                        // The form action is resolved against the final URL of the login page after
+                        // redirects, so an absolute or a relative action works.
+                        loginPage = webResponse.ResponseUri;
+                    }
+                    finally
+                    {
+                        webResponse.Close();
+                    }
 
                     // Step 2 - parse the response to get the form's action url
                     var actionUrl = GetFormAction(content);
@@ -69,7 +78,7 @@ namespace MiteTec.Business.Client
                     var form = EncodeForm(formVariables);
 
                     // Step 4 - execute the form POST		
-                    var request = (HttpWebRequest)WebRequest.Create(new Uri(authority, actionUrl));
+                    var request = (HttpWebRequest)WebRequest.Create(new Uri(loginPage, actionUrl));
                     // A cookie container is needed, or HttpWebResponse.Cookies would not be filled
                     // and SMSESSION could not be read.
                     request.CookieContainer = new CookieContainer();
@@ -85,34 +94,40 @@ namespace MiteTec.Business.Client
 
                     formResponse = (HttpWebResponse)request.GetResponse();
 
-                    // A 302 is treated as success here, but GetResponseContent then throws for any
-                    // status other than 200, so only a 200 gets as far as the cookie check.
-                    if (formResponse.StatusCode == HttpStatusCode.Found || formResponse.StatusCode == HttpStatusCode.OK)
+                    try
                     {
-                        var responseData = GetResponseContent(formResponse);
-                        // Writes the full login response body to the trace log.
-                        _logger.Trace(responseData);
-
-                        if (formResponse.Cookies != null)
+                        // A 302 is treated as success here, but GetResponseContent then throws for
+                        // any status other than 200, so only a 200 gets as far as the cookie check.
+                        if (formResponse.StatusCode == HttpStatusCode.Found || formResponse.StatusCode == HttpStatusCode.OK)
                         {
-                            for (var i = 0; String.IsNullOrEmpty(_sessionToken) && i < formResponse.Cookies.Count; i++)
+                            var responseData = GetResponseContent(formResponse);
+                            // Writes the full login response body to the trace log.
+                            _logger.Trace(responseData);
+
+                            if (formResponse.Cookies != null)
                             {
-                                var cookie = formResponse.Cookies[i];
-                                if (cookie.Name == "SMSESSION") _sessionToken = cookie.Value;
+                                for (var i = 0; String.IsNullOrEmpty(_sessionToken) && i < formResponse.Cookies.Count; i++)
+                                {
+                                    var cookie = formResponse.Cookies[i];
+                                    if (cookie.Name == "SMSESSION") _sessionToken = cookie.Value;
+                                }
                             }
                         }
+                        else
+                        {
+                            // Raised when the form POST returns neither 302 nor 200.
+                            LoginDismissed?.Invoke(this, new EventArgs());
+                        }
                     }
-                    else
+                    finally
                     {
-                        // Raised when the form POST returns neither 302 nor 200.
-                        LoginDismissed?.Invoke(this, new EventArgs());
+                        formResponse.Close();
                     }
-                    formResponse.Close();
                 }
+                var sessionToken = _sessionToken;
+                _sessionToken = null;
+                return sessionToken;
             }
-            var sessionToken = _sessionToken;
-            _sessionToken = null;
-            return sessionToken;
         }
 
         /// <summary>
@@ -156,11 +171,11 @@ namespace MiteTec.Business.Client
             var html = new HtmlDocument();
             html.LoadHtml(content);
             // Only a form named "Login" is used. Without one the action is null, and building the
-            // POST URL then fails.
+            // POST URL then fails. A form without an action posts to the login page itself.
             var formNode = html.DocumentNode.Descendants("form").FirstOrDefault(n => n.Attributes["name"] != null && n.Attributes["name"].Value == "Login");
             if (formNode != null)
             {
-                form = formNode.Attributes["action"].Value;
+                form = formNode.GetAttributeValue("action", String.Empty);
             }
             return form;
         }
@@ -173,9 +188,8 @@ namespace MiteTec.Business.Client
             var inputNode = html.DocumentNode.Descendants("input").FirstOrDefault(n => n.Attributes["name"] != null && n.Attributes["name"].Value == fieldName);
             if (inputNode != null)
             {
-                // An input that has no value attribute makes this line throw
-                // NullReferenceException.
-                value = inputNode.Attributes["value"].Value;
+                // An input that has no value attribute sends an empty value.
+                value = inputNode.GetAttributeValue("value", String.Empty);
             }
             return value;
         }

@@ -1,6 +1,6 @@
 // Stand-in for the PathConnect web service and its SiteMinder sign-in page, which can't be had here.
 // This file: the sign-in page. GET serves the SiteMinder login form (form "Login" with SiteMinder's
-// hidden fields); POST checks USER and PASSWORD against the data's users and, when they match,
+// hidden fields, whose action is relative to the page); POST checks USER and PASSWORD against the data's users and, when they match,
 // answers with a new SMSESSION cookie. Wrong credentials get the form again and no cookie.
 using System;
 using System.IO;
@@ -17,7 +17,7 @@ namespace PathConnectStandIn
     /// </summary>
     public class SignInPage
     {
-        public const string FormAction = "/siteminder/login.fcc";
+        public const string FormAction = "login.fcc";
 
         private readonly StandInData _data;
         private readonly Sessions _sessions;
@@ -29,7 +29,7 @@ namespace PathConnectStandIn
             _data = data;
             _sessions = sessions;
             _listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/siteminder/", port));
-            Url = string.Format("http://127.0.0.1:{0}{1}", port, FormAction);
+            Url = string.Format("http://127.0.0.1:{0}/siteminder/{1}", port, FormAction);
         }
 
         /// <summary>
