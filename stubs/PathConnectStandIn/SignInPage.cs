@@ -1,7 +1,8 @@
 // Stand-in for the PathConnect web service and its SiteMinder sign-in page, which can't be had here.
 // This file: the sign-in page. GET serves the SiteMinder login form (form "Login" with SiteMinder's
-// hidden fields, whose action is relative to the page); POST checks USER and PASSWORD against the data's users and, when they match,
-// answers with a new SMSESSION cookie. Wrong credentials get the form again and no cookie.
+// hidden fields, whose action is relative to the page); POST checks USER and PASSWORD against the
+// data's users and, when they match, answers with a new SMSESSION cookie. Wrong credentials get the
+// form again and no cookie.
 using System;
 using System.IO;
 using System.Linq;
