@@ -204,6 +204,17 @@ namespace MiteTec.Tests
         }
 
         [Fact]
+        public void PrintReq_KeepsATestNameThatEndsAtTheLineLimit_OnItsLine()
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+            var req = Requisition(new DateTime(1980, 4, 12), Order(AccessionType.ClinicalLab, TransportZone.Ambient));
+            // "1) " and the name fill the 58 characters of the line.
+            req.Orders[0].Test.TestName = "Comprehensive metabolic panel with estimated filtration";
+
+            Assert.Contains("1) Comprehensive metabolic panel with estimated filtration\n", Assert.Single(PrintReq(req, false)).Replace(" \n", "\n"));
+        }
+
+        [Fact]
         public void PrintReq_PrintsTheAbnBlock_OnlyOnSheetsWithAModifiedMedicareOrder()
         {
             _standIn.SignInAt("labuser", "secret", "100");
@@ -221,6 +232,23 @@ namespace MiteTec.Tests
             Assert.Contains("Test number 1 (TC1) (GA)", pages[0]);
             Assert.Contains("I confirm an ABN signed by the patient", pages[0]);
             Assert.DoesNotContain("I confirm an ABN signed by the patient", pages[1]);
+        }
+
+        [Fact]
+        public void PrintReq_PrintsASecondaryPayorWithoutASystemCode()
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+            var req = Requisition(new DateTime(1980, 4, 12), Order(AccessionType.ClinicalLab, TransportZone.Ambient));
+            req.Patient.PtInsuranceRecords = new List<PatientInsurance>
+            {
+                new PatientInsurance { Payor = new InsurancePayor { Name = "Blue Plan", PathSysCode = "BP" }, PatientInsuranceId = "P1" },
+                new PatientInsurance { Payor = new InsurancePayor { Name = "Acme Health", PathSysCode = null }, PatientInsuranceId = "P2" }
+            };
+
+            var page = Assert.Single(PrintReq(req, false));
+
+            Assert.Contains("Blue Plan (BP)", page);
+            Assert.Contains("Acme Health", page);
         }
 
         [Fact]
@@ -489,6 +517,30 @@ namespace MiteTec.Tests
             var lineStarts = PdfToText(pdf, "-bbox").Split('\n').Where(l => l.EndsWith(">Line</word>")).ToList();
             Assert.Equal(80, lineStarts.Count);
             Assert.All(lineStarts, word => Assert.Contains("xMin=\"36.", word));
+        }
+
+        [Fact]
+        public void PrintPlainText_PrintedAgain_PrintsEveryLineAgain()
+        {
+            var plainText = new PrintPlainText("Line 1 of " + _mark + Environment.NewLine + "Line 2", "Title " + _mark, false);
+            PrintedPdf(_mark, plainText.PrintDocument);
+
+            var page = Assert.Single(PrintedPages(_mark, plainText.PrintDocument));
+
+            Assert.Contains("Line 1 of " + _mark, page);
+            Assert.Contains("Line 2", page);
+        }
+
+        [Fact]
+        public void PrintPlainText_InLandscape_PrintsOnAWidePage()
+        {
+            var pdf = PrintedPdf(_mark, new PrintPlainText("Line 1 of " + _mark, "Title " + _mark, true).PrintDocument);
+
+            // The page number ends 0.5 in (36 pt) from the right edge of the 11 in (792 pt) wide
+            // page.
+            var words = PdfToText(pdf, "-bbox").Split('\n').ToList();
+            var pageNumber = words[words.FindIndex(l => l.EndsWith(">Page:</word>")) + 1];
+            Assert.Matches("xMax=\"75[56]\\.", pageNumber);
         }
 
         [Fact]

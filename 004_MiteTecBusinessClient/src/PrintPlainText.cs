@@ -29,9 +29,9 @@ namespace MiteTec.Business.Client
             PrintDoc = new System.Drawing.Printing.PrintDocument();
             if (Printer.printerSettings != null)
                 PrintDoc.PrinterSettings = Printer.printerSettings;
-            // 1100×850 is in hundredths of an inch: an 11×8.5 in sheet with the long side given as
-            // width.
-            var AdditionalPaperSize = new PaperSize("LetterRotated", 1100, 850);
+            // 850×1100 is in hundredths of an inch: an 8.5×11 in sheet, which the landscape flag
+            // turns.
+            var AdditionalPaperSize = new PaperSize("Letter", 850, 1100);
             PrintDoc.DefaultPageSettings.Landscape = Landscape;
             if (Landscape)
                 PrintDoc.DefaultPageSettings.PaperSize = AdditionalPaperSize;
@@ -70,8 +70,8 @@ namespace MiteTec.Business.Client
             pr.xpos = leftmargin;
             pr.Newline();
 
-            // m_currentLine is a field, so the next page resumes where this one stopped; a second
-            // Print call on the same instance starts past the end.
+            // m_currentLine is a field, so the next page resumes where this one stopped; BeginPrint
+            // sets it back to the first line for each job.
             while (m_currentLine < m_textLines.Length)
             {
                 pr.PrintStringAt(m_textLines[m_currentLine], leftmargin, pr.ypos);
@@ -108,6 +108,7 @@ namespace MiteTec.Business.Client
         private void PrintDoc_BeginPrint(object sender, PrintEventArgs e)
         {
             pr = new Printer();
+            m_currentLine = 0;
         }
 
         private void PrintDoc_EndPrint(object sender, System.Drawing.Printing.PrintEventArgs e)

@@ -676,7 +676,10 @@ namespace MiteTec.Business.Client
                         var secondaryPayorName = _req.Patient.PtInsuranceRecords[1].Payor.Name;
                         if (secondaryPayorName.Length > 28)
                             secondaryPayorName = secondaryPayorName.Substring(0, 26) + "..";
-                        pr.PrintString(string.Format("{0} ({1})", secondaryPayorName, _req.Patient.PtInsuranceRecords[1].Payor.PathSysCode.ToUpper()));
+                        if (!string.IsNullOrEmpty(_req.Patient.PtInsuranceRecords[1].Payor.PathSysCode))
+                            pr.PrintString(string.Format("{0} ({1})", secondaryPayorName, _req.Patient.PtInsuranceRecords[1].Payor.PathSysCode.ToUpper()));
+                        else
+                            pr.PrintString(secondaryPayorName);
                         pr.Newline();
                         pr.Newline();
 
@@ -1365,15 +1368,15 @@ namespace MiteTec.Business.Client
             {
                 for (var i = 0; i < input.Length; )
                 {
-                    // A single leading space at a break point is skipped so the next line does not
-                    // start with it, unless it is the last character.
-                    if (input[i] == ' ' && input.Length > i + 1)
+                    // Leading spaces at a break point are skipped so the next line does not start
+                    // with them, unless one is the last character.
+                    while (input[i] == ' ' && input.Length > i + 1)
                         i++;
 
-                    // When more than maxLength chars remain, break at the last space within the
-                    // next maxLength chars; with no space, cut hard at i + maxLength. Example: "AB
+                    // When more than maxLength chars remain, break at the last space up to index
+                    // i + maxLength; with no space, cut hard at i + maxLength. Example: "AB
                     // CD EF" with max 5 breaks at index 5, giving "AB CD" and then "EF".
-                    var splitPoint = input.Length - i > maxLength ? input.LastIndexOf(' ', i + maxLength - 1, maxLength) : input.Length;
+                    var splitPoint = input.Length - i > maxLength ? input.LastIndexOf(' ', i + maxLength, maxLength + 1) : input.Length;
                     if (splitPoint == -1)
                         splitPoint = i + maxLength;
 

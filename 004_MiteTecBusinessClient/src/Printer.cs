@@ -54,8 +54,9 @@ namespace MiteTec.Business.Client
         {
             // Release any resources used
             font.Dispose();
-            // penBold and penMedium are not disposed here.
             pen.Dispose();
+            penBold.Dispose();
+            penMedium.Dispose();
         }
 
         public void vmove(double y)
@@ -212,7 +213,7 @@ namespace MiteTec.Business.Client
         public void PrintInverseString(string s)
         {
             SizeF stringSize = MeasureString(s);
-            g.FillRectangle(new SolidBrush(Color.Black), (float)xpos, (float)ypos, stringSize.Width, stringSize.Height);
+            g.FillRectangle(Brushes.Black, (float)xpos, (float)ypos, stringSize.Width, stringSize.Height);
             DrawText(s, Brushes.White, new RectangleF((float)xpos, (float)ypos, 0, 0), null);
             xpos += MeasureString(s).Width;
         }
@@ -314,15 +315,16 @@ namespace MiteTec.Business.Client
 
             RectangleF stringrect = new System.Drawing.RectangleF((float)xpos, (float)ypos, stringwidth, height);
 
-            g.DrawRectangle(pen, (float)xpos, (float)ypos, stringwidth, height);
             if (isHeader)
             {
-                // The gray fill is drawn after the border and covers its inner half-width; the
-                // text is drawn last so it stays on top.
+                // The gray fill is drawn before the border so the border stays whole; the text is
+                // drawn last so it stays on top.
                 g.FillRectangle(Brushes.LightGray, stringrect);
             }
+            g.DrawRectangle(pen, (float)xpos, (float)ypos, stringwidth, height);
             DrawText(s, Brushes.Black, stringrect, stringFormat);
             xpos += MeasureString(s).Width;
+            stringFormat.Dispose();
         }
 
         public void PrintStringRight(string s, double r)
@@ -367,10 +369,9 @@ namespace MiteTec.Business.Client
         {
             try
             {
-                // The file handle from Image.FromFile is not released here, and any failure
-                // silently leaves the area blank.
-                Image i = Image.FromFile(filename); // can throw FileNotFoundException
-                g.DrawImage(i, (float)x1, (float)y1, (float)width, (float)height);
+                // Any failure silently leaves the area blank.
+                using (Image i = Image.FromFile(filename)) // can throw FileNotFoundException
+                    g.DrawImage(i, (float)x1, (float)y1, (float)width, (float)height);
             }
             catch { }
         }
@@ -424,6 +425,7 @@ namespace MiteTec.Business.Client
                 pd.PrinterSettings = printerSettings;
             if (pd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 printerSettings = pd.PrinterSettings;
+            pd.Dispose();
         }
     }
 }
