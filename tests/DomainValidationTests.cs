@@ -1,7 +1,10 @@
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using MiteTec.Model;
 using MiteTec.Model.Enumerations;
 using Xunit;
@@ -101,6 +104,105 @@ namespace MiteTec.Tests
             prompt.AOEResultValue = "12";
             Assert.Null(order["AOEPrompts"]);
             Assert.Equal(string.Empty, dynamicRule.Description);
+        }
+
+        static OrderedTestAOEPrompt Prompt(AOEDataType dataType, params TestAOEAllowedValue[] allowedValues)
+        {
+            return new OrderedTestAOEPrompt(new TestAOEQuestion
+            {
+                ResultText = "Question", DataType = dataType, IsRequired = true, IsVisible = true,
+                AllowedValues = allowedValues.ToList(),
+            });
+        }
+
+        [Fact]
+        public void AOEPrompt_ResponsesAreStoredAndCheckedWhateverTheCultureOrMissingText()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                var date = Prompt(AOEDataType.Date);
+                date.AOEResult = new OrderedTestAOEResult { ResultValue = "20150307" };
+                Assert.Equal("03/07/2015", date.AOEResultValue);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            var list = Prompt(AOEDataType.List, new TestAOEAllowedValue { ResultValue = "Y", ResultText = "Yes" });
+            list.AOEResult = new OrderedTestAOEResult();
+            Assert.Equal("A response is required to this question.", list["AOEResultValue"]);
+
+            var multi = Prompt(AOEDataType.MultiList, new TestAOEAllowedValue { ResultValue = "A" }, new TestAOEAllowedValue { ResultValue = "B", ResultText = "Beta" });
+            multi.AOEResult = new OrderedTestAOEResult { ResultValue = "b" };
+            Assert.True(multi.IsValid);
+        }
+
+        [Fact]
+        public void Patient_CancelEditRestoresAllowMinimalData()
+        {
+            var patient = new Patient();
+            patient.BeginEdit();
+            patient.AllowMinimalData = true;
+            patient.CancelEdit();
+
+            Assert.False(patient.AllowMinimalData);
+            Assert.Equal("Address 1 cannot be empty.", patient["Address1"]);
+        }
+
+        [Fact]
+        public void OrderedTest_ValidatesWithoutTestSpecimenListsOrIcdCodes()
+        {
+            var requisition = new Requisition { Version = 3 };
+            var noTest = new OrderedTest(requisition) { AccessionType = AccessionType.ClinicalLab };
+            Assert.Contains("A test must be specified for each order.", noTest.Error);
+
+            var component = new TestComponent { TestName = "WBC", SpecimenRequirements = new List<SpecimenRequirement> { new SpecimenRequirement() } };
+            var onComponents = new OrderedTest(requisition)
+            {
+                AccessionType = AccessionType.ClinicalLab,
+                Test = new Test { TestCode = "CBC", TestComponents = new List<TestComponent> { component } },
+            };
+            Assert.Equal("A specimen must be assigned to a component of this order (WBC).", onComponents["AssignedSpecimens"]);
+
+            onComponents.Test.TestComponents.Insert(0, new TestComponent { TestName = "HGB" });
+            Assert.True(onComponents.RequiresSpecimen);
+
+            var pap = new OrderedTest(requisition) { Test = new Test { TestCode = "0TP" }, DiagnosisType = IcdDiagnosisType.Diagnostic };
+            Assert.Null(pap["DiagnosisType"]);
+        }
+
+        [Fact]
+        public void Equality_HashesWithoutCodes_AndComparesValuesNotHashes()
+        {
+            Assert.Single(new HashSet<SiteCode> { new SiteCode(), new SiteCode() });
+            Assert.DoesNotContain(new PreAuthorizationStatus(), PreAuthorizationStatus.Statuses);
+
+            var icdDefault = new TestIcdDefault { IcdCode = new Icd10Code { Code = "R10.9" }, IcdType = IcdDiagnosisType.Diagnostic };
+            Assert.False(icdDefault.Equals("R10.9^I10^" + IcdDiagnosisType.Diagnostic));
+            Assert.True(icdDefault.Equals(new TestIcdDefault { IcdCode = new Icd10Code { Code = "R10.9" }, IcdType = IcdDiagnosisType.Diagnostic }));
+        }
+
+        static T RoundTrip<T>(T value)
+        {
+            var serializer = new DataContractSerializer(typeof(T));
+            using (var stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, value);
+                stream.Position = 0;
+                return (T)serializer.ReadObject(stream);
+            }
+        }
+
+        [Fact]
+        public void DataContracts_CarryTheirValues()
+        {
+            Assert.Equal("Diet", RoundTrip(new TestDirectoryEntry { TestName = "Diet" }).TestName);
+
+            var status = RoundTrip(PreAuthorizationStatus.Approved);
+            Assert.Equal(new[] { "V", "Approved" }, new[] { status.StatusCode, status.Description });
         }
     }
 }

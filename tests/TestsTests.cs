@@ -329,6 +329,20 @@ namespace MiteTec.Tests
         }
 
         [Fact]
+        public void TestRules_HasAtLeastOneAndEqualWithoutAValue()
+        {
+            var rules = new List<TestRule>
+            {
+                new TestRule { RuleType = "Panel", Level = 1, ComparisonOperator = "hasAtLeastOne", TargetValue = "B12" },
+                new TestRule { RuleType = "Code", Level = 1, ComparisonOperator = "equal", TargetValue = "9" }
+            };
+
+            Assert.True(SimpleRulesEngine.Operator.Apply(new TestRule { RuleType = "Panel", Level = 1, TargetValue = "FOL,B12" }, rules));
+            Assert.False(SimpleRulesEngine.Operator.Apply(new TestRule { RuleType = "Panel", Level = 1, TargetValue = "FOL" }, rules));
+            Assert.False(SimpleRulesEngine.Operator.Apply(new TestRule { RuleType = "Code", Level = 1 }, rules));
+        }
+
+        [Fact]
         public void BillingType_DefaultsByAccessionTypeAndFollowsTheGroup()
         {
             Assert.Equal("ClientBill ClientBill PatientBill PatientBill None CabBill", string.Join(" ",

@@ -44,11 +44,12 @@ namespace ChargeLookup.Model
         }
 
         /// <summary>
-        /// Instances with the same Type key yield the same hash, so they compare equal.
+        /// Instances with the same Type key compare equal.
         /// </summary>
         public override bool Equals(object obj)
         {
-            return obj != null && this.GetHashCode() == obj.GetHashCode();
+            ChargeCodeType other = obj as ChargeCodeType;
+            return other != null && this.Type == other.Type;
         }
     }
 }

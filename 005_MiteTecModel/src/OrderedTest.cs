@@ -536,17 +536,16 @@ namespace MiteTec.Model
 		{
             SpecimenRequirement result = null;
 			
-			// Test is dereferenced without a check, so this throws when no test is set.
-			if (Test.SpecimenRequirements != null && Test.SpecimenRequirements.Count > 0)
+			if (Test != null && Test.SpecimenRequirements != null && Test.SpecimenRequirements.Count > 0)
 			{
 				result = Test.SpecimenRequirements.FirstOrDefault(predicate);
 			} 
-			else if (Test.TestComponents != null)
+			else if (Test != null && Test.TestComponents != null)
 			{
 				for (int i = 0; result == null && i < Test.TestComponents.Count; i++)
 				{
-					// A component with a null SpecimenRequirements list throws here.
-					result = Test.TestComponents[i].SpecimenRequirements.FirstOrDefault(predicate);
+					if (Test.TestComponents[i].SpecimenRequirements != null)
+						result = Test.TestComponents[i].SpecimenRequirements.FirstOrDefault(predicate);
 				}
 			}
 
@@ -722,12 +721,11 @@ namespace MiteTec.Model
                                     bool isValid = true;
                                     if (this.TestCode == "0TP")
                                     {
-                                        if (this.DiagnosisType == IcdDiagnosisType.Diagnostic)
+                                        if (this.DiagnosisType == IcdDiagnosisType.Diagnostic && IcdCodes != null)
                                         {
                                             List<string> invalidIcds = new List<string>(new string[] { "V76.2", "Z01.411", "Z01.419", "Z12.4", "Z12.72" });
-                                            // Enumerates IcdCodes without a null check. The match
-                                            // uses Contains, so any code containing one of these
-                                            // strings as a substring is rejected.
+                                            // The match uses Contains, so any code containing one
+                                            // of these strings as a substring is rejected.
                                             foreach (IcdCode icdCode in IcdCodes)
                                             {
                                                 isValid &= !(invalidIcds.Any(s => icdCode.Code.Contains(s)));
@@ -801,7 +799,7 @@ namespace MiteTec.Model
                                                            {
                                                                if (RequiresSpecimen && !_isAddOn)
                                                                {
-                                                                   if (Test.SpecimenRequirements.Count > 0)
+                                                                   if (Test.SpecimenRequirements != null && Test.SpecimenRequirements.Count > 0)
                                                                    {
                                                                        // When the requirement sits on the test itself, any
                                                                        // assignment not tied to a component satisfies it.

@@ -298,12 +298,12 @@ namespace MiteTec.Model
                     // "3/7/2015" becomes "03/07/2015".
                     if (DateTime.TryParse(value, _provider, DateTimeStyles.AssumeLocal, out resultDate))
                     {
-                        _aoeResult.ResultValue = resultDate.ToString("MM/dd/yyyy");
+                        _aoeResult.ResultValue = resultDate.ToString("MM/dd/yyyy", _provider);
                         hit = true;
                     }
-                    else if (DateTime.TryParseExact(value, "yyyyMMdd", CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal, out resultDate))
+                    else if (DateTime.TryParseExact(value, "yyyyMMdd", _provider, DateTimeStyles.AssumeLocal, out resultDate))
                     {
-                        _aoeResult.ResultValue = resultDate.ToShortDateString();
+                        _aoeResult.ResultValue = resultDate.ToString("MM/dd/yyyy", _provider);
                         hit = true;
                     }
                 }
@@ -346,13 +346,13 @@ namespace MiteTec.Model
 
         /// <summary>
         /// Case-insensitive match against either an allowed value's code or its text; returns the
-        /// code, or null when nothing matches or AllowedValues is null.
+        /// code, or null when nothing matches or AllowedValues or the value is null.
         /// </summary>
         private string GetMatchedAoeResultValue(string value) {
             string retVal =
                  null;
 
-            if (AllowedValues != null)
+            if (AllowedValues != null && value != null)
             {
                 var aoeMatch = AllowedValues.Where(
                     v => v.ResultValue.ToUpper() == value.ToUpper() || 
@@ -576,7 +576,7 @@ namespace MiteTec.Model
                             if (retVal) {
                                 retVal = AllowedValues.Any(
                                     v => v.ResultValue.ToUpper() == value.ToUpper() || 
-                                        v.ResultText.ToUpper() == value.ToUpper());
+                                        (!string.IsNullOrEmpty(v.ResultText) && v.ResultText.ToUpper() == value.ToUpper()));
                             }
                         }
 

@@ -412,7 +412,7 @@ namespace MiteTec.Model
                     }),
 
                 new SimpleRule("ZipCode", "Zip Code must be five digits.",
-                    delegate { return AllowMinimalData || !string.IsNullOrEmpty(ZipCode); }),
+                    delegate { return AllowMinimalData && string.IsNullOrEmpty(ZipCode) || Regex.IsMatch(ZipCode ?? "", "^[0-9]{5}$"); }),
 
                 new SimpleRule("Phone1", "Phone 1 is not in the correct format.",
                     delegate
@@ -585,8 +585,6 @@ namespace MiteTec.Model
         /// </summary>
         public override void CancelEdit()
         {
-            // AllowMinimalData is saved in the snapshot but not restored here, so a cancelled
-            // change to that flag stays in effect.
             if (_undoPatient != null)
             {
                 Ssn = _undoPatient.Ssn;
@@ -607,6 +605,7 @@ namespace MiteTec.Model
                 UpdateDate = _undoPatient.UpdateDate;
                 LastReqId = _undoPatient.LastReqId;
                 PatientId = _undoPatient.PatientId;
+                AllowMinimalData = _undoPatient.AllowMinimalData;
                 // Clearing the snapshot lets the next BeginEdit capture fresh state.
                 _undoPatient = null;
             }

@@ -6,7 +6,9 @@ namespace MiteTec.Model
     [DataContract(Namespace = "http://schemas.mitetec.com/pathconnect/2008/08")]
 	public class PreAuthorizationStatus
 	{
+		[DataMember(Name = "StatusCode")]
 		private string _statusCode;
+		[DataMember(Name = "Description")]
 		private string _description;
 
 		public static List<PreAuthorizationStatus> Statuses { get; private set; }
@@ -62,12 +64,13 @@ namespace MiteTec.Model
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return StatusCode.GetHashCode();
+			return StatusCode == null ? 0 : StatusCode.GetHashCode();
 		}
 
 		public override bool Equals(object obj)
 		{
-			return obj != null && GetHashCode() == obj.GetHashCode();
+			PreAuthorizationStatus other = obj as PreAuthorizationStatus;
+			return other != null && StatusCode == other.StatusCode;
 		}
 
 		/// <summary>

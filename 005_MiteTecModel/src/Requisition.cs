@@ -820,9 +820,7 @@ namespace MiteTec.Model
                 if ( value != _clientAccount )
                 {
                     _clientAccount = value;
-                    // HasDeliveryRule is named here, while the property that reads ClientAccount
-                    // and Doctor is HasDeliveryRules.
-                    NotifyPropertyChanged("ClientAccount","AccountNo","HasDeliveryRule");
+                    NotifyPropertyChanged("ClientAccount","AccountNo","HasDeliveryRules");
                 }
                 }
         }
@@ -835,7 +833,7 @@ namespace MiteTec.Model
                 if ( value != _doctor )
                 {
                     _doctor = value;
-                    NotifyPropertyChanged("Doctor","OrderingPhysician","HasDeliveryRule");
+                    NotifyPropertyChanged("Doctor","OrderingPhysician","HasDeliveryRules");
                 }
                 }
         }
@@ -1667,9 +1665,6 @@ namespace MiteTec.Model
 
                                 // go back through the ordered tests looking for the culprit(s) so we can highlight them in the ui
                                 StringBuilder duplicated = new StringBuilder();
-                                // Orders matched through a component type set IsDuplicate rather
-                                // than IsDuplicateType. Orders matched directly set
-                                // IsDuplicateType.
                                 foreach (OrderedTest ot in Orders)
                                 {
                                     // is this our duplicate test type?
@@ -1687,8 +1682,8 @@ namespace MiteTec.Model
                                             // is this our duplicate test component type?
                                             if (comp.TestType == testCode)
                                             {
-                                                //mark the parent test order as duplicate
-                                                ot.IsDuplicate = true;
+                                                //mark the parent test order as duplicate type
+                                                ot.IsDuplicateType = true;
                                                 duplicated.AppendFormat("{0} - {1}{2}", comp.ParentTestCode, comp.TestCode, Environment.NewLine);
                                             }
                                         }

@@ -25,7 +25,7 @@ namespace MiteTec.Model
 
 		public override int GetHashCode()
 		{
-			return Code.GetHashCode();
+			return Code == null ? 0 : Code.GetHashCode();
 		}
 	}
 }

@@ -78,7 +78,8 @@ namespace MiteTec.Model
 
         public override bool Equals(object obj)
         {
-            return obj != null && (GetHashCode() == obj.GetHashCode());
+            TestIcdDefault other = obj as TestIcdDefault;
+            return other != null && Code == other.Code && CodingSystem == other.CodingSystem && Equals(IcdType, other.IcdType);
         }
     }
 }

@@ -58,12 +58,12 @@ namespace MiteTec.Model.Reflex
 				throw new ArgumentException("ResultCode cannot be empty", "resultCode");
 			}
 
-			if (resultCode == null)
+			if (resultValue == null)
 			{
 				throw new ArgumentNullException("resultValue");
 			}
 
-			if (resultCode.Length == 0)
+			if (resultValue.Length == 0)
 			{
 				throw new ArgumentException("ResultValue cannot be empty", "resultValue");
 			}

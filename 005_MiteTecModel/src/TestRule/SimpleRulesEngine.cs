@@ -35,8 +35,7 @@ namespace MiteTec.Model.TestRule
         {
             /// <summary>
             /// NameMap lookup ignores case and folds aliases such as "&lt;" and "less_than" to one
-            /// canonical name. "Contains" has no entry in SOperators, so "hasAtLeastOne" throws
-            /// KeyNotFoundException in Apply.
+            /// canonical name.
             /// </summary>
             static Operator()
             {
@@ -67,6 +66,7 @@ namespace MiteTec.Model.TestRule
                 SOperators["greater than"] = s_opGreaterThan;
                 SOperators["greater than equal"] = s_opGreaterThanEqual;
                 SOperators["equal"] = s_opEqual;
+                SOperators["Contains"] = s_opContains;
                 SProperties = typeof (TestRule).GetProperties().ToDictionary(propInfo => propInfo.Name);
                 
             }
@@ -110,8 +110,15 @@ namespace MiteTec.Model.TestRule
 
             private static bool s_opEqual(object obj1, object obj2)
             {
-                // Unlike the others this throws on a null first operand.
-                return obj1.Equals(obj2);
+                return obj1 != null && obj1.Equals(obj2);
+            }
+
+            private static bool s_opContains(object obj1, object obj2)
+            {
+                // The test value holds at least one occurrence of the rule's value.
+                if (obj1 == null || obj2 == null)
+                    return false;
+                return obj1.ToString().Contains(obj2.ToString());
             }
         
             /// <summary>
