@@ -412,7 +412,7 @@ namespace MiteTec.Model
                     }),
 
                 new SimpleRule("ZipCode", "Zip Code must be five digits.",
-                    delegate { return AllowMinimalData && string.IsNullOrEmpty(ZipCode) || Regex.IsMatch(ZipCode ?? "", "^[0-9]{5}$"); }),
+                    delegate { return AllowMinimalData || Regex.IsMatch(ZipCode ?? "", "^[0-9]{5}$"); }),
 
                 new SimpleRule("Phone1", "Phone 1 is not in the correct format.",
                     delegate
