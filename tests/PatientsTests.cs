@@ -214,6 +214,14 @@ namespace MiteTec.Tests
             Assert.Empty(patient.PtInsuranceRecords);
             Assert.False(_patients.HaveNISP(patient));
             Assert.Equal("Patient Insurance information is missing or invalid.", patient["HasInsurance"]);
+
+            // When the payor lookup faults (here the session has ended), the insurance stays.
+            var smith = _patients.GetPatientBySsn(_account, "222-33-4444");
+            var insurance = smith.PtInsuranceRecords.ToList();
+            _standIn.Server.Sessions.Renew(UserAccess.CurrentUser.SessionId);
+            _patients.SetNISP(smith, true);
+            Assert.Equal(insurance, smith.PtInsuranceRecords);
+            Assert.False(_patients.HaveNISP(smith));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.ServiceModel;
@@ -116,7 +117,8 @@ namespace MiteTec.Tests
         /// <summary>
         /// Saving: completing a valid requisition makes it and its orders "O"; an add-on
         /// requisition stays "A"; one whose orders are all cancelled becomes "C"; a new one gets
-        /// the next id and is among today's requisitions.
+        /// the next id and is among today's requisitions; one without a patient is saved with its
+        /// new add-on.
         /// </summary>
         [Fact]
         public void Save_StatusRules()
@@ -144,6 +146,15 @@ namespace MiteTec.Tests
             Assert.Equal("R5005", saved.ReqId);
             Assert.Equal("P", saved.Status);
             Assert.Equal(new[] { "R5005" }, _requisitions.GetTodaysRequisitions("100", null).Select(r => r.ReqId));
+
+            // A requisition without a patient takes a pay method and is saved with its new add-on.
+            var noPatient = _requisitions.GetRequisitionByReqId(_account, "R5001");
+            noPatient.Patient = null;
+            noPatient.Status = "A";
+            _requisitions.UpdatePayMethodForAllOrders(noPatient, BillingType.PatientSelfPay, _account);
+            noPatient.Orders[0].IsAddOn = true;
+            noPatient.Orders[0].Status = null;
+            Assert.Equal("A", _requisitions.SaveRequisition(_account, noPatient, false).Status);
         }
 
         /// <summary>
@@ -196,7 +207,7 @@ namespace MiteTec.Tests
 
         /// <summary>
         /// RemoveIcd removes every entry with the code, also two in a row (here the same code under
-        /// both coding systems).
+        /// both coding systems), and also from an order whose diagnosis type is not chosen yet.
         /// </summary>
         [Fact]
         public void RemoveIcd_RemovesEveryEntryOfTheCode()
@@ -206,6 +217,17 @@ namespace MiteTec.Tests
             order.IcdCodes = new BindingList<IcdCode> { new Icd9Code { Code = "R73.09" }, new Icd10Code { Code = "R73.09" }, new Icd10Code { Code = "Z00.00" } };
             _requisitions.RemoveIcd(new Icd10Code { Code = "R73.09" }, requisition, AccessionType.ClinicalLab);
             Assert.Equal(new[] { "Z00.00" }, order.IcdCodes.Select(i => i.Code));
+
+            // A test with several ICD defaults leaves the diagnosis type to the user.
+            var test = SpecimensTests.CatalogueTest("PAP", AccessionType.ClinicalLab);
+            test.TestRules = new List<MiteTec.Model.TestRule.TestRule>();
+            test.IcdDefaults.Add(new TestIcdDefault { IcdCode = new Icd10Code { Code = "Z01.419" }, IcdType = IcdDiagnosisType.RoutineGyn });
+            test.IcdDefaults.Add(new TestIcdDefault { IcdCode = new Icd10Code { Code = "Z00.00" }, IcdType = IcdDiagnosisType.Screening });
+            var pap = _requisitions.AddOrder(_account, null, requisition, test);
+            Assert.Null(pap.DiagnosisType);
+            pap.IcdCodes = new BindingList<IcdCode> { new Icd10Code { Code = "Z00.00" } };
+            _requisitions.RemoveIcd(new Icd10Code { Code = "Z00.00" }, requisition, AccessionType.ClinicalLab);
+            Assert.Empty(pap.IcdCodes);
         }
     }
 }

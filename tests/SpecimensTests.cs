@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MiteTec.Business.Client;
+using MiteTec.Business.Client.ViewModel;
 using MiteTec.Model;
 using MiteTec.Model.Enumerations;
 using PathConnectStandIn;
@@ -219,6 +220,21 @@ namespace MiteTec.Tests
             var other = Order(requisition, SpecimensTests.CatalogueTest("GLU", AccessionType.ClinicalLab));
             _requisitions.RemoveOrder(_account, requisition, other);
             Assert.Equal(volumes, requisition.Specimens.Select(s => s.Volume));
+        }
+
+        [Fact]
+        public void Version3_ACollectedContainerMappedToAnOrderWithoutRequirementsTakesTheNextOrder()
+        {
+            var requisition = NewRequisition(3);
+            var handler = (SpecimensV3)Specimens.GetHandlerForRequisition(requisition);
+            var hold = Order(requisition, SpecimensTests.CatalogueTest("HOLD", AccessionType.MicroBiology));
+            var cup = handler.AddSpecimen(_cup, TransportZone.Refrigerated, requisition, AccessionType.MicroBiology);
+            handler.MapAssignableOrdersToSpecimens(cup, new[] { new AssignableOrder(hold, null, null) });
+            cup.IsCollected = true;
+
+            Order(requisition, SpecimensTests.CatalogueTest("UCX", AccessionType.MicroBiology, SpecimensTests.Requirement(_cup, 5, true)));
+            Assert.Same(cup, Assert.Single(requisition.Specimens));
+            Assert.Equal("UCX", Assert.Single(cup.AssignedOrders).OrderedTest.TestCode);
         }
     }
 }

@@ -311,13 +311,14 @@ namespace MiteTec.Business.Client
         {
             if (setNISP)
             {
-                // All existing insurance is removed before the NISP record is added, leaving it as
-                // the only record.
-                DeletePatientInsurance(patient);
+                // All existing insurance is replaced by the NISP record, leaving it as the only
+                // record. When the payor lookup fails, the insurance stays as it is.
                 PatientInsurance patientInsurance = GetNISP();
-                // If GetNISP returned null, a null entry is added here, and HaveNISP/SetNISP would
-                // then throw on pi.Payor.
-                patient.PtInsuranceRecords.Add(patientInsurance);
+                if (patientInsurance != null)
+                {
+                    DeletePatientInsurance(patient);
+                    patient.PtInsuranceRecords.Add(patientInsurance);
+                }
             }
             else
             {

@@ -547,7 +547,7 @@ namespace MiteTec.Business.Client
             // Each field line ends with two newlines, so fields in the event text are separated by
             // blank lines.
             sbEventLongTest.AppendFormat("User's timestamp:     {0}{1}{1}", DateTime.Now.ToString("MM/dd/yyyy  h:mm:ss  tt") + "  " + timeZone, Environment.NewLine);
-            sbEventLongTest.AppendFormat("Patient:              {0}{1}{1}", patient.LastName + ", " + patient.FirstName, Environment.NewLine);
+            sbEventLongTest.AppendFormat("Patient:              {0}{1}{1}", patient != null ? patient.LastName + ", " + patient.FirstName : "", Environment.NewLine);
 			sbEventLongTest.AppendFormat("Accession No:         {0}{1}{1}", accessionNumbers.ToString(), Environment.NewLine);
             bool isFirstTest = true;
             var dxcodes = new List<IcdCode>();
@@ -1522,7 +1522,7 @@ namespace MiteTec.Business.Client
                         order.IcdCodes.RemoveAt(i--);
                     }
 
-                    if (order.DiagnosisType.Equals(diagType))
+                    if (object.Equals(order.DiagnosisType, diagType))
                     {
                         order.DiagnosisType = IcdDiagnosisType.Diagnostic;
                     }
@@ -1923,14 +1923,17 @@ namespace MiteTec.Business.Client
             }
 
             // Minimal patient data is allowed only for self-pay, and only if the account allows
-            // it. Any other pay method turns it off.
-            if (payMethod == BillingType.PatientSelfPay)
+            // it. Any other pay method turns it off. Without a patient only the pay methods change.
+            if (requisition.Patient != null)
             {
-                requisition.Patient.AllowMinimalData = account.AllowMinimumPatientData;
-            }
-            else
-            {
-                requisition.Patient.AllowMinimalData = false;
+                if (payMethod == BillingType.PatientSelfPay)
+                {
+                    requisition.Patient.AllowMinimalData = account.AllowMinimumPatientData;
+                }
+                else
+                {
+                    requisition.Patient.AllowMinimalData = false;
+                }
             }
         }
 

@@ -576,8 +576,8 @@ namespace MiteTec.Business.Client
                 if (requirement.AllowCombinedSpecimen)
                 {
                     // Whether a specimen can be shared is judged only from its first assignment's
-                    // first requirement. If that list is empty, [0] throws.
-                    matchingSpecimens = matchingSpecimens.Where(s => s.AssignedOrders.Count == 0 || (s.AssignedOrders[0].SpecimenRequirements == null || s.AssignedOrders[0].SpecimenRequirements[0].AllowCombinedSpecimen));
+                    // first requirement; an assignment without requirements does not prevent it.
+                    matchingSpecimens = matchingSpecimens.Where(s => s.AssignedOrders.Count == 0 || (s.AssignedOrders[0].SpecimenRequirements == null || s.AssignedOrders[0].SpecimenRequirements.Count == 0 || s.AssignedOrders[0].SpecimenRequirements[0].AllowCombinedSpecimen));
                 }
                 else
                 {
