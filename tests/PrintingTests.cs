@@ -317,6 +317,17 @@ namespace MiteTec.Tests
             Assert.All(pages, page => Assert.Contains("Smith, John", page));
         }
 
+        [Fact]
+        public void PrintLabels_PrintedASecondTime_PrintsTheSameLabelsAgain()
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+            var printLabels = new PrintLabels(RequisitionWithSpecimens(), "PDF");
+
+            PrintedPages(_mark, printLabels.PrintDocument);
+
+            Assert.Equal(3, PrintedPages(_mark, printLabels.PrintDocument).Count);
+        }
+
         /// <summary>
         /// Three requisitions of account 100 on manifest M + mark, stored in the stand-in: Doe's
         /// clinical panel with an ambient (RT) specimen (and, when asked, a frozen order with a
@@ -466,6 +477,21 @@ namespace MiteTec.Tests
             Assert.Contains("*M" + _mark + ".1*", pages[0]);
             Assert.Contains("*M" + _mark + ".2*", pages[1]);
             Assert.All(pages, page => Assert.Contains("Clin 2/F 2; Mic 1;", page));
+        }
+
+        [Fact]
+        public void PrintBagInsert_CountsARequestsQftbTestAsOtherOnly_LeavingOutStatOnes()
+        {
+            _standIn.SignInAt("labuser", "secret", "100");
+            var manifest = ManifestWithRequisitions(false);
+            // Doe's panel and Poe's STAT culture are QFTB tests.
+            var reqs = _standIn.Data.Requisitions.Where(r => r.ManifestId == manifest.ManifestId).ToList();
+            reqs[0].Orders[0].Test.TestCode = "QFTB";
+            reqs[2].Orders[1].Test.TestCode = "QFTB";
+
+            var bagInsert = new PrintBagInsert(Account(), manifest, "PDF", "Standard Report", 1);
+
+            Assert.Equal("Clin 1/F 0;  Mic 1;  Oth 1", bagInsert.ManifestReqCounts());
         }
 
         [Fact]

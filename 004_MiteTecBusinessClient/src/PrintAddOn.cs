@@ -8,7 +8,7 @@ using Enumerations = MiteTec.Model.Enumerations;
 
 namespace MiteTec.Business.Client
 {
-    public class PrintAddOn
+    public class PrintAddOn : IDisposable
     {
         private System.Drawing.Text.PrivateFontCollection _fontCollection = new System.Drawing.Text.PrivateFontCollection();
 
@@ -72,6 +72,9 @@ namespace MiteTec.Business.Client
             _barcodeFont = new Font(_fontCollection.Families[0], 12);
 
             _printDoc = new System.Drawing.Printing.PrintDocument();
+            // The printer is chosen before any job starts; a null name keeps the default printer.
+            if (_printerName != null)
+                _printDoc.PrinterSettings.PrinterName = _printerName;
             _printDoc.BeginPrint += new PrintEventHandler(this.PrintDoc_BeginPrint);
             _printDoc.EndPrint += new PrintEventHandler(this.PrintDoc_EndPrint);
             _printDoc.PrintPage +=
@@ -104,19 +107,27 @@ namespace MiteTec.Business.Client
         /// </summary>
         ~PrintAddOn()
         {
+            // The font is null when the constructor threw before creating it.
+            _barcodeFont?.Dispose();
+            _fontCollection.Dispose();
+        }
+
+        /// <summary>
+        /// Releases the preview dialog, the print document and the barcode font at once.
+        /// </summary>
+        public void Dispose()
+        {
+            _previewPrint.Dispose();
+            _printDoc.Dispose();
             _barcodeFont.Dispose();
             _fontCollection.Dispose();
+            GC.SuppressFinalize(this);
         }
 
         // PrintPage delegate is called for each page.
         // Set HasMorePages in the e to keep printing pages if needed.
         private void PrintAddOnPage(PrintPageEventArgs e)
         {
-            // Setting the printer name here runs inside a page handler, after the print job has
-            // already started on the current printer.
-            if (_printerName != null)
-                _printDoc.PrinterSettings.PrinterName = _printerName;
-
             // BeginPage must run before any SetFont call because font heights are measured against
             // the page Graphics it stores.
             pr.BeginPage(e);

@@ -14,7 +14,7 @@ namespace MiteTec.Business.Client
     /// Prints one bag insert sheet per sealed bag for a manifest, with request and specimen counts
     /// drawn from the manifest's test components.
     /// </summary>
-    public class PrintBagInsert
+    public class PrintBagInsert : IDisposable
     {
         private int _currentPage;
         private readonly PrintDocument _printDoc;
@@ -94,12 +94,25 @@ namespace MiteTec.Business.Client
         }
 
         /// <summary>
-        /// The font is disposed before the collection that supplies its family.
+        /// The font is disposed before the collection that supplies its family; it is null when
+        /// the constructor threw before creating it.
         /// </summary>
         ~PrintBagInsert()
         {
+            _barcodeFont?.Dispose();
+            _fontCollection.Dispose();
+        }
+
+        /// <summary>
+        /// Releases the preview dialog, the print document and the barcode font at once.
+        /// </summary>
+        public void Dispose()
+        {
+            _previewPrint.Dispose();
+            _printDoc.Dispose();
             _barcodeFont.Dispose();
             _fontCollection.Dispose();
+            GC.SuppressFinalize(this);
         }
 
         /// <summary>
@@ -319,10 +332,10 @@ namespace MiteTec.Business.Client
             }
 
             // The entry appears when either the non-frozen or the frozen non-gyn count is above
-            // zero, but only the non-frozen count is printed.
+            // zero, and shows both, as "Non a/F b".
             if (_specCounts.NonGynAmbFefCount > 0 || _specCounts.NonGynFrozCount > 0)
             {
-                banner += String.Format("Non {0};  ", _specCounts.NonGynAmbFefCount);
+                banner += String.Format("Non {0}/F {1};  ", _specCounts.NonGynAmbFefCount, _specCounts.NonGynFrozCount);
             }
 
             if (_specCounts.PathAmbFefCount > 0)
@@ -528,11 +541,11 @@ namespace MiteTec.Business.Client
                     mtc.TransportZone = "A";
                 }
             }
-            // Rows are grouped by ManifestId, not ReqId. Because of this, rows of one request are
-            // only adjacent when no other request has the same type and zone.
-            foreach (var item in manifestTestComponentsTzList.OrderBy(s => s.ManifestId).ThenBy(s => s.AccessionType).ThenBy(s => s.TransportZone))
+            // Rows are grouped by request, then type and zone, so each request's rows of one type
+            // and zone are adjacent. QFTB rows are counted as Other below.
+            foreach (var item in manifestTestComponentsTzList.OrderBy(s => s.ManifestId).ThenBy(s => s.ReqId).ThenBy(s => s.AccessionType).ThenBy(s => s.TransportZone))
             {
-                if(item.Priority.ToUpper() != "STAT" && item.SpecimenCode.ToUpper() != "NOSPN"){
+                if(item.Priority.ToUpper() != "STAT" && item.SpecimenCode.ToUpper() != "NOSPN" && item.TestCode != "QFTB"){
                     if (item.ReqId != currentReqID || item.AccessionType != currentType || item.TransportZone != currentTransportZone)
                     {
                         if (item.AccessionType == "L" || item.AccessionType == "O")
@@ -620,10 +633,10 @@ namespace MiteTec.Business.Client
                 }
             }
             // Each request with a QFTB test adds one Other request, on top of any "E" rows counted
-            // above. STAT and NOSPN filters are not applied here.
+            // above, with the same STAT and NOSPN filters.
             var qftbs =
                 manifestTestComponentsTzList
-                    .Where(p => p.TestCode == "QFTB")
+                    .Where(p => p.TestCode == "QFTB" && p.Priority.ToUpper() != "STAT" && p.SpecimenCode.ToUpper() != "NOSPN")
                     .GroupBy(a => a.ReqId)
                     .ToList();
             _reqCounts.OthAmbFefCount += qftbs.Count;

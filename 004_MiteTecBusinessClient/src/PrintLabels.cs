@@ -54,7 +54,8 @@ namespace MiteTec.Business.Client
         /// </summary>
         ~PrintLabels()
         {
-            _barcodeFont.Dispose();
+            // The font is null when the constructor threw before creating it.
+            _barcodeFont?.Dispose();
             _fontCollection.Dispose();
         }
 
@@ -71,6 +72,7 @@ namespace MiteTec.Business.Client
         private void PrintDoc_BeginPrint(object sender, PrintEventArgs e)
         {
             pr = new Printer();
+            _currentPage = 0;
         }
 
         private void PrintDoc_EndPrint(object sender, System.Drawing.Printing.PrintEventArgs e)
@@ -109,8 +111,8 @@ namespace MiteTec.Business.Client
             {
                 PrintSpecimenLabels(containerInfo, specimenInfo, _reqSpecimens[_currentPage].AccessionType);
 
-                // _currentPage is never reset, so printing this instance again indexes past the
-                // list.
+                // BeginPrint resets _currentPage, so printing this instance again starts at the
+                // first label.
                 ++_currentPage;
                 if (_reqSpecimens.Count > _currentPage)
                     e.HasMorePages = true;

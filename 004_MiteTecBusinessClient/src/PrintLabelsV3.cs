@@ -16,7 +16,7 @@ namespace MiteTec.Business.Client
     /// <summary>
     /// Class to print specimen labels.
     /// </summary>
-    public class PrintLabelsV3
+    public class PrintLabelsV3 : IDisposable
     {
         /// <summary>
         /// One logger shared by all instances of this class.
@@ -54,13 +54,24 @@ namespace MiteTec.Business.Client
         }
 
         /// <summary>
-        /// Releases the font objects only when the object is finalized; nothing disposes them
-        /// earlier.
+        /// Releases the font objects when the object is finalized, unless Dispose released them.
         /// </summary>
         ~PrintLabelsV3()
         {
+            // The font is null when the constructor threw before creating it.
+            _barcodeFont?.Dispose();
+            _fontCollection.Dispose();
+        }
+
+        /// <summary>
+        /// Releases the print document and the font objects at once.
+        /// </summary>
+        public void Dispose()
+        {
+            _printDoc.Dispose();
             _barcodeFont.Dispose();
             _fontCollection.Dispose();
+            GC.SuppressFinalize(this);
         }
 
 
@@ -177,11 +188,13 @@ namespace MiteTec.Business.Client
         }
 
         /// <summary>
-        /// A new Printer is created for each print job and disposed when the job ends.
+        /// A new Printer is created for each print job and disposed when the job ends; each job
+        /// starts at the first specimen.
         /// </summary>
         private void PrintDoc_BeginPrint(object sender, PrintEventArgs e)
         {
             pr = new Printer();
+            _currentPage = 0;
         }
 
         private void PrintDoc_EndPrint(object sender, PrintEventArgs e)
@@ -246,8 +259,7 @@ namespace MiteTec.Business.Client
                 //Need to print a different specimen now since there are more collected
                 _currentPage ++;
 
-                // Pages continue while unprinted specimens remain; _currentPage is never reset, so
-                // this instance prints one job only.
+                // Pages continue while unprinted specimens remain.
                 if (_reqSpecimens.Count > _currentPage)
                 {
                     e.HasMorePages = true;

@@ -400,8 +400,7 @@ namespace MiteTec.Business.Client
                 IEnumerable<ManifestTestComponentsTz> manifestTestComponentsTz = null;
 
                 // Page 1 seeds the work list; later pages continue from the remaining entries. An
-                // empty _reqList would throw on index 0 here, which the catch below turns into a
-                // message box.
+                // empty _reqList prints the headers alone.
                 if (_currPage == 1)
                 {
                     //fill _currUnprintedReqs
@@ -409,7 +408,7 @@ namespace MiteTec.Business.Client
                         _currUnprintedReqs.Add(item);
 
                     //start Current Requisition searching
-                    _currReqSearchResult = _currUnprintedReqs[0];
+                    _currReqSearchResult = _currUnprintedReqs.FirstOrDefault();
 
                     //print page header only once at the beginning
                     PrintHeader();
@@ -448,6 +447,9 @@ namespace MiteTec.Business.Client
                     // were copied into the new font.
                     activeFont.Dispose();
                 }
+
+                if (_currReqSearchResult == null)
+                    return;
 
                 //Get data for one completed Panel, a function call only once per page
                 manifestTestComponentsTz = GetManifestTestComponentsTzList(_currReqSearchResult.ManifestId, null);
@@ -900,16 +902,14 @@ namespace MiteTec.Business.Client
         private static string SortDistinctAmbientSpecimenCodeList(IEnumerable<string> ambientSpecimenCodeList)
         {
             string outString = "";
-            var result = ambientSpecimenCodeList.Distinct().ToList();
+            // Null or empty codes are left out before counting, so no trailing comma is left.
+            var result = ambientSpecimenCodeList.Where(code => !string.IsNullOrEmpty(code)).Distinct().ToList();
             if (result.Count > 0)
             {
                 result.Sort();
                 int i = 0;
                 foreach (var code in result)
                 {
-                    // Null or empty codes are skipped, but the comma test uses the full count, so
-                    // a skipped code sorted last leaves a trailing comma; null sorts first, where
-                    // it only shifts the counter.
                     if (!string.IsNullOrEmpty(code))               //Ambient uses chemistry "Clinical"  over specimen code
                     {
                         outString += code;
@@ -967,7 +967,7 @@ namespace MiteTec.Business.Client
                     _currUnprintedReqs.Add(item);
 
                 //start Current Requisition searching
-                _currReqSearchResult = _currUnprintedReqs[0];
+                _currReqSearchResult = _currUnprintedReqs.FirstOrDefault();
 
                 //print page header only once at the beginning
                 PrintHeader();
@@ -1217,6 +1217,10 @@ namespace MiteTec.Business.Client
 		    moreReqs = true;
 		    _currReq = 0;
 		    _currPage = 1;
+		    // Frozen copies and headings of an earlier run are dropped.
+		    _reqCount = _reqList.Count;
+		    _currUnprintedReqs.Clear();
+		    _currMainHeaderLabel = _currSubHeaderLabel = string.Empty;
 		}
 
         /// <summary>
