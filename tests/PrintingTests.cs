@@ -31,6 +31,9 @@ namespace MiteTec.Tests
         /// </summary>
         static PrintingTests()
         {
+            // A print class's preview dialog would install WinForms' synchronization context on the
+            // test thread; service calls from that thread then time out under mono (see README).
+            System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
             var domain = AppDomain.CurrentDomain;
             if (!domain.BaseDirectory.EndsWith("/"))
             {
