@@ -168,7 +168,8 @@ namespace MiteTec.Business.Client
         /// </summary>
         ~PrintReq()
         {
-            _barcodeFont.Dispose();
+            // The font is null when the constructor threw before creating it.
+            _barcodeFont?.Dispose();
             _fontCollection.Dispose();
         }
 
