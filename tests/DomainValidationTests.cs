@@ -175,6 +175,22 @@ namespace MiteTec.Tests
         }
 
         [Fact]
+        public void OrderedTest_CollectedDateIsNotInTheFutureOfTheClientsOwnToday()
+        {
+            const string Future = "The collected date cannot be a future date.";
+            // A client far ahead of this machine and one far behind: their today ends at their own midnight.
+            foreach (var offset in new[] { TimeSpan.FromHours(14), TimeSpan.FromHours(-12) })
+            {
+                var requisition = new Requisition { ClientOffset = DateTimeOffset.UtcNow.ToOffset(offset) };
+                DateTime clientToday = requisition.ClientOffset.Date;
+                var lateToday = new OrderedTest(requisition) { CollectedDateTime = new DateTimeOffset(clientToday.AddHours(23), offset).LocalDateTime };
+                var earlyTomorrow = new OrderedTest(requisition) { CollectedDateTime = new DateTimeOffset(clientToday.AddDays(1).AddMinutes(30), offset).LocalDateTime };
+                Assert.DoesNotContain(Future, lateToday["CollectedDateTime"] ?? "");
+                Assert.Contains(Future, earlyTomorrow["CollectedDateTime"]);
+            }
+        }
+
+        [Fact]
         public void Equality_HashesWithoutCodes_AndComparesValuesNotHashes()
         {
             Assert.Single(new HashSet<SiteCode> { new SiteCode(), new SiteCode() });

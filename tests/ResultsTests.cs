@@ -154,6 +154,7 @@ namespace MiteTec.Tests
 
             Assert.Equal(new[] { "CHOL" }, lookup.GetAllPreAuthCharges(Requisition("AETNA", "BCBS"), lipid).Select(c => c.TestCode));
             Assert.Empty(lookup.GetTestChargesFlat(Requisition(), lipid));
+            Assert.Equal(new[] { "CPT", "HCPCS", "ClientBill", "SelfPay" }, global::ChargeLookup.Model.ChargeCodeType.ChargeCodeTypes.Select(t => t.Type));
         }
 
         [Fact]

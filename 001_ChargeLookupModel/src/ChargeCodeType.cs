@@ -19,6 +19,7 @@ namespace ChargeLookup.Model
             Hcpcs = new ChargeCodeType("HCPCS", "HCPCS Code");
             ClientBill = new ChargeCodeType("ClientBill", "Client Bill Code");
             SelfPay = new ChargeCodeType("SelfPay", "Patient Self-Pay Code");                        
+            ChargeCodeTypes = new List<ChargeCodeType> { Cpt, Hcpcs, ClientBill, SelfPay };
         }
 
         public string Type { get; set; }

@@ -595,8 +595,8 @@ namespace MiteTec.Model
                                               //convert CollectedDateTime to the client's local datetime
                                               DateTime clientInLocalDT = CollectedDateTime.ToUniversalTime().AddHours(_requisition.ClientOffset.Offset.Hours).AddMinutes(_requisition.ClientOffset.Offset.Minutes);
                                               // The client's wall-clock time is compared with the
-                                              // end of today converted to UTC.
-                                              isValid = clientInLocalDT < maxAllowableDateTime.ToUniversalTime();
+                                              // last second of the client's own today.
+                                              isValid = clientInLocalDT < apiServerDateTimeOffset.ToOffset(_requisition.ClientOffset.Offset).Date.AddDays(1).AddSeconds(-1);
                                           }
 
                                           return isValid;
