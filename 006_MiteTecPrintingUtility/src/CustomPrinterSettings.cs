@@ -154,14 +154,11 @@ namespace MiteTec.Printing.Utility
                     }
                 }
             }
-            catch
+            finally
             {
                 Win32Api.GlobalUnlock(hDevMode);
                 Win32Api.GlobalFree(hDevMode);
-                throw;
             }
-            Win32Api.GlobalUnlock(hDevMode);
-            Win32Api.GlobalFree(hDevMode);
         }
 
         /// <summary>
