@@ -44,13 +44,13 @@ namespace MiteTec.Printing.Utility
                 _logger.Log(LogLevel.Trace, "Preparing to load savedDevStream. Using " + setting);
 
 
-                bool loadAnotherFile = false;
+                bool matchFound = false;
                 // FileMode.Open throws if the file is missing, so a missing primary file never reaches
                 // the fallback list.
                 using (Stream savedDevStream = new FileStream(setting, FileMode.Open, FileAccess.Read))
                 {
                     savedDevMode = new byte[savedDevStream.Length];
-                    savedDevStream.Read(savedDevMode, 0, (int)savedDevMode.Length);
+                    savedDevStream.Read(savedDevMode, 0, savedDevMode.Length);
                     savedDevStream.Close();
                 }
                 _logger.Log(LogLevel.Trace, "Finished loading savedDevStream.");
@@ -77,7 +77,7 @@ namespace MiteTec.Printing.Utility
                     {
                         // Once a match is applied, the rest of the list is skipped, but the loop still
                         // runs to the end.
-                        if (!loadAnotherFile)
+                        if (!matchFound)
                         {
                             _logger.Log(LogLevel.Trace, "Preparing to load savedDevStream. Using " + nextBinFile);
                             string settingTemp = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, nextBinFile);
@@ -85,16 +85,16 @@ namespace MiteTec.Printing.Utility
                             using (Stream savedDevStream = new FileStream(settingTemp, FileMode.Open, FileAccess.Read))
                             {
                                 savedDevMode = new byte[savedDevStream.Length];
-                                savedDevStream.Read(savedDevMode, 0, (int)savedDevMode.Length);
+                                savedDevStream.Read(savedDevMode, 0, savedDevMode.Length);
                                 savedDevStream.Close();
                             }
                             _logger.Log(LogLevel.Trace, "Found SavedDevMode: " + savedDevMode.Length);
-                            // Set loadAnotherFile to true if we got the right match
+                            // Set matchFound to true if we got the right match
                             if (savedDevMode.Length == expectedDevModeSize) 
                             {
                                 _logger.Log(LogLevel.Trace, "Matches ExpectedDevMode");
                                 _logger.Log(LogLevel.Trace, "Using this file instead - " + nextBinFile);
-                                loadAnotherFile = true;
+                                matchFound = true;
                                 for (int i = 0; i < savedDevMode.Length; i++)
                                     Marshal.WriteByte(hDevModePtr, i, savedDevMode[i]);
                                 _logger.Log(LogLevel.Trace, "Done looping through settings");
@@ -103,7 +103,7 @@ namespace MiteTec.Printing.Utility
                     }
                     // If nothing matched, savedDevMode holds the last file tried, so the message
                     // reports that file's size.
-                    if (!loadAnotherFile)
+                    if (!matchFound)
                     {
                         throw new Exception(
                             $"{setting} has an unexpected file size and I could not find a different match. Expected {expectedDevModeSize}, Actual {savedDevMode.Length}");
@@ -112,7 +112,7 @@ namespace MiteTec.Printing.Utility
                 else
                 {
                     _logger.Log(LogLevel.Trace, "Sizes match");
-                    loadAnotherFile = true;
+                    matchFound = true;
 
                     for (int i = 0; i < savedDevMode.Length; i++)
                         Marshal.WriteByte(hDevModePtr, i, savedDevMode[i]);
@@ -169,8 +169,8 @@ namespace MiteTec.Printing.Utility
         private int CalculateFileSize(IntPtr hDevMode, DEVMODE devMode)
         {
             devMode.dmSize = (short)Marshal.SizeOf(devMode);
-            IntPtr hDevModePtr = Win32Api.GlobalSize(hDevMode);
-            Int32 sizeNeeded = hDevModePtr.ToInt32() - devMode.dmSize;
+            IntPtr globalSize = Win32Api.GlobalSize(hDevMode);
+            Int32 sizeNeeded = globalSize.ToInt32() - devMode.dmSize;
             // Convert.ToInt16 throws OverflowException if the extra part is over 32767 bytes.
             devMode.dmDriverExtra = Convert.ToInt16(sizeNeeded);
 
