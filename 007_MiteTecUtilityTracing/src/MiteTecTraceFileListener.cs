@@ -17,9 +17,9 @@ namespace MiteTec.Utility.Tracing
             _fileSizeKb = fileSizeKb;
         }
 
-        private System.IO.FileStream OpenFile()
+        private FileStream OpenFile()
         {
-            return new System.IO.FileStream(_fileName, System.IO.FileMode.Append, System.IO.FileAccess.Write, System.IO.FileShare.Write);
+            return new FileStream(_fileName, FileMode.Append, FileAccess.Write, FileShare.Write);
         }
 
         private void CheckAndReset()
@@ -67,7 +67,7 @@ namespace MiteTec.Utility.Tracing
         public override void WriteLine(string message)
         {
             // Each line gets its own timestamp because it goes through Write.
-            Write(string.Format("{0}{1}", message, System.Environment.NewLine));
+            Write(string.Format("{0}{1}", message, Environment.NewLine));
         }
     }
 }
