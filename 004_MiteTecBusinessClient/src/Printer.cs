@@ -155,14 +155,14 @@ namespace MiteTec.Business.Client
             fontheight = font.GetHeight(g);
         }
 
-        public void SetFont(Font fontName, FontStyle fontStyle)
+        public void SetFont(Font baseFont, FontStyle fontStyle)
         {
             DisposeFont();
-            font = new Font(fontName, fontStyle);
+            font = new Font(baseFont, fontStyle);
             fontheight = font.GetHeight(g);
         }
 
-        public void SetFont(Font fontName, FontStyle fontStyle, bool preventDisposeFont)
+        public void SetFont(Font baseFont, FontStyle fontStyle, bool preventDisposeFont)
         {
             DisposeFont();
             // Set after DisposeFont so it guards the font created next, not the one being
@@ -170,7 +170,7 @@ namespace MiteTec.Business.Client
             _preventDisposeLastFont = preventDisposeFont;
             // libgdiplus draws a PrivateFontCollection font (the barcode font) as empty boxes; the
             // same family installed for fontconfig, created by its name, draws.
-            font = OnLibgdiplus ? new Font(fontName.FontFamily.Name, fontName.Size, fontStyle, fontName.Unit) : new Font(fontName, fontStyle);
+            font = OnLibgdiplus ? new Font(baseFont.FontFamily.Name, baseFont.Size, fontStyle, baseFont.Unit) : new Font(baseFont, fontStyle);
             fontheight = font.GetHeight(g);
         }
 
