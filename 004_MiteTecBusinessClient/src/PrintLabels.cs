@@ -130,10 +130,10 @@ namespace MiteTec.Business.Client
             MiteTec.Model.Doctor doctor = new Doctors().GetDoctorByDoctorCode(_req.OrderingPhysician);
 
             string strReqId = _req.ReqId;
-            string strFirstName = _req.Patient.LastName + "," + _req.Patient.FirstName;
+            string strPatientName = _req.Patient.LastName + "," + _req.Patient.FirstName;
             // Name is cut to 25 characters so it fits on one label line.
-            if (strFirstName.Length > 25)
-                strFirstName = strFirstName.Substring(0, 25);
+            if (strPatientName.Length > 25)
+                strPatientName = strPatientName.Substring(0, 25);
 
             // A null accType never equals Cytology, so the placeholder label gets no placement
             // note.
@@ -152,7 +152,7 @@ namespace MiteTec.Business.Client
             pr.ypos = 0.3;
 
             pr.BoldOn();
-            pr.PrintString(strFirstName);
+            pr.PrintString(strPatientName);
             pr.BoldOff();
 
             pr.Newline();
