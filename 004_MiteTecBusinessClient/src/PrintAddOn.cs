@@ -266,16 +266,16 @@ namespace MiteTec.Business.Client
         {
             // The header row is measured with a 14 pt font so each row gets the same height as the
             // test rows below.
-            double _curY = pr.ypos;
+            double curY = pr.ypos;
             _y1Rectangle = pr.ypos;
             pr.SetFont("Arial", 11, FontStyle.Underline);
-            pr.PrintStringAt("Additional Tests", 0.53, (_curY + 0.02));
-            pr.PrintStringAt("ICD-9 Code", 5, (_curY + 0.02));
+            pr.PrintStringAt("Additional Tests", 0.53, (curY + 0.02));
+            pr.PrintStringAt("ICD-9 Code", 5, (curY + 0.02));
 
             pr.SetFont("Arial", 14);
             // Each PrintStringAt moves ypos to the text baseline offset, so ypos is put back to
             // the row top before Newline advances by one row.
-            pr.ypos = _curY;
+            pr.ypos = curY;
             // Rectangle height starts at one header row and grows by one 14 pt line per order;
             // e.g. three orders give four row heights.
             _rectHeight = pr.fontheight;
@@ -284,10 +284,10 @@ namespace MiteTec.Business.Client
 
             for (int i = 0; i < _req.Orders.Count; i++)
             {
-                _curY = pr.ypos;
+                curY = pr.ypos;
 
                 pr.SetFont("Arial", 10, FontStyle.Bold | FontStyle.Italic);
-                pr.PrintStringAt(_req.Orders[i].TestCode + "-" + _req.Orders[i].TestName, 0.53, (_curY + 0.03));
+                pr.PrintStringAt(_req.Orders[i].TestCode + "-" + _req.Orders[i].TestName, 0.53, (curY + 0.03));
 
                 var icdCodes = "";
                 var delimiter = "";
@@ -300,10 +300,10 @@ namespace MiteTec.Business.Client
                     delimiter = ", ";
                 }
 
-                pr.PrintStringAt(icdCodes, 5, (_curY + 0.03));
+                pr.PrintStringAt(icdCodes, 5, (curY + 0.03));
                 pr.SetFont("Arial", 14);
 
-                pr.ypos = _curY;
+                pr.ypos = curY;
                 _rectHeight = _rectHeight + pr.fontheight;
                 pr.Newline();
 
