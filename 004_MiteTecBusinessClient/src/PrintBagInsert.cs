@@ -375,12 +375,12 @@ namespace MiteTec.Business.Client
             if (startXPos < endXPos)
             {
                 var yHold = pr.ypos;
-                var pen = pr.pen.Color;
+                var penColor = pr.pen.Color;
                 pr.pen.Color = Color.Gray;
                 pr.ypos = pr.ypos + pr.fontheight - 0.01;
                 pr.xpos = pr.xpos - (0.020);
                 pr.HLineW(endXPos - startXPos);
-                pr.pen.Color = pen;
+                pr.pen.Color = penColor;
                 pr.ypos = yHold;
             }
         }
@@ -645,8 +645,8 @@ namespace MiteTec.Business.Client
         private static IEnumerable<ManifestTestComponentsTz> GetManifestTestComponentsTzList(string manifestId,
     string testCode)
         {
-            var manifest = new Manifests();
-            return manifest.GetManifestTestComponentsTz(manifestId, testCode, null);
+            var manifests = new Manifests();
+            return manifests.GetManifestTestComponentsTz(manifestId, testCode, null);
         }
     }
 }
