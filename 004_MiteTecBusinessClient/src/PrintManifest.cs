@@ -244,7 +244,7 @@ namespace MiteTec.Business.Client
                 if (_account.InterfaceSettings != null)
                 {
                     //Check if Account has an Intreface Set Up for Ordering and/or Results:
-                    if ((bool)_account.InterfaceSettings.HasOrderingInterface || (bool)_account.InterfaceSettings.HasResultsInterface)
+                    if (_account.InterfaceSettings.HasOrderingInterface || _account.InterfaceSettings.HasResultsInterface)
                     {
                         pr.xpos = 5.5F;
                         pr.PrintString("* Interface Client *");
@@ -546,7 +546,7 @@ namespace MiteTec.Business.Client
 
                         foreach (var t in orderedTests)                          
                         {
-                            var frozenSpecimenCodes = FindAmbientOrderedTests(manifestTestComponentsTz, _currReqSearchResult.ReqId, t);
+                            var ambientSpecimenCodes = FindAmbientOrderedTests(manifestTestComponentsTz, _currReqSearchResult.ReqId, t);
                             // A test that has frozen components is still printed here with its
                             // non-frozen component codes, and the requisition is flagged so a
                             // Frozen copy is queued after this group.
@@ -554,9 +554,9 @@ namespace MiteTec.Business.Client
                             {
                                 frozenCriteriaExist = true;                     //printed below
 
-                                if (frozenSpecimenCodes.Count > 0)
+                                if (ambientSpecimenCodes.Count > 0)
                                 {
-                                    string sortedSpecimenCodeList = SortDistinctAmbientSpecimenCodeList(frozenSpecimenCodes);
+                                    string sortedSpecimenCodeList = SortDistinctAmbientSpecimenCodeList(ambientSpecimenCodes);
 
                                     //limit size of SortDistinctSpecimenCodeList to 10 characters
                                     if (sortedSpecimenCodeList.Length > 10)
@@ -577,9 +577,7 @@ namespace MiteTec.Business.Client
                                         pr.Newline();
                                         columns = 1;
                                     } //this assumes a MAX of 2 columns
-                                      // ReSharper disable once RedundantCast
-                                    else SetPrinterColumn(pr, (int)(columns + 1));
-                                    // ReSharper restore RedundantCast
+                                    else SetPrinterColumn(pr, columns + 1);
                                 }
                             }
                             else
@@ -596,9 +594,7 @@ namespace MiteTec.Business.Client
                                     pr.Newline();
                                     columns = 1;
                                 } //this assumes a MAX of 2 columns
-                                  // ReSharper disable once RedundantCast
-                                else SetPrinterColumn(pr, (int)(columns + 1));
-                                // ReSharper restore RedundantCast
+                                else SetPrinterColumn(pr, columns + 1);
                             }
                         }
                         pr.Newline();
@@ -697,9 +693,7 @@ namespace MiteTec.Business.Client
                                     pr.Newline();
                                     columns = 1;
                                 } //this assumes a MAX of 2 columns
-                                // ReSharper disable once RedundantCast
-                                else SetPrinterColumn(pr, (int)(columns + 1));
-                                // ReSharper restore RedundantCast
+                                else SetPrinterColumn(pr, columns + 1);
                             }
                             else
                             {
@@ -715,9 +709,7 @@ namespace MiteTec.Business.Client
                                     pr.Newline();
                                     columns = 1;
                                 } //this assumes a MAX of 2 columns
-                                // ReSharper disable once RedundantCast
-                                else SetPrinterColumn(pr, (int)(columns + 1));
-                                // ReSharper restore RedundantCast
+                                else SetPrinterColumn(pr, columns + 1);
                             }
                         }
                         pr.Newline();
@@ -831,8 +823,8 @@ namespace MiteTec.Business.Client
         private static IEnumerable<ManifestTestComponentsTz> GetManifestTestComponentsTzList(string manifestId,
                                                                                              string testCode)
         {
-            var manifest = new Manifests();
-            return manifest.GetManifestTestComponentsTz(manifestId, testCode, null);
+            var manifests = new Manifests();
+            return manifests.GetManifestTestComponentsTz(manifestId, testCode, null);
         }
 
         /// <summary>
