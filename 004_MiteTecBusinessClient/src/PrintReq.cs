@@ -441,18 +441,18 @@ namespace MiteTec.Business.Client
                 pr.BoldOff();
                 
                 // Added Lastname Length check, CR 1051
-                string lastNm = string.Empty;   
-                lastNm = _req.Patient.PtGuarantor.LastName + ", " + _req.Patient.PtGuarantor.FirstName;                
+                string guarantorName = string.Empty;   
+                guarantorName = _req.Patient.PtGuarantor.LastName + ", " + _req.Patient.PtGuarantor.FirstName;                
                 // The guarantor name is cut to 24 characters plus ".." once it reaches 26
                 // characters.
-                if (lastNm.Length >= 26)
+                if (guarantorName.Length >= 26)
                 {
-                    lastNm = lastNm.Substring(0, 24) + "..";
+                    guarantorName = guarantorName.Substring(0, 24) + "..";
                 }
                 if (_req.Patient.PtGuarantor.LastName.Length > 0)
                 {
                     pr.xpos = 5.1;                    
-                    pr.PrintString(lastNm);
+                    pr.PrintString(guarantorName);
                 }
 
                 pr.BoldOn();
@@ -1225,12 +1225,12 @@ namespace MiteTec.Business.Client
                     // left blank and thus skipped.
                     if (printDefaultValues || printItem.AOEResultValue != printItem.DefaultValue)
                     {
-                        DateTime lvalue;
+                        DateTime dateValue;
                         // DateTime answers are parsed with the en-US provider and printed as
                         // MM/dd/yyyy; TripDetails answers are never printed.
-                        if (printItem.DataType == AOEDataType.Date && DateTime.TryParse(printItem.AOEResultValue, _provider, DateTimeStyles.AssumeLocal, out lvalue))
+                        if (printItem.DataType == AOEDataType.Date && DateTime.TryParse(printItem.AOEResultValue, _provider, DateTimeStyles.AssumeLocal, out dateValue))
                         {
-                            value = lvalue.ToString("MM/dd/yyyy");
+                            value = dateValue.ToString("MM/dd/yyyy");
                         }
                         else if(printItem.DataType != AOEDataType.TripDetails) 
                         {
@@ -1269,17 +1269,17 @@ namespace MiteTec.Business.Client
                                 bool firstLine = true;
                                 for (int i = 0; i < lineCount; i++)
                                 {
-                                    string parentTest = string.Empty;
+                                    string promptLine = string.Empty;
                                     string resultValue = string.Empty;
                                     if (aoePrompts.Count > i)
-                                        parentTest = aoePrompts[i];
+                                        promptLine = aoePrompts[i];
                                     if (aoeValues.Count > i)
                                         resultValue = aoeValues[i];
 
                                     if (firstLine)
                                     {
                                         pr.xpos = 0.75 + (indent * 4);
-                                        pr.PrintString(parentTest);
+                                        pr.PrintString(promptLine);
                                         PadRightSide(pr.xpos, 2.5);
                                         pr.Newline();
                                         pr.xpos = 0.9 + (indent * 4);
@@ -1289,7 +1289,7 @@ namespace MiteTec.Business.Client
                                     {
                                         pr.Newline();
                                         pr.xpos = 0.85 + (indent * 4);
-                                        pr.PrintString(parentTest);
+                                        pr.PrintString(promptLine);
                                         pr.xpos = 0.9 + (indent * 4);
                                         pr.PrintString(resultValue);
                                     }
@@ -1467,17 +1467,17 @@ namespace MiteTec.Business.Client
 
                     if (_req.Version > 2)
                     {
-                        string strspeciment;
+                        string strSpecimen;
                         if (!string.IsNullOrEmpty(specimenList[_currentSpecimen].SpecimenGroup))
                         {
-                            strspeciment = string.Format("{0}) {1} ({2} {3})", _currentSpecimen + 1, containerDesc, specimenList[_currentSpecimen].SampleId, specimenList[_currentSpecimen].SpecimenGroup);
+                            strSpecimen = string.Format("{0}) {1} ({2} {3})", _currentSpecimen + 1, containerDesc, specimenList[_currentSpecimen].SampleId, specimenList[_currentSpecimen].SpecimenGroup);
 
                         }
                         else
                         {
-                            strspeciment = string.Format("{0}) {1} ({2})", _currentSpecimen + 1, containerDesc, specimenList[_currentSpecimen].SampleId);
+                            strSpecimen = string.Format("{0}) {1} ({2})", _currentSpecimen + 1, containerDesc, specimenList[_currentSpecimen].SampleId);
                         }
-                        pr.PrintString(strspeciment);
+                        pr.PrintString(strSpecimen);
 
 
                         if (_req.Version > 2 && specimenList[_currentSpecimen].AssignedOrders.Count > 0)
