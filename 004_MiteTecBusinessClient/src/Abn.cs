@@ -24,9 +24,9 @@ namespace MiteTec.Business.Client
             {
                 throw new ArgumentNullException("printerSettings", "Printer Settings cannot be empty.");
             }
-            var printerSettings1 = new PDFPrintSettings(printerSettings);
+            var pdfPrintSettings = new PDFPrintSettings(printerSettings);
             // Fit scales each page to the printable area of the chosen printer.
-            printerSettings1.PageScaling = PageScaling.Fit;
+            pdfPrintSettings.PageScaling = PageScaling.Fit;
 
             string fileName;
 
@@ -57,7 +57,7 @@ namespace MiteTec.Business.Client
                     PDFFile.Open(AppDomain.CurrentDomain.BaseDirectory + @"\ABNs\" + fileName);
 
                 file.SerialNumber = "YOUR-PDFRENDER4NET-SERIAL";
-                file.Print(printerSettings1); // Print to default printer
+                file.Print(pdfPrintSettings); // Print to default printer
             }
             catch (Exception ex)
             {
@@ -75,7 +75,7 @@ namespace MiteTec.Business.Client
             {
                 throw new ArgumentNullException("printerSettings", "Printer Settings cannot be empty.");
             }
-            var printerSettings1 = new PDFPrintSettings(printerSettings)
+            var pdfPrintSettings = new PDFPrintSettings(printerSettings)
             {
                 PageScaling = PageScaling.Fit
             };
@@ -90,7 +90,7 @@ namespace MiteTec.Business.Client
                 file = PDFFile.Open(pdfStream);
 
                 file.SerialNumber = "YOUR-PDFRENDER4NET-SERIAL";
-                file.Print(printerSettings1);
+                file.Print(pdfPrintSettings);
             }
             catch (Exception ex)
             {
