@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using MiteTec.Business.Service.Contracts;
 using ChargeLookup.Model;
 using MiteTec.Model;
+using MiteTec.Model.Enumerations;
 
 namespace MiteTec.Business.Client
 {
@@ -91,9 +92,6 @@ namespace MiteTec.Business.Client
             // Results from every test on the requisition are concatenated in service order;
             // duplicates across tests are kept.
             var result = new List<TestChargeInfo>();
-            // This proxy reference is not used; the lookup goes through
-            // GetTestChargesForRequisition.
-            var proxy = UserAccess.CurrentUser.PathConnectWebServiceProxy;
             var charges = GetTestChargesForRequisition(requisition);
             foreach (var charge in charges)
             {
@@ -118,11 +116,11 @@ namespace MiteTec.Business.Client
         /// </summary>
         private ChargeCodeSearchInfo GetSearchInfo(Requisition requisition, OrderedTest orderedTest)
         {
-            // BillMethod is always sent as 4 for lookups built from a requisition and test;
-            // callers passing their own ChargeCodeSearchInfo choose it themselves.
+            // BillMethod is always sent as patient bill for lookups built from a requisition and
+            // test; callers passing their own ChargeCodeSearchInfo choose it themselves.
             return new ChargeCodeSearchInfo
             {
-                BillMethod = 4,
+                BillMethod = (int)BillingType.PatientBill,
                 DateOfService = requisition.ProcedureDateTime,
                 PayorCode = requisition.Patient.HasInsurance ? requisition.Patient.PtInsuranceRecords[0].Payor.PathSysCode : "",
                 PayorGroupNo = requisition.Patient.HasInsurance ? requisition.Patient.PtInsuranceRecords[0].Group : string.Empty,
