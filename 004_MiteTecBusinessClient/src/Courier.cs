@@ -49,25 +49,25 @@ namespace MiteTec.Business.Client
         {
             if (courierSchedule != null)
             {
-                foreach (CourierSchedule value in courierSchedule)
+                foreach (CourierSchedule scheduleEntry in courierSchedule)
                 {
                     // Entries on route "95" keep the times the service supplied, with no
                     // reformatting.
-                    if (value.Route_No != "95")
+                    if (scheduleEntry.Route_No != "95")
                     {
                         // For will-call stops the stop time is shown as a cutoff time; for all
                         // other stops it is shown as a pickup time.
-                        if (value.Will_Call)
+                        if (scheduleEntry.Will_Call)
                         {
                             // Format 2 gives the time with seconds plus the zone designation,
                             // without the date.
-                            value.Cutoff_Time = DateTimeHelper.FormatDateTimeValueWithTimeZone(value.Stop_DateTime, 2);
-                            value.Pickup_Time = "";
+                            scheduleEntry.Cutoff_Time = DateTimeHelper.FormatDateTimeValueWithTimeZone(scheduleEntry.Stop_DateTime, 2);
+                            scheduleEntry.Pickup_Time = "";
                         }
                         else
                         {
-                            value.Pickup_Time = DateTimeHelper.FormatDateTimeValueWithTimeZone(value.Stop_DateTime, 2);
-                            value.Cutoff_Time = "";
+                            scheduleEntry.Pickup_Time = DateTimeHelper.FormatDateTimeValueWithTimeZone(scheduleEntry.Stop_DateTime, 2);
+                            scheduleEntry.Cutoff_Time = "";
                         }
                     }
                 }
