@@ -198,12 +198,12 @@ namespace MiteTec.Business.Client {
         public string GetUniqueFilePath(string originalPath)
         {
 
-            string pathNoExtension = Path.GetDirectoryName(originalPath);
+            string directory = Path.GetDirectoryName(originalPath);
             // GetDirectoryName returns null for a root path; an empty string keeps Path.Combine
             // from getting null.
-            if (pathNoExtension == null) pathNoExtension = String.Empty;
+            if (directory == null) directory = String.Empty;
 
-            string patientName = Path.GetFileNameWithoutExtension(originalPath);
+            string fileNameNoExtension = Path.GetFileNameWithoutExtension(originalPath);
             string extension = Path.GetExtension(originalPath);
             string path = originalPath;
 
@@ -214,8 +214,8 @@ namespace MiteTec.Business.Client {
             while (File.Exists(path))
             {
                 ++dupNumber;
-                string newFileName = string.Format("{0}({1}){2}", patientName, dupNumber, extension);
-                path = Path.Combine(pathNoExtension, newFileName);
+                string newFileName = string.Format("{0}({1}){2}", fileNameNoExtension, dupNumber, extension);
+                path = Path.Combine(directory, newFileName);
             }
 
             return path;
