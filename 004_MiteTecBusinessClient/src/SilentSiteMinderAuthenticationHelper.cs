@@ -167,7 +167,7 @@ namespace MiteTec.Business.Client
 
         private string GetFormAction(string content)
         {
-            string form = null;
+            string action = null;
             var html = new HtmlDocument();
             html.LoadHtml(content);
             // Only a form named "Login" is used. Without one the action is null, and building the
@@ -175,9 +175,9 @@ namespace MiteTec.Business.Client
             var formNode = html.DocumentNode.Descendants("form").FirstOrDefault(n => n.Attributes["name"] != null && n.Attributes["name"].Value == "Login");
             if (formNode != null)
             {
-                form = formNode.GetAttributeValue("action", String.Empty);
+                action = formNode.GetAttributeValue("action", String.Empty);
             }
-            return form;
+            return action;
         }
 
         private string GetFormValue(string content, string fieldName)
