@@ -69,7 +69,7 @@ namespace MiteTec.Business.Client
                         // A prompt counts only if it has an answer and its question in the test
                         // definition has a trigger of the requested type. A null AOEQuestions on
                         // the test would throw here.
-                        if ((from q in order.Test.AOEQuestions.SelectMany(q => q.Triggers, (q, t) => new { q, t }) where q.t.TriggerType == triggerType && q.q.ResultCode == prompt.ResultCode select q.t).FirstOrDefault() != null)
+                        if ((from qt in order.Test.AOEQuestions.SelectMany(q => q.Triggers, (q, t) => new { Question = q, Trigger = t }) where qt.Trigger.TriggerType == triggerType && qt.Question.ResultCode == prompt.ResultCode select qt.Trigger).FirstOrDefault() != null)
                         {
                             prompts.Add(prompt);
                         }
@@ -128,7 +128,7 @@ namespace MiteTec.Business.Client
             // and 2, give separate containers.
             foreach (IGrouping<int, OrderedTestAOEPrompt> promptGroup in specimenPrompts.GroupBy(p => p.ResultSequence))
             {
-                string container = null;
+                string containerName = null;
                 string code = null;
                 string source = null;
                 string sourceDescription = null;
@@ -146,20 +146,20 @@ namespace MiteTec.Business.Client
                         }
                     }
 
-                    if (container == null)
+                    if (containerName == null)
                     {
                         if (promptGroup.Key > 0)
                         {
-                            container = string.Format("#{0} ", promptGroup.Key) + prompt.GetAOEResultValueForDisplay(false);
+                            containerName = string.Format("#{0} ", promptGroup.Key) + prompt.GetAOEResultValueForDisplay(false);
                         }
                         else
                         {
-                            container = prompt.AOEResultValue;
+                            containerName = prompt.AOEResultValue;
                         }
                     }
                     else
                     {
-                        container = container + " - " + prompt.AOEResultValue;
+                        containerName = containerName + " - " + prompt.AOEResultValue;
                     }
 
                     if (source == null)
@@ -175,15 +175,15 @@ namespace MiteTec.Business.Client
                     }
                 }
 
-                SpecimenContainer containerCode = new SpecimenContainer();
-                containerCode.SpecimenCode = code;
-                containerCode.Name = container;
-                containerCode.MaxVolume = 0;
-                containerCode.Type = "";
+                SpecimenContainer specimenContainer = new SpecimenContainer();
+                specimenContainer.SpecimenCode = code;
+                specimenContainer.Name = containerName;
+                specimenContainer.MaxVolume = 0;
+                specimenContainer.Type = "";
 
                 // ActualCount starts at 1, so answer-built specimens survive
                 // CleanUpUnusedSpecimens.
-                Specimen specimen = new Specimen(containerCode)
+                Specimen specimen = new Specimen(specimenContainer)
                 {
                     AccessionType = accessionType,
                     Volume = 0,
