@@ -76,11 +76,11 @@ namespace MiteTec.Business.Client
         {
             // Matching is by specimen code, transport zone and accession type, so the same
             // container in two zones stays as two specimens.
-            Specimen exisitingSpecimen = GetMatchingSpecimen(requirement, requisition.Specimens, accessionType);
+            Specimen existingSpecimen = GetMatchingSpecimen(requirement, requisition.Specimens, accessionType);
 
-            if (exisitingSpecimen != null)
+            if (existingSpecimen != null)
             {
-                exisitingSpecimen.Volume = exisitingSpecimen.Volume + requirement.PreferredVolume;
+                existingSpecimen.Volume = existingSpecimen.Volume + requirement.PreferredVolume;
 
                 // Combinable requirements share tubes, so the count follows total volume over tube
                 // capacity, e.g. 7.5 over a max of 5 needs 2. The count only ever rises here, so a
@@ -88,16 +88,16 @@ namespace MiteTec.Business.Client
                 // placeholder, must not take this path.
                 if (requirement.AllowCombinedSpecimen)
                 {
-                    int recommended = (int)Math.Ceiling(exisitingSpecimen.Volume / exisitingSpecimen.Container.MaxVolume);
-                    if (recommended > exisitingSpecimen.RecommendedCount)
+                    int recommended = (int)Math.Ceiling(existingSpecimen.Volume / existingSpecimen.Container.MaxVolume);
+                    if (recommended > existingSpecimen.RecommendedCount)
                     {
-                        exisitingSpecimen.RecommendedCount = recommended;
+                        existingSpecimen.RecommendedCount = recommended;
                     }
                 }
                 else
                 {
                     // A requirement that cannot be combined always needs its own tube.
-                    exisitingSpecimen.RecommendedCount++;
+                    existingSpecimen.RecommendedCount++;
                 }
                 return;
             }
