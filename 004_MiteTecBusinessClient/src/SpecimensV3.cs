@@ -11,7 +11,7 @@ namespace MiteTec.Business.Client
 {
     public class SpecimensV3 : Specimens
     {
-        private static NLog.Logger _logger = NLog.LogManager.GetCurrentClassLogger();
+        private static Logger _logger = LogManager.GetCurrentClassLogger();
 
         #region Interface Implementation
 
@@ -94,7 +94,7 @@ namespace MiteTec.Business.Client
         }
         /// <summary>
         /// True when more than one specimen shares this OrderSummary and their IsCollected flags
-        /// disagree. Such groups are left untouched by the cleanup at line 113.
+        /// disagree. Such groups are left untouched by the cleanup in UpdateReqSpecimensForAllOrders.
         /// </summary>
         private bool TestIsWonky(Requisition requisition, Specimen specimen)
         {
@@ -224,8 +224,8 @@ namespace MiteTec.Business.Client
 
                 List<AssignableOrder> orphanedOrders = new List<AssignableOrder>();
                 // Orders of all five special accession types are gathered, not only accessionType.
-                // Specimens are still filtered by the order's own type at line 209, so cross-type
-                // orders only match their own specimens.
+                // Specimens are still filtered by the order's own type below, so cross-type orders
+                // only match their own specimens.
                 List<AssignableOrder> orders = GetAssignableOrders(requisition.Orders.Where(o => o.AccessionType == AccessionType.MicroBiology || o.AccessionType == AccessionType.BloodBank || o.AccessionType == AccessionType.Cellular || o.AccessionType == AccessionType.PreMarital||o.AccessionType == AccessionType.Tissue).ToList());
                 // The sort is stable and false sorts before true, so non-combinable orders are
                 // placed first. Within those, orders with a specimen group go before ungrouped
@@ -239,9 +239,9 @@ namespace MiteTec.Business.Client
                         foreach (SpecimenRequirement sr in currentOrder.PrimarySpecimenRequirements)
                         {
                             TransportZone transportZone = sr.TransportZone;
-                            // A zone of 0 on the requirement means the ordered test's own
+                            // An Unknown zone on the requirement means the ordered test's own
                             // transport zone is inherited.
-                            if (transportZone == 0)
+                            if (transportZone == TransportZone.Unknown)
                             {
                                 transportZone = currentOrder.OrderedTest.TransportZone;
                             }
@@ -260,7 +260,7 @@ namespace MiteTec.Business.Client
                             // Prefers an empty specimen or one already shared with the same
                             // DepartmentSamplePriority that still has room. The volume test is
                             // strict (<), so a requirement that would exactly fill the container
-                            // is rejected here. Line 236 may still take it as a fallback.
+                            // is rejected here. The fallback below may still take it.
                             var matchingSpecimen = appropriateSpecimens
                                 .Where(s => s.AssignedOrders.Count == 0
                                            ||
@@ -279,8 +279,8 @@ namespace MiteTec.Business.Client
                                 .OrderByDescending(s => s.AssignedOrders.Count)
                                 .FirstOrDefault();
 
-                            // Fallback: the best-ranked candidate from line 209 is used even if it
-                            // has no room or holds another priority. It can therefore be
+                            // Fallback: the best-ranked candidate from the ranking above is used even
+                            // if it has no room or holds another priority. It can therefore be
                             // overfilled past MaxVolume.
                             if (matchingSpecimen == null && appropriateSpecimens.Count > 0)
                             {
@@ -560,7 +560,7 @@ namespace MiteTec.Business.Client
                 };
 
                 TransportZone transportZone = requirement.TransportZone;
-                if (transportZone == 0)
+                if (transportZone == TransportZone.Unknown)
                 {
                     transportZone = order.TransportZone;
                 }
@@ -597,7 +597,6 @@ namespace MiteTec.Business.Client
                     else
                     {
                         double currentVolume = 0;
-                        currentVolume = 0;
                         foreach (SpecimenOrderedTestAssignment spnAssign in currentSpecimen.AssignedOrders)
                         {
                             if (spnAssign.SpecimenRequirements != null)
@@ -611,8 +610,8 @@ namespace MiteTec.Business.Client
                                 }
                             }
                         }
-                        // Unlike line 218, capacity here is inclusive: a requirement that exactly
-                        // fills the container fits.
+                        // Unlike the check in BalanceSpecimens, capacity here is inclusive: a
+                        // requirement that exactly fills the container fits.
                         if (currentVolume + requirement.RequiredVolume <= currentSpecimen.Container.MaxVolume)
                         {
                             appropriateSpecimen = currentSpecimen;
@@ -622,7 +621,7 @@ namespace MiteTec.Business.Client
                 if (appropriateSpecimen == null)
                 {
                     // Nothing fits, so a new specimen is made with the resolved zone, not the raw
-                    // 0.
+                    // Unknown.
                     appropriateSpecimen = new Specimen(requirement.Container){TransportZone = transportZone, Volume = requirement.RequiredVolume, ActualCount = 1, AccessionType = order.AccessionType, Priority = requirement.Priority}; 
                     requisition.Specimens.Add(appropriateSpecimen);
                 }
