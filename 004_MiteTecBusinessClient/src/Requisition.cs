@@ -18,7 +18,7 @@ namespace MiteTec.Business.Client
 {
     public class Requisitions
     {
-        private static NLog.Logger _logger = NLog.LogManager.GetCurrentClassLogger();
+        private static Logger _logger = LogManager.GetCurrentClassLogger();
 
         #region Read requisition
 
@@ -30,7 +30,7 @@ namespace MiteTec.Business.Client
         /// <returns></returns>
         public Model.Requisition GetRequisitionByReqId(ClientAccount account, string reqId)
         {
-            Model.Requisition req = UserAccess.CurrentUser.PathConnectWebServiceProxy.GetRequisitionByReqId(account.AccountNo, reqId); ;
+            Model.Requisition req = UserAccess.CurrentUser.PathConnectWebServiceProxy.GetRequisitionByReqId(account.AccountNo, reqId);
 
             // A requisition that is not found comes back as null, with no load adjustments.
             if (req != null)
@@ -543,12 +543,12 @@ namespace MiteTec.Business.Client
                 accessionNumbers.Append(accessions[i]);
             }
 
-            StringBuilder sbEventLongTest = new StringBuilder();
+            StringBuilder sbEventLongText = new StringBuilder();
             // Each field line ends with two newlines, so fields in the event text are separated by
             // blank lines.
-            sbEventLongTest.AppendFormat("User's timestamp:     {0}{1}{1}", DateTime.Now.ToString("MM/dd/yyyy  h:mm:ss  tt") + "  " + timeZone, Environment.NewLine);
-            sbEventLongTest.AppendFormat("Patient:              {0}{1}{1}", patient != null ? patient.LastName + ", " + patient.FirstName : "", Environment.NewLine);
-			sbEventLongTest.AppendFormat("Accession No:         {0}{1}{1}", accessionNumbers.ToString(), Environment.NewLine);
+            sbEventLongText.AppendFormat("User's timestamp:     {0}{1}{1}", DateTime.Now.ToString("MM/dd/yyyy  h:mm:ss  tt") + "  " + timeZone, Environment.NewLine);
+            sbEventLongText.AppendFormat("Patient:              {0}{1}{1}", patient != null ? patient.LastName + ", " + patient.FirstName : "", Environment.NewLine);
+			sbEventLongText.AppendFormat("Accession No:         {0}{1}{1}", accessionNumbers.ToString(), Environment.NewLine);
             bool isFirstTest = true;
             var dxcodes = new List<IcdCode>();
 
@@ -558,34 +558,34 @@ namespace MiteTec.Business.Client
             {
                 if (isFirstTest)
                 {
-                    sbEventLongTest.Append("Test Code:            ");
+                    sbEventLongText.Append("Test Code:            ");
                 }
                 else
                 {
-                    sbEventLongTest.Append("                      ");
+                    sbEventLongText.Append("                      ");
                 }
-                sbEventLongTest.AppendFormat("{0}{1}", order.TestCode + " - " + order.TestName, Environment.NewLine);
-                sbEventLongTest.Append(GetAOEAsString(order));
+                sbEventLongText.AppendFormat("{0}{1}", order.TestCode + " - " + order.TestName, Environment.NewLine);
+                sbEventLongText.Append(GetAOEAsString(order));
                 // Diagnosis codes from all listed add-ons are merged without duplicates and
                 // printed once after the tests.
                 AddIcdCodesToList(order.IcdCodes, dxcodes);
                 isFirstTest = false;
             }
 
-            sbEventLongTest.Append(GetICDAsString(dxcodes));
+            sbEventLongText.Append(GetICDAsString(dxcodes));
 
-            sbEventLongTest.Append(Environment.NewLine);
-            sbEventLongTest.AppendFormat("Req Internal Comment: {0}{1}{1}", requisition.InternalComment, Environment.NewLine);
-            sbEventLongTest.AppendFormat("Req Report Comment:   {0}{1}{1}", requisition.ReportComment, Environment.NewLine);
-            sbEventLongTest.AppendFormat("Requisition ID:       {0}{1}{1}", requisition.ReqId, Environment.NewLine);
-            sbEventLongTest.AppendFormat("Client Account:       {0}{1}{1}", client.AccountNo + " - " + client.Name, Environment.NewLine);
-            sbEventLongTest.AppendFormat("Name of Requestor:    {0}{1}{1}", user.UserInfo.Name, Environment.NewLine);
-            sbEventLongTest.AppendFormat("Requestor Phone #:    {0}{1}{1}", client.Phone1 ?? "", Environment.NewLine);
+            sbEventLongText.Append(Environment.NewLine);
+            sbEventLongText.AppendFormat("Req Internal Comment: {0}{1}{1}", requisition.InternalComment, Environment.NewLine);
+            sbEventLongText.AppendFormat("Req Report Comment:   {0}{1}{1}", requisition.ReportComment, Environment.NewLine);
+            sbEventLongText.AppendFormat("Requisition ID:       {0}{1}{1}", requisition.ReqId, Environment.NewLine);
+            sbEventLongText.AppendFormat("Client Account:       {0}{1}{1}", client.AccountNo + " - " + client.Name, Environment.NewLine);
+            sbEventLongText.AppendFormat("Name of Requestor:    {0}{1}{1}", user.UserInfo.Name, Environment.NewLine);
+            sbEventLongText.AppendFormat("Requestor Phone #:    {0}{1}{1}", client.Phone1 ?? "", Environment.NewLine);
 
             ClientServices clientServices = new ClientServices();
             clientServices.InsertClientServices(ClientServiceEvent.AddOnRequest.ToString(), DateTime.Now, string.Empty, user.UserInfo.Name,
                 client.Phone1, requisition.AccountNo, string.Empty, string.Empty, client.Name, string.Empty, string.Empty, string.Empty,
-                client.Phlebotomists, string.Empty, pscCode, sbEventLongTest.ToString());
+                client.Phlebotomists, string.Empty, pscCode, sbEventLongText.ToString());
         }
 
         private void AddIcdCodesToList(IList newIcdCodes, IList<IcdCode> icdList)
@@ -1945,7 +1945,7 @@ namespace MiteTec.Business.Client
         /// <param name="accessionType"></param>
         public void UpdatePayMethod(Model.Requisition requisition, BillingType payMethod, AccessionType accessionType, ClientAccount account)
         {
-            bool foundSelfPay = false;
+            bool foundNonSelfPay = false;
 
             foreach (OrderedTest order in requisition.Orders)
             {
@@ -1956,14 +1956,14 @@ namespace MiteTec.Business.Client
 
                 if (order.PayMethod != BillingType.PatientSelfPay)
                 {
-                    foundSelfPay = true;
+                    foundNonSelfPay = true;
                 }
             }
 
             // Patient can be null here, in which case only the pay methods change.
             if (requisition.Patient != null)
             {
-                if (foundSelfPay)
+                if (foundNonSelfPay)
                 {
                     requisition.Patient.AllowMinimalData = false;
                 }
