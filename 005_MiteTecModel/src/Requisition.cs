@@ -1117,17 +1117,17 @@ namespace MiteTec.Model
                                                     foreach (OrderedTest ot in Orders)
                                                     {
                                                         //check for icd code requirements
-                                                        if (ot.PayMethod != MiteTec.Model.Enumerations.BillingType.ClientBill)
+                                                        if (ot.PayMethod != BillingType.ClientBill)
                                                         {
                                                             if (ot.AccessionType == AccessionType.ClinicalLab ||
-                                                                ot.AccessionType == MiteTec.Model.Enumerations.AccessionType.MicroBiology ||
-                                                                ot.AccessionType == MiteTec.Model.Enumerations.AccessionType.MDLARClinical ||
-                                                                ot.AccessionType == MiteTec.Model.Enumerations.AccessionType.MDLARDnaOnly ||
-                                                                ot.AccessionType == MiteTec.Model.Enumerations.AccessionType.MCCGClinical ||
-                                                                ot.AccessionType == MiteTec.Model.Enumerations.AccessionType.Undefined ||
-                                                                ot.AccessionType == MiteTec.Model.Enumerations.AccessionType.DnaOnly ||
-                                                                ot.AccessionType == MiteTec.Model.Enumerations.AccessionType.Molecular ||
-                                                                ot.AccessionType == MiteTec.Model.Enumerations.AccessionType.MolecularGenetics)
+                                                                ot.AccessionType == AccessionType.MicroBiology ||
+                                                                ot.AccessionType == AccessionType.MDLARClinical ||
+                                                                ot.AccessionType == AccessionType.MDLARDnaOnly ||
+                                                                ot.AccessionType == AccessionType.MCCGClinical ||
+                                                                ot.AccessionType == AccessionType.Undefined ||
+                                                                ot.AccessionType == AccessionType.DnaOnly ||
+                                                                ot.AccessionType == AccessionType.Molecular ||
+                                                                ot.AccessionType == AccessionType.MolecularGenetics)
                                                             {
                                                                 // All() is true on an empty list, so an order with
                                                                 // no codes is invalid here.
@@ -1282,7 +1282,7 @@ namespace MiteTec.Model
                                    {
                                        foreach (Specimen spec in Specimens)
                                        {
-                                           if (spec.TransportZone == MiteTec.Model.Enumerations.TransportZone.Unknown)
+                                           if (spec.TransportZone == TransportZone.Unknown)
                                            {
                                                isValid = false;
                                            }
