@@ -1647,17 +1647,17 @@ namespace MiteTec.Model
                 }
 
                 // Iterate our list of test types looking for types with multiple values assigned to them
-                foreach (string testCode in codes.Keys)
+                foreach (string testType in codes.Keys)
                 {
                     // if a test type has more than one list value associated, then this must be a duplicate
-                    if (codes[testCode].Count > 1)
+                    if (codes[testType].Count > 1)
                     {
                         // Has multiple test types
                         // iterate our list of single-type values to see if this duplicate is allowed
-                        foreach (bool multipleAllowed in codes[testCode])
+                        foreach (bool singleTypePerAccession in codes[testType])
                         {
                             // if any of the list values are true, then this ordered test fails duplicate type check
-                            if (multipleAllowed)
+                            if (singleTypePerAccession)
                             {
                                 // it's not allowed - invalidate the requisition
                                 isValid = false;
@@ -1668,7 +1668,7 @@ namespace MiteTec.Model
                                 foreach (OrderedTest ot in Orders)
                                 {
                                     // is this our duplicate test type?
-                                    if (ot.Test.TestType == testCode)
+                                    if (ot.Test.TestType == testType)
                                     {
                                         // mark the test order as duplicate type
                                         ot.IsDuplicateType = true;
@@ -1680,7 +1680,7 @@ namespace MiteTec.Model
                                         foreach (TestComponent comp in ot.Test.TestComponents)
                                         {
                                             // is this our duplicate test component type?
-                                            if (comp.TestType == testCode)
+                                            if (comp.TestType == testType)
                                             {
                                                 //mark the parent test order as duplicate type
                                                 ot.IsDuplicateType = true;
@@ -1691,7 +1691,7 @@ namespace MiteTec.Model
 
                                 }
 
-                                error.AppendFormat("More than one test or component has a test type of {0}: {1}{2}", testCode, Environment.NewLine, duplicated);
+                                error.AppendFormat("More than one test or component has a test type of {0}: {1}{2}", testType, Environment.NewLine, duplicated);
                                 break;
                             }
                         }
@@ -1707,8 +1707,8 @@ namespace MiteTec.Model
         }
 
         /// <summary>
-        /// Null passes through as null. The order of the two replacements matters: doing "\r" first
-        /// would still yield the same result here, because "\n" is only removed.
+        /// Null passes through as null. The order of the two replacements does not matter: doing
+        /// "\r" first would yield the same result, because "\n" is only removed.
         /// </summary>
         private string StripNewlines(string input)
         {
