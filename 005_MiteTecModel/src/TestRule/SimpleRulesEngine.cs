@@ -150,11 +150,11 @@ namespace MiteTec.Model.TestRule
             /// Always reads TargetValue, whatever PropertyName says; a failure is logged and yields
             /// null.
             /// </summary>
-            private static object GetPropValue(TestRule testRules)
+            private static object GetPropValue(TestRule testRule)
             {
                 try
                 {
-                    return SProperties["TargetValue"].GetGetMethod(false).Invoke(testRules, null);
+                    return SProperties["TargetValue"].GetGetMethod(false).Invoke(testRule, null);
                 }
                 catch(Exception ex)
                 {
