@@ -31,7 +31,7 @@ namespace MiteTec.Model
 		/// </summary>
 		public string ProblemTypeForDisplay
 		{
-            get { return MiteTec.Model.Enumerations.EnumUtil<MiteTec.Model.Enumerations.ComplianceProblemType>.GetEnumAsString(ProblemType); }
+            get { return EnumUtil<ComplianceProblemType>.GetEnumAsString(ProblemType); }
 		}
 
 		public bool AllowMedicareABN
