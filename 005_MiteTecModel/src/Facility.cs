@@ -9,9 +9,9 @@ namespace MiteTec.Model
     [DataContract(Namespace = "http://schemas.mitetec.com/pathconnect/2008/08")]
     public class Facility : Location
     {
-        private string _name;
+        private string _labName;
         private string _code;
-        private string _facility;
+        private string _facilityName;
 
         [DataMember]
         public string Code
@@ -23,15 +23,15 @@ namespace MiteTec.Model
         [DataMember]
         public string LabName
         {
-            get { return _name; }
-            set { _name = value; }
+            get { return _labName; }
+            set { _labName = value; }
         }
 
         [DataMember]
         public String FacilityName
         {
-            get { return _facility; }
-            set { _facility = value; }
+            get { return _facilityName; }
+            set { _facilityName = value; }
         }
 
         /// <summary>
