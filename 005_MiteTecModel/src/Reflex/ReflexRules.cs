@@ -98,8 +98,7 @@ namespace MiteTec.Model.Reflex
                           from r in od.Results
                           where (r.ResultCode == ResultCode && r.ResultValue == ResultValue)
                           select r;
-            var count = results.Count();
-            return (count > 0);
+            return results.Count() > 0;
         }
 
     }
