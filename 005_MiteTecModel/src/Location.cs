@@ -137,7 +137,7 @@ namespace MiteTec.Model
 		{
 			// True only when every bit in the argument is set, so a combined flag needs all of its
 			// parts. Checking None, assuming it is zero, is always true.
-			return ((Permission & permissionToCheck) == permissionToCheck) ? true : false;
+			return (Permission & permissionToCheck) == permissionToCheck;
 		}
     }
 }
